@@ -1,0 +1,102 @@
+using PlanetFaxAPI;
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using ToastNotifications;
+using ToastNotifications.Lifetime;
+using ToastNotifications.Messages;
+using ToastNotifications.Position;
+
+namespace SeldaNia
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+        public static string PdfPath = string.Empty;
+        public static bool settingsSession = false;
+
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            if (e.Args.Contains("/settings"))
+            {
+                settingsSession = true;
+            }
+            if (e.Args != null && e.Args.Count() >= 1)
+            {
+                PdfPath = e.Args[0].ToString();
+            }
+            Begin();
+        }
+        public static void Begin()
+        {
+            Session.LoadCompany();
+            if (!File.Exists(Session.USERFILEPATH))
+            {
+                try
+                {
+                    Session.UserID = Session.UserByUserName().id;
+                    Session.SaveUser();
+                }
+                catch
+                {
+                    NewUser nw = new NewUser();
+                    nw.Show();
+                    return;
+                }
+            }
+            else
+            {
+                Session.LoadUser();
+            }
+            if (settingsSession)
+            {
+                SettingsWindow s = new SettingsWindow();
+                s.Show();
+            }
+            else
+            {
+                MainWindow mainWindow = new MainWindow();
+                mainWindow.Title = mainWindow.Title + " = " + Session.User().Username;
+                mainWindow.Show();
+            }
+        }
+        public static void ShowNotification(string message, bool error = false, Window window = null)
+        {
+            Window w;
+            if (window == null)
+            {
+                w = Application.Current.MainWindow;
+            }
+            else
+            {
+                w = window;
+            }
+            var notifier = new Notifier(cfg =>
+            {
+                cfg.PositionProvider = new WindowPositionProvider(
+                    parentWindow: w,
+                    corner: Corner.TopRight,
+                    offsetX: 10,
+                    offsetY: 10);
+
+                cfg.LifetimeSupervisor = new TimeAndCountBasedLifetimeSupervisor(
+                    notificationLifetime: TimeSpan.FromSeconds(3),
+                    maximumNotificationCount: MaximumNotificationCount.FromCount(5));
+
+                cfg.Dispatcher = Application.Current.Dispatcher;
+            });
+            if(error)
+            {
+                notifier.ShowError(message);
+            }
+            else
+            {
+                notifier.ShowSuccess(message);
+            }
+        }
+    }
+    
+}

@@ -1,0 +1,170 @@
+using Newtonsoft.Json;
+using NorneRioAPI.Models;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SeldaNia
+{
+    public class Contact
+    {
+        
+        #region Static Methods
+
+        private static string DeleteConfirmation = "Are you sure you would like to delete this contact?";
+
+
+        public static Task<IEnumerable<UserContactResponse>> GetAllUserContacts()
+        {
+            var client = new HttpClient();
+
+            return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/AllUserContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey).ContinueWith<IEnumerable<UserContactResponse>>(innerTask => JsonConvert.DeserializeObject<UserContactResponse[]>(innerTask.Result));
+        }
+
+        public static Task<IEnumerable<UserContactResponse>> GetRecentUserContacts()
+        {
+            var client = new HttpClient();
+
+            return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/RecentUserContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey).ContinueWith<IEnumerable<UserContactResponse>>(innerTask => JsonConvert.DeserializeObject<UserContactResponse[]>(innerTask.Result));
+        }
+
+        public static async Task NewUserContact(string name, string companyname, string faxnumber)
+        {
+            var _client = new HttpClient();
+            var _r = new NewUserContactRequest();
+
+            _r.UserID = Session.UserID;
+            _r.AuthKey = Session.AuthKey;
+            _r.Name = name;
+            _r.CompanyName = companyname;
+            _r.FaxNumber = faxnumber;
+
+            var _http = Lib.ObjToHttp(_r);
+
+            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewUserContact", _http);
+            App.ShowNotification("Contact added!");
+
+        }
+
+        public static async Task DeleteUserContact(int contactid)
+        {
+            var choice = MessageBox.Show(DeleteConfirmation, "Confirm Deletion", MessageBoxButton.YesNo);
+            if (choice == MessageBoxResult.Yes)
+            {
+                var _client = new HttpClient();
+                await _client.DeleteAsync(Session.BASEAPIADDR + "Contacts/DeleteUserContact" + "?contactid=" + contactid + "&userid=" + Session.UserID + "&authkey=" + Session.AuthKey);
+            }
+        }
+
+        public static async Task UpdateUserContact(UpdateUserContactRequest r)
+        {
+            var _client = new HttpClient();
+            var _http = Lib.ObjToHttp(r);
+
+            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/UpdateUserContact", _http);
+
+        }
+
+        public static Task<IEnumerable<CompanyContactResponse>> GetAllCompanyContacts()
+        {
+            var client = new HttpClient();
+
+            return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/AllCompanyContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey).ContinueWith<IEnumerable<CompanyContactResponse>>(innerTask => JsonConvert.DeserializeObject<CompanyContactResponse[]>(innerTask.Result));
+
+        }
+
+        #region Company Contacts
+
+        public static async Task NewCompanyContact(string name, string companyname, string faxnumber)
+        {
+            var _client = new HttpClient();
+            var _r = new NewCompanyContactRequest();
+
+            _r.UserID = Session.UserID;
+            _r.AuthKey = Session.AuthKey;
+            _r.Name = name;
+            _r.CompanyName = companyname;
+            _r.FaxNumber = faxnumber;
+
+            var _http = Lib.ObjToHttp(_r);
+
+            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewCompanyContact", _http);
+            App.ShowNotification("Contact added!");
+
+        }
+
+        public static async Task DeleteCompanyContact(int contactid)
+        {
+            var choice = MessageBox.Show(DeleteConfirmation, "Confirm Deletion", MessageBoxButton.YesNo);
+            if (choice == MessageBoxResult.Yes)
+            {
+                var _client = new HttpClient();
+                await _client.DeleteAsync(Session.BASEAPIADDR + "Contacts/DeleteCompanyContact" + "?contactid=" + contactid + "&userid=" + Session.UserID + "&authkey=" + Session.AuthKey);
+            }
+        }
+
+        public static async Task UpdateCompanyContact(UpdateCompanyContactRequest r)
+        {
+            var _client = new HttpClient();
+            var _http = Lib.ObjToHttp(r);
+
+            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/UpdateCompanyContact", _http);
+
+        }
+
+        #endregion
+        #region Department Contacts
+
+        public static Task<IEnumerable<DepartmentContactResponse>> GetAllDepartmentContacts(int? departmentid = null)
+        {
+            var client = new HttpClient();
+
+            return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/AllDepartmentContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey + "&departmentid=" + departmentid).ContinueWith<IEnumerable<DepartmentContactResponse>>(innerTask => JsonConvert.DeserializeObject<DepartmentContactResponse[]>(innerTask.Result));
+
+        }
+
+        public static async Task NewDepartmentContact(string name, string companyname, string faxnumber)
+        {
+            var _client = new HttpClient();
+            var _r = new NewDepartmentContactRequest();
+
+            _r.UserID = Session.UserID;
+            _r.AuthKey = Session.AuthKey;
+            _r.Name = name;
+            _r.CompanyName = companyname;
+            _r.FaxNumber = faxnumber;
+
+
+            var _http = Lib.ObjToHttp(_r);
+
+            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewDepartmentContact", _http);
+            App.ShowNotification("Contact added!");
+
+        }
+
+        public static async Task DeleteDepartmentContact(int contactid)
+        {
+            var choice = MessageBox.Show(DeleteConfirmation, "Confirm Deletion", MessageBoxButton.YesNo);
+            if (choice == MessageBoxResult.Yes)
+            {
+                var _client = new HttpClient();
+                await _client.DeleteAsync(Session.BASEAPIADDR + "Contacts/DeleteDepartmentContact" + "?contactid=" + contactid + "&userid=" + Session.UserID + "&authkey=" + Session.AuthKey);
+            }
+        }
+
+        public static async Task UpdateDepartmentContact(UpdateDepartmentContactRequest r)
+        {
+            var _client = new HttpClient();
+            var _http = Lib.ObjToHttp(r);
+
+            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/UpdateDepartmentContact", _http);
+            App.ShowNotification("Contact updated!");
+
+        }
+        #endregion
+        #endregion
+    }
+}

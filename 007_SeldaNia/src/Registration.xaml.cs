@@ -1,0 +1,52 @@
+using IniParser;
+using PlanetFaxAPI.Models;
+using System;
+using System.Windows;
+
+namespace SeldaNia
+{
+    /// <summary>
+    /// Interaction logic for Registration.xaml
+    /// </summary>
+    public partial class Registration : Window
+    {
+        public string PlaceHolder { get; set; } = "00000000-0000-0000-0000-000000000000";
+
+        public Registration()
+        {
+            InitializeComponent();
+        }
+
+        private void RemovePlaceHolder(object sender, EventArgs e)
+        {
+            licenseKeyBox.Text = string.Empty;
+        }
+
+        private void AddPlaceHolder(object sender, EventArgs e)
+        {
+            if (string.IsNullOrWhiteSpace(licenseKeyBox.Text))
+            {
+                licenseKeyBox.Text = PlaceHolder;
+            }
+        }
+
+        private void registerButton_Click(object sender, RoutedEventArgs e)
+        {
+            System.IO.File.Create("conf.ini").Close();
+            Session.CompanyConfig = Session.p.ReadFile("conf.ini");
+            Session.CompanyConfig["Company"]["AuthKey"] = licenseKeyBox.Text;
+
+            if (Reg.TryRegister())
+            {
+                Session.p.WriteFile("conf.ini", Session.CompanyConfig);
+                MainWindow window = new MainWindow();
+                window.Show();
+                Close();
+            }
+            else
+            {
+                licenseKeyBox.BorderBrush = System.Windows.Media.Brushes.Red;
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Windows;
+using WAFramework;
+using NovaPDFComponent.IntVectorNamespace;
+
+namespace ProfileManager.Groups
+{
+    public partial class SplitGroup : NovaWork
+    {
+        public SplitGroup()
+            : base()
+        {
+            InitializeComponent();
+        }
+
+        public override void InitComponents(bool enableManagement)
+        {
+            IsAppChanging = true;
+            RootComponent = new NovaPDFComponent.SplitComponentNamespace.SplitComponent();
+            RootComponent.InitView();
+            RootComponent.PreModifyEvent += PreModifyHandler;
+            RootComponent.PostModifyEvent += PostModifyValue;
+            RootComponent.ChangedValueEvent += ChangedValueHandler;
+            WafGlobalInformation.Instance.ValuesUpdated += RootComponent.GlobalInformationUpdated;
+
+            IsAppChanging = false;
+
+
+        }
+
+        public override void SetEventHandlers(RoutedEventHandler select, RoutedEventHandler add, RoutedEventHandler remove)
+        {
+            GroupHeader.AddButtonClick += add;
+            GroupHeader.RemoveButtonClick += remove;
+
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ProfileManager
+{
+    public enum Languages
+    {
+        All = 0,
+        List = 1,
+    }
+}

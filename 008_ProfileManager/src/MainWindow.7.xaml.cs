@@ -1,0 +1,7 @@
+namespace ProfileManager
+{
+    partial class MainWindow
+    {
+        public static bool ApplyFilters = true;
+    }
+}

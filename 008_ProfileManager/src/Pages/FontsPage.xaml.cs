@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Controls;
+
+
+namespace ProfileManager.Pages
+{
+    public partial class FontsPage : NovaWork
+    {
+        public FontsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

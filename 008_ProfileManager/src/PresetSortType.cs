@@ -1,0 +1,8 @@
+namespace ProfileManager
+{
+    public enum PresetSortType
+    {
+        Alphabetical = 0,
+        LastChanged = 1,
+    }
+}

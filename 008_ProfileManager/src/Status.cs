@@ -1,0 +1,10 @@
+namespace ProfileManager
+{
+    public enum Status
+    {
+        Newer = 0,
+        Older = 1,
+        Unchanged = 2,
+        New = 3,
+    }
+}
