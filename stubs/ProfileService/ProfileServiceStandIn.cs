@@ -1,0 +1,448 @@
+// Stand-in for the suite's local profile service (WCF WAFServiceContract over basicHttpBinding).
+// It keeps one in-memory store per preset database: the OEM's own database (the calls that take an
+// oemID) and any database file path (the *CustomPath calls, used by export and import). It stores
+// and returns what it is given; it starts no trial and sets no licence date of its own.
+// Run it as a console program or host it in a test.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.ServiceModel;
+using Microsoft.Win32;
+using ServiceClient.WAFService;
+
+namespace Stubs.ProfileService
+{
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class ProfileServiceStandIn : WAFServiceContract, IDisposable
+    {
+        private class Store
+        {
+            public readonly Dictionary<Guid, Preset> Presets = new Dictionary<Guid, Preset>();
+            public readonly List<Link> Links = new List<Link>();
+            public readonly Dictionary<Guid, User> Users = new Dictionary<Guid, User>();
+            public readonly List<KeyValuePair<string, DateTime>> Telemetry = new List<KeyValuePair<string, DateTime>>();
+            public string AdminPassword, ClientPath, UnblockingEndDate;
+            public DateTime ManualActivationStart = DateTime.MinValue, ReactivationStart = DateTime.MinValue;
+            public ProxyData Proxy;
+        }
+
+        private static readonly int Major = typeof(ProfileServiceStandIn).Assembly.GetName().Version.Major;
+        private readonly Dictionary<string, Store> stores = new Dictionary<string, Store>(StringComparer.OrdinalIgnoreCase);
+        private ServiceHost host;
+
+        public string Address { get; private set; }
+
+        #region Hosting
+
+        public void Start(int port)
+        {
+            Address = "http://127.0.0.1:" + port + "/novaPDF" + Major + "Service/Soap";
+            BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue };
+            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            host = new ServiceHost(this);
+            host.AddServiceEndpoint(typeof(WAFServiceContract), binding, Address);
+            host.Open();
+        }
+
+        public void Dispose()
+        {
+            if (host != null)
+                host.Close();
+        }
+
+        public static void Main(string[] args)
+        {
+            int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            using (ProfileServiceStandIn service = new ProfileServiceStandIn())
+            {
+                service.Start(port);
+                Console.WriteLine("Profile service stand-in listening on " + service.Address + " (Enter stops it)");
+                Console.ReadLine();
+            }
+        }
+
+        #endregion
+
+        #region Stores
+
+        /// <summary>The OEM's own database, at the path the suite gives it (008's export reads it by path).</summary>
+        private Store Oem(string oemID)
+        {
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + Major + @"\" + oemID + @"\" + oemID + ".db";
+            return AtPath(path, true);
+        }
+
+        /// <summary>The database at a path; null when none is kept there and create is false.</summary>
+        private Store AtPath(string path, bool create)
+        {
+            Store store = null;
+            if (path != null && !stores.TryGetValue(path, out store) && create)
+                stores[path] = store = new Store();
+            return store;
+        }
+
+        /// <summary>Proxy settings the service hands to callers (set by the host, as the installer would).</summary>
+        public void StoreProxySettings(string oemID, ProxyData proxy)
+        {
+            lock (stores)
+                Oem(oemID).Proxy = proxy;
+        }
+
+        public List<KeyValuePair<string, DateTime>> TelemetryData(string oemID)
+        {
+            lock (stores)
+                return new List<KeyValuePair<string, DateTime>>(Oem(oemID).Telemetry);
+        }
+
+        private static Collection<Preset> Select(Store store, Func<Preset, bool> filter)
+        {
+            return store == null ? null : new Collection<Preset>(store.Presets.Values.Where(filter).ToList());
+        }
+
+        private static PresetTreeData LoadTree(Store store, Guid rootId)
+        {
+            Preset root;
+            if (store == null || !store.Presets.TryGetValue(rootId, out root))
+                return null;
+            PresetTreeData tree = new PresetTreeData { Presets = new Collection<Preset> { root }, Links = new Collection<Link>() };
+            for (int i = 0; i < tree.Presets.Count; i++)
+            {
+                foreach (Link link in store.Links.Where(l => l.ParentId == tree.Presets[i].Id))
+                {
+                    tree.Links.Add(link);
+                    Preset child;
+                    if (store.Presets.TryGetValue(link.ChildId, out child) && !tree.Presets.Contains(child))
+                        tree.Presets.Add(child);
+                }
+            }
+            User owner;
+            store.Users.TryGetValue(root.Owner, out owner);
+            tree.User = owner;
+            return tree;
+        }
+
+        /// <summary>Stores a tree: its user (matched by name and domain), its presets owned by that user, and its links.</summary>
+        private static string SaveTree(Store store, PresetTreeData tree)
+        {
+            if (tree == null || tree.Presets == null)
+                return "No preset tree given";
+            User user = null;
+            if (tree.User != null)
+            {
+                user = store.Users.Values.FirstOrDefault(u => u.Name == tree.User.Name && u.Domain == tree.User.Domain);
+                if (user == null)
+                    store.Users[tree.User.Id] = user = tree.User;
+            }
+            foreach (Preset preset in tree.Presets)
+            {
+                if (user != null && !preset.IsVendor)
+                    preset.Owner = user.Id;
+                store.Presets[preset.Id] = preset;
+            }
+            store.Links.RemoveAll(l => tree.Presets.Any(p => p.Id == l.ParentId));
+            if (tree.Links != null)
+                store.Links.AddRange(tree.Links);
+            return string.Empty;
+        }
+
+        private static long LastSave(Store store, Guid id)
+        {
+            Preset preset;
+            return store != null && store.Presets.TryGetValue(id, out preset) ? preset.LastSave.Ticks : 0;
+        }
+
+        private static User FindUser(Store store, Guid id)
+        {
+            User user;
+            return store != null && store.Users.TryGetValue(id, out user) ? user : null;
+        }
+
+        #endregion
+
+        #region Licensing
+
+        public string AddStartDate(string oemID, string startDate, StartDateType type)
+        {
+            DateTime date;
+            if (!DateTime.TryParse(startDate, out date))
+                return "Invalid start date: " + startDate;
+            lock (stores)
+            {
+                if (type == StartDateType.ManualActivation)
+                    Oem(oemID).ManualActivationStart = date;
+                else
+                    Oem(oemID).ReactivationStart = date;
+            }
+            return string.Empty;
+        }
+
+        public bool IsManualActivationStarted(string oemID)
+        {
+            lock (stores)
+                return Oem(oemID).ManualActivationStart != DateTime.MinValue;
+        }
+
+        public DateTime GetManualActivationStartDate(string oemID)
+        {
+            lock (stores)
+                return Oem(oemID).ManualActivationStart;
+        }
+
+        public DateTime GetReactivationStartDate(string oemID)
+        {
+            lock (stores)
+                return Oem(oemID).ReactivationStart;
+        }
+
+        /// <summary>The stand-in is given no trial period, so it records none.</summary>
+        public string AddTrialData(string oemID)
+        {
+            return string.Empty;
+        }
+
+        /// <summary>No trial period is known to the stand-in: there is no expiry date.</summary>
+        public DateTime GetExpirationDate(string oemID)
+        {
+            return DateTime.MinValue;
+        }
+
+        /// <summary>No driver reports licence changes to the stand-in, so none are counted.</summary>
+        public bool IsUnlicensingAllowed(string oemID, OwnerType ownerType, int maxPositions)
+        {
+            return maxPositions > 0;
+        }
+
+        public bool SetUnblockingEndDate(string oemID, string unblockingEndDate)
+        {
+            lock (stores)
+                Oem(oemID).UnblockingEndDate = unblockingEndDate;
+            return true;
+        }
+
+        public string ResetLicenceChange(string oemID)
+        {
+            return string.Empty;
+        }
+
+        public ProxyData GetProxySettings(string oemID)
+        {
+            lock (stores)
+                return Oem(oemID).Proxy;
+        }
+
+        #endregion
+
+        #region Settings and telemetry
+
+        public string GetClientPath(string oemID)
+        {
+            lock (stores)
+                return Oem(oemID).ClientPath;
+        }
+
+        public string SetClientPath(string oemID, string clientPath)
+        {
+            lock (stores)
+                Oem(oemID).ClientPath = clientPath;
+            return string.Empty;
+        }
+
+        /// <summary>With no admin password set, every password passes.</summary>
+        public bool CheckAdminPassword(string password, string oemID)
+        {
+            lock (stores)
+                return Oem(oemID).AdminPassword == null || Oem(oemID).AdminPassword == password;
+        }
+
+        public string SetAdminPassword(PasswordPair passwords, string oemID)
+        {
+            lock (stores)
+            {
+                Store store = Oem(oemID);
+                if (passwords == null || (store.AdminPassword != null && store.AdminPassword != passwords.OldPassword))
+                    return "The old password does not match";
+                store.AdminPassword = passwords.NewPassword;
+                return string.Empty;
+            }
+        }
+
+        public string AddTelemetryData(string oemID, Collection<KeyValuePair<string, DateTime>> data)
+        {
+            if (data == null)
+                return "No telemetry data given";
+            lock (stores)
+                Oem(oemID).Telemetry.AddRange(data);
+            return string.Empty;
+        }
+
+        /// <summary>The machine-wide flag and date, read from HKLM under the product's OEM key (null when absent).</summary>
+        public KeyValuePair<string, string> GetLocalMachineTelemetrySettings(string oemID, string flagName, string dateName, string productName)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Prilaria\" + productName + " " + Major + @"\" + oemID))
+            {
+                if (key == null)
+                    return new KeyValuePair<string, string>(null, null);
+                return new KeyValuePair<string, string>(key.GetValue(flagName) as string, key.GetValue(dateName) as string);
+            }
+        }
+
+        #endregion
+
+        #region Presets and users
+
+        public Preset GetPreset(Guid id, string oemID)
+        {
+            lock (stores)
+            {
+                Preset preset;
+                return Oem(oemID).Presets.TryGetValue(id, out preset) ? preset : null;
+            }
+        }
+
+        public Preset GetDefaultPresetByTypeGuid(Guid typeGuid, string oemID)
+        {
+            lock (stores)
+                return Oem(oemID).Presets.Values.FirstOrDefault(p => p.Component == typeGuid && p.IsDefault);
+        }
+
+        /// <summary>The default preset of the last component on the path.</summary>
+        public Preset GetContextualPreset(GuidPath path, string oemID)
+        {
+            if (path == null || path.Guids == null || path.Guids.Count == 0)
+                return null;
+            return GetDefaultPresetByTypeGuid(path.Guids[path.Guids.Count - 1], oemID);
+        }
+
+        public long GetLastSaveDate(Guid id, string oemID)
+        {
+            lock (stores)
+                return LastSave(Oem(oemID), id);
+        }
+
+        public User GetUser(Guid id, string oemID)
+        {
+            lock (stores)
+                return FindUser(Oem(oemID), id);
+        }
+
+        public string SaveCompletePresetTree(PresetTreeData presetTree, string oemID)
+        {
+            lock (stores)
+                return SaveTree(Oem(oemID), presetTree);
+        }
+
+        /// <summary>Points every link at the new ids of presets that were given new ids.</summary>
+        public string UpdateLinksModifiedPresets(Dictionary<Guid, Guid> modifiedPresets, string oemID)
+        {
+            if (modifiedPresets == null)
+                return string.Empty;
+            Func<Guid, Guid> map = g => modifiedPresets.ContainsKey(g) ? modifiedPresets[g] : g;
+            lock (stores)
+            {
+                List<Link> links = Oem(oemID).Links;
+                for (int i = 0; i < links.Count; i++)
+                {
+                    Link l = links[i];
+                    links[i] = new Link { LinkId = l.LinkId, ParentId = map(l.ParentId), ParentLinkId = l.ParentLinkId, ChildId = map(l.ChildId), Context = map(l.Context), Semantic = l.Semantic };
+                }
+            }
+            return string.Empty;
+        }
+
+        #endregion
+
+        #region Preset databases at a file path
+
+        /// <summary>The stand-in's databases carry no version.</summary>
+        public string GetDBVersionCustomPath(string path)
+        {
+            return string.Empty;
+        }
+
+        public Collection<User> GetAllUsers(string path)
+        {
+            lock (stores)
+            {
+                Store store = AtPath(path, false);
+                return store == null ? null : new Collection<User>(store.Users.Values.ToList());
+            }
+        }
+
+        public User GetUserCustomPath(Guid id, string path)
+        {
+            lock (stores)
+                return FindUser(AtPath(path, false), id);
+        }
+
+        public Collection<Preset> GetAllPublicProfilesCustomPath(string path)
+        {
+            lock (stores)
+                return Select(AtPath(path, false), p => p.IsProfile && !p.IsPrivate);
+        }
+
+        public Collection<Preset> GetAllPublicPresetsCustomPath(string path)
+        {
+            lock (stores)
+                return Select(AtPath(path, false), p => !p.IsProfile && !p.IsPrivate);
+        }
+
+        /// <summary>The private presets and profiles of one user, or of all users for Guid.Empty.</summary>
+        public Collection<Preset> GetAllPrivatePresetsCustomPath(string path, Guid userId)
+        {
+            lock (stores)
+                return Select(AtPath(path, false), p => p.IsPrivate && (userId == Guid.Empty || p.Owner == userId));
+        }
+
+        public long GetLastSaveDateCustomPath(Guid id, string path)
+        {
+            lock (stores)
+                return LastSave(AtPath(path, false), id);
+        }
+
+        public PresetTreeData LoadPresetTreeCustomPath(Guid rootId, string path)
+        {
+            lock (stores)
+                return LoadTree(AtPath(path, false), rootId);
+        }
+
+        public string SavePresetTreeCustomPath(PresetTreeData presetTree, string path)
+        {
+            lock (stores)
+                return path == null ? "No path given" : SaveTree(AtPath(path, true), presetTree);
+        }
+
+        /// <summary>Back to the factory state: only the vendor's presets and the links between them stay.</summary>
+        public string ResetFactoryCustomPath(string path)
+        {
+            if (path == null)
+                return "No path given";
+            lock (stores)
+            {
+                Store store = AtPath(path, true);
+                foreach (Guid id in store.Presets.Values.Where(p => !p.IsVendor).Select(p => p.Id).ToList())
+                    store.Presets.Remove(id);
+                store.Links.RemoveAll(l => !store.Presets.ContainsKey(l.ParentId) || !store.Presets.ContainsKey(l.ChildId));
+                store.Users.Clear();
+                store.AdminPassword = null;
+            }
+            return string.Empty;
+        }
+
+        public string RemoveLicensingDataCustomPath(string path)
+        {
+            lock (stores)
+            {
+                Store store = AtPath(path, false);
+                if (store == null)
+                    return "No database at " + path;
+                store.ManualActivationStart = store.ReactivationStart = DateTime.MinValue;
+                store.UnblockingEndDate = null;
+            }
+            return string.Empty;
+        }
+
+        #endregion
+    }
+}
