@@ -264,7 +264,7 @@ namespace NovaPlugin
                     watermarkNode = dxmlObject.SelectSingleNode("TextWatermarksPreset");
                     watermarkNode.SelectSingleNode("TextCorrection").InnerText = textPreview[2].ToString();
                     watermarkNode.SelectSingleNode("UnderlinePosition").InnerText = textPreview[3].ToString();
-                    watermarkNode.SelectSingleNode("TextCorrection").InnerText = textPreview[4].ToString();
+                    watermarkNode.SelectSingleNode("UnderlineThickness").InnerText = textPreview[4].ToString();
                 }
                 else if (objectType == LayoutObjectType.Overlay || objectType == LayoutObjectType.Content)
                 {
@@ -297,7 +297,7 @@ namespace NovaPlugin
                 }
                 else if (widthAnchors == false && heightAnchors != false)
                 {
-                    height = (boundingHeight - width * pageHeight * Math.Abs(Math.Sin(rotation))) / (pageHeight * Math.Abs(Math.Cos(rotation)));
+                    height = (boundingHeight - width * pageWidth * Math.Abs(Math.Sin(rotation))) / (pageHeight * Math.Abs(Math.Cos(rotation)));
                     if (keepAspectRatio == true)
                     {
                         width = height * pageHeight * originalWidth / (originalHeight * pageWidth);
@@ -317,8 +317,8 @@ namespace NovaPlugin
                 {
                     if (rotation != 0)
                     {
-                        width = (boundingHeight - Math.Abs(Math.Cos((rotation) * Math.PI / 180)) * boundingWidth / Math.Abs(Math.Sin((rotation) * Math.PI / 180))) / ((Math.Abs(Math.Sin((rotation) * Math.PI / 180)) - (Math.Pow((Math.Abs(Math.Cos((rotation) * Math.PI / 180))), 2)) / (Math.Abs(Math.Sin((rotation) * Math.PI / 180)))) * pageWidth);
-                        height = (boundingWidth - Math.Abs(Math.Cos((rotation) * Math.PI / 180)) * width) / (Math.Abs(Math.Sin((rotation) * Math.PI / 180)) * pageHeight);
+                        width = (boundingHeight - Math.Abs(Math.Cos(rotation)) * boundingWidth / Math.Abs(Math.Sin(rotation))) / ((Math.Abs(Math.Sin(rotation)) - (Math.Pow((Math.Abs(Math.Cos(rotation))), 2)) / (Math.Abs(Math.Sin(rotation)))) * pageWidth);
+                        height = (boundingWidth - Math.Abs(Math.Cos(rotation)) * width * pageWidth) / (Math.Abs(Math.Sin(rotation)) * pageHeight);
                     }
                     else
                     {
@@ -484,7 +484,7 @@ namespace NovaPlugin
                 st.ScaleY = height * formHeight / originalHeight;
 
                 // ROTATE
-                r.Angle = -rotation;
+                r.Angle = -rotation * 180 / Math.PI;
 
                 // ROTATION CENTER
                 rotationCenter.X = -width / 2 * pageWidth;

@@ -85,7 +85,7 @@ namespace NovaPlugin
                         // Check to see if the image is local, or from a share
                         if (xdoc.GetElementsByTagName("Location")[0].InnerText == "Local")
                         {
-                            BitmapImage image = new BitmapImage(new Uri(xdoc.GetElementsByTagName("ImageFile")[0].InnerText, UriKind.Relative));
+                            BitmapImage image = new BitmapImage(new Uri(xdoc.GetElementsByTagName("ImageFile")[0].InnerText, UriKind.RelativeOrAbsolute));
                             width = image.Width;
                             height = image.Height;
                         }
@@ -93,7 +93,7 @@ namespace NovaPlugin
                         {
                             using (Tools.Impersonator imp = new Tools.Impersonator(xdoc.GetElementsByTagName("UserName")[0].InnerText, "", xdoc.GetElementsByTagName("Password")[0].InnerText))
                             {
-                                BitmapImage image = new BitmapImage(new Uri(xdoc.GetElementsByTagName("ImageFile")[0].InnerText, UriKind.Relative));
+                                BitmapImage image = new BitmapImage(new Uri(xdoc.GetElementsByTagName("ImageFile")[0].InnerText, UriKind.RelativeOrAbsolute));
                                 width = image.Width;
                                 height = image.Height;
                             }
