@@ -301,6 +301,29 @@ namespace Stubs.ProfileService
             }
         }
 
+        /// <summary>Replaces the stored preset that has the same id.</summary>
+        public string UpdatePreset(Preset preset, string oemID)
+        {
+            lock (stores)
+            {
+                Store store = Oem(oemID);
+                if (preset == null || !store.Presets.ContainsKey(preset.Id))
+                    return "Preset not found";
+                store.Presets[preset.Id] = preset;
+                return string.Empty;
+            }
+        }
+
+        /// <summary>The presets linked under the given one.</summary>
+        public Collection<Preset> GetAllChildren(Guid parentId, string oemID)
+        {
+            lock (stores)
+            {
+                Store store = Oem(oemID);
+                return Select(store, p => store.Links.Any(l => l.ParentId == parentId && l.ChildId == p.Id));
+            }
+        }
+
         public Preset GetDefaultPresetByTypeGuid(Guid typeGuid, string oemID)
         {
             lock (stores)

@@ -74,6 +74,12 @@ namespace ServiceClient.WAFService
         Preset GetPreset(Guid id, string oemID);
 
         [OperationContract]
+        string UpdatePreset(Preset preset, string oemID);
+
+        [OperationContract]
+        Collection<Preset> GetAllChildren(Guid parentId, string oemID);
+
+        [OperationContract]
         Preset GetDefaultPresetByTypeGuid(Guid typeGuid, string oemID);
 
         [OperationContract]
@@ -184,6 +190,10 @@ namespace ServiceClient.WAFService
         public KeyValuePair<string, string> GetLocalMachineTelemetrySettings(string oemID, string flagName, string dateName, string productName) { return Channel.GetLocalMachineTelemetrySettings(oemID, flagName, dateName, productName); }
 
         public Preset GetPreset(Guid id, string oemID) { return Channel.GetPreset(id, oemID); }
+
+        public string UpdatePreset(Preset preset, string oemID) { return Channel.UpdatePreset(preset, oemID); }
+
+        public Collection<Preset> GetAllChildren(Guid parentId, string oemID) { return Channel.GetAllChildren(parentId, oemID); }
 
         public Preset GetDefaultPresetByTypeGuid(Guid typeGuid, string oemID) { return Channel.GetDefaultPresetByTypeGuid(typeGuid, oemID); }
 
