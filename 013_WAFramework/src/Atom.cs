@@ -12,11 +12,13 @@
 // The label is the resource with the key LabelKey (the class name by default), looked up in
 // LabelResources (by default resources.xaml at the root of the atom's assembly, e.g.
 // pack://application:,,,/NovaPDFComponent;component/resources.xaml), then in WAFramework's
-// presetsresources.xaml, the element tree and the application; without one the key is shown. The control is bound two-way to the view
-// property, so a user change goes through Component.SetView and raises PreModify/PostModify.
-// A ComboBox lists the view's XListView (ViewItems; SelectedItem is bound) unless SetChoices gives
-// fixed values (SelectedValue is bound then). Numeric uses CustomControls.NumericSpin (Value bound).
-// ValueControl is the created control, for anything more an atom needs.
+// presetsresources.xaml, the element tree and the application; without one the key is shown.
+// The control is bound two-way to the view property, so a user change goes through
+// Component.SetView and raises PreModify/PostModify. A ComboBox lists the view's XListView
+// (ViewItems; SelectedItem is bound) unless SetChoices gives fixed values (SelectedValue is bound
+// then). Numeric uses CustomControls.NumericSpin (Value bound; set Minimum, Maximum, DecimalPlaces
+// on it in the constructor). ValueControl is the created control, for anything more an atom needs.
+// A preset chooser derives from SelectionAtom instead (e.g. class FontsSelectionAtom : SelectionAtom {}).
 using System;
 using System.Collections;
 using System.Collections.Generic;

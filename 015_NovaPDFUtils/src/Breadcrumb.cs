@@ -131,7 +131,7 @@ namespace NovaPDFUtils.BreadcrumbDefinition
 
         #region properties
 
-        /// <summary>The top object of the tree; setting it selects it.</summary>
+        /// <summary>The top object of the tree; setting it shows it as the only crumb (no event).</summary>
         public object Root
         {
             get { return _root; }
@@ -139,7 +139,7 @@ namespace NovaPDFUtils.BreadcrumbDefinition
             {
                 _root = value;
                 RootItem = value == null ? null : new BreadcrumbItem(value, null, Convert.ToString(value));
-                Select(RootItem);
+                Show(RootItem);
             }
         }
 
@@ -182,6 +182,15 @@ namespace NovaPDFUtils.BreadcrumbDefinition
         /// <summary>Makes the item the selected crumb and raises SelectedBreadcrumbChanged.</summary>
         public void Select(BreadcrumbItem item)
         {
+            Show(item);
+            if (RootItem != null)
+            {
+                RaiseEvent(new RoutedEventArgs(SelectedBreadcrumbChangedEvent, this));
+            }
+        }
+
+        private void Show(BreadcrumbItem item)
+        {
             SelectedBreadcrumb = item;
             _panel.Children.Clear();
             List<BreadcrumbItem> chain = new List<BreadcrumbItem>();
@@ -198,10 +207,6 @@ namespace NovaPDFUtils.BreadcrumbDefinition
                 {
                     _panel.Children.Add(CreateDropDown(crumb));
                 }
-            }
-            if (RootItem != null)
-            {
-                RaiseEvent(new RoutedEventArgs(SelectedBreadcrumbChangedEvent, this));
             }
         }
 
