@@ -32,6 +32,12 @@ namespace SeldaNia
         }
         public static void Begin()
         {
+            // Without the company's key, the key is registered first; Registration starts again here.
+            if (!File.Exists(Session.COMPANYFILEPATH))
+            {
+                new Registration().Show();
+                return;
+            }
             Session.LoadCompany();
             if (!File.Exists(Session.USERFILEPATH))
             {

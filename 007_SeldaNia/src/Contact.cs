@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using NorneRioAPI.Models;
+using PlanetFaxAPI.Models;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

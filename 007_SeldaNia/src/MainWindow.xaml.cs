@@ -72,8 +72,8 @@ namespace SeldaNia
             }
             else
             {
-                // Document is passed through drag/drop.
-                App.PdfPath = this.pdfView.DocumentSource.ToString();
+                // No document was passed: the viewer holds none yet.
+                App.PdfPath = this.pdfView.DocumentSource?.ToString() ?? string.Empty;
             }
 
             // This starts false so the send button stays disabled until a contact is picked.
@@ -573,10 +573,9 @@ namespace SeldaNia
             IEnumerable<CompanyContactResponse> companyContacts = await Contact.GetAllCompanyContacts();
             IEnumerable<UserContactResponse> userContacts = await Contact.GetAllUserContacts();
             IEnumerable<UserContactResponse> recentContacts = await Contact.GetRecentUserContacts();
-            // RefreshGrids reads SelectedDepartment.id, so every save, delete and department
-            // change needs a department selected first. The loaded-time fetch does not pass a
-            // department id.
-            IEnumerable<DepartmentContactResponse> departmentContacts = await Contact.GetAllDepartmentContacts(SelectedDepartment.id);
+            // Until the Department tab has chosen a department, no department id is passed, which
+            // means the user's own department, as in the loaded-time fetch.
+            IEnumerable<DepartmentContactResponse> departmentContacts = await Contact.GetAllDepartmentContacts(SelectedDepartment?.id);
 
             // The grids are assigned only after all four fetches finish, so if any fetch throws,
             // none of the grids changes.

@@ -19,7 +19,10 @@ namespace SeldaNia
 
         private void RemovePlaceHolder(object sender, EventArgs e)
         {
-            licenseKeyBox.Text = string.Empty;
+            if (licenseKeyBox.Text == PlaceHolder)
+            {
+                licenseKeyBox.Text = string.Empty;
+            }
         }
 
         private void AddPlaceHolder(object sender, EventArgs e)
@@ -32,15 +35,13 @@ namespace SeldaNia
 
         private void registerButton_Click(object sender, RoutedEventArgs e)
         {
-            System.IO.File.Create("conf.ini").Close();
-            Session.CompanyConfig = Session.p.ReadFile("conf.ini");
+            Session.CompanyConfig = new IniParser.Model.IniData();
             Session.CompanyConfig["Company"]["AuthKey"] = licenseKeyBox.Text;
 
             if (Reg.TryRegister())
             {
-                Session.p.WriteFile("conf.ini", Session.CompanyConfig);
-                MainWindow window = new MainWindow();
-                window.Show();
+                Session.p.WriteFile(Session.COMPANYFILEPATH, Session.CompanyConfig);
+                App.Begin();
                 Close();
             }
             else

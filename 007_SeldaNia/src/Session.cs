@@ -9,7 +9,7 @@ namespace SeldaNia
 {
     public static class Session
     {
-        public static string BASEAPIADDR = "https://fax.example/api/v1/";
+        public static string BASEAPIADDR = Properties.Settings.Default.ApiAddr;
         public static string BASEADDR = "https://fax.example/";
         public static string BASEAPIADDR_NOPROTO = "fax.example/api/v1/";
         public static string HTTPS = "https://";

@@ -137,12 +137,12 @@ namespace SeldaNia
             UpdateFields();
         }
 
-        private void saveButton_Click(object sender, RoutedEventArgs e)
+        private async void saveButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 UpdateSelectedUserWithFields();
-                var responder = UserLib.UpdateUser(_selectedUser.ToRequest(Session.AuthKey, Session.UserID));
+                await UserLib.UpdateUser(_selectedUser.ToRequest(Session.AuthKey, Session.UserID));
                 App.ShowNotification("Saved user: " + _selectedUser.FullName, false, this);
             }
             catch

@@ -24,11 +24,11 @@ namespace SeldaNia
 
 
 
-        public async static void UpdateUser(UpdateUserRequest r)
+        public async static Task UpdateUser(UpdateUserRequest r)
         {
             HttpClient httpClient = new HttpClient();
             var content = Lib.ObjToHttp(r);
-            await httpClient.PostAsync(Session.BASEAPIADDR + "User/UpdateUser", content);
+            (await httpClient.PostAsync(Session.BASEAPIADDR + "User/UpdateUser", content)).EnsureSuccessStatusCode();
         }
     }
 }
