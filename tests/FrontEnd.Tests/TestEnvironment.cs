@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.ServiceModel;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +27,28 @@ namespace FrontEnd.Tests
         {
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+        }
+
+        /// <summary>
+        /// Mono's WCF finds a client's contract by scanning each loaded assembly once, and the first scan
+        /// of an assembly with WPF types (which Mono cannot load) throws, failing that client. The tested
+        /// assemblies are loaded and scanned here first.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void ScanAssembliesForWcf()
+        {
+            foreach (AssemblyName name in typeof(TestEnvironment).Assembly.GetReferencedAssemblies())
+                Assembly.Load(name);
+            MethodInfo find = typeof(ChannelFactory).Assembly.GetType("System.ServiceModel.Configuration.ConfigUtil")?.GetMethod("GetTypeFromConfigString", BindingFlags.Static | BindingFlags.Public);
+            for (int i = 0; find != null && i < 100; i++)
+            {
+                try
+                {
+                    find.Invoke(null, new object[] { "none", Enum.ToObject(find.GetParameters()[1].ParameterType, 0) });
+                    break;
+                }
+                catch (TargetInvocationException) { }
+            }
         }
 
         public static int FreePort()
