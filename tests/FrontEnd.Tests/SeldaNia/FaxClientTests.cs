@@ -21,6 +21,7 @@ namespace FrontEnd.Tests.FaxClient
     {
         public readonly FaxApiStandIn Server = new FaxApiStandIn(TestEnvironment.FreePort());
         public readonly string Key = Guid.NewGuid().ToString();
+        public readonly int AdminId;
 
         public FaxApiFixture()
         {
@@ -32,7 +33,7 @@ namespace FrontEnd.Tests.FaxClient
             File.WriteAllText(Session.COMPANYFILEPATH, "[Company]\nAuthKey = " + Key + "\n");
             Session.LoadCompany();
             Session.NewUser(new NewUserRequest { Username = WindowsIdentity.GetCurrent().Name, FirstName = "Ann", LastName = "Admin", DepartmentID = Dept.GetAllDepartments().Result.First().id, AuthKey = Session.AuthKey });
-            Session.UserID = Session.UserByUserName().id;
+            AdminId = Session.UserByUserName().id;
         }
 
         public void Dispose()
@@ -49,6 +50,7 @@ namespace FrontEnd.Tests.FaxClient
         {
             _api = api;
             Session.LoadCompany();
+            Session.UserID = api.AdminId;
         }
 
         [Fact]
@@ -109,7 +111,6 @@ namespace FrontEnd.Tests.FaxClient
             // The new user has no rights: the refusal reaches the settings window's catch.
             Session.UserID = created.id;
             await Assert.ThrowsAsync<HttpRequestException>(() => UserLib.UpdateUser(created.ToRequest(Session.AuthKey, created.id)));
-            Session.UserID = admin.id;
         }
 
         [Theory]
