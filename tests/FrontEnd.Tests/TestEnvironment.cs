@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.ServiceModel;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,28 +27,28 @@ namespace FrontEnd.Tests
         {
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
-            SkipWpfAssembliesInWcfLookup();
         }
 
         /// <summary>
-        /// Mono's WCF finds an endpoint's contract by reading the types of every loaded assembly, and
-        /// fails on one built on WPF (PresentationFramework does not load here). Such assemblies are
-        /// marked as already read in Mono's lookup, so WCF clients still work after a test loaded one.
+        /// Mono's WCF finds a client's contract by scanning each loaded assembly once, and the first scan
+        /// of an assembly with WPF types (which Mono cannot load) throws, failing that client. The tested
+        /// assemblies are loaded and scanned here first.
         /// </summary>
-        private static void SkipWpfAssembliesInWcfLookup()
+        [ModuleInitializer]
+        internal static void ScanAssembliesForWcf()
         {
-            Type lookup = Type.GetType("System.ServiceModel.Configuration.ConfigUtil, System.ServiceModel, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
-            List<Assembly> read = lookup?.GetField("cached_assemblies", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null) as List<Assembly>;
-            if (read == null)
-                return;
-            AssemblyLoadEventHandler mark = (sender, e) =>
+            foreach (AssemblyName name in typeof(TestEnvironment).Assembly.GetReferencedAssemblies())
+                Assembly.Load(name);
+            MethodInfo find = typeof(ChannelFactory).Assembly.GetType("System.ServiceModel.Configuration.ConfigUtil")?.GetMethod("GetTypeFromConfigString", BindingFlags.Static | BindingFlags.Public);
+            for (int i = 0; find != null && i < 100; i++)
             {
-                if (e.LoadedAssembly.GetReferencedAssemblies().Any(n => n.Name == "PresentationFramework" || n.Name == "PresentationCore"))
-                    read.Add(e.LoadedAssembly);
-            };
-            AppDomain.CurrentDomain.AssemblyLoad += mark;
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-                mark(null, new AssemblyLoadEventArgs(assembly));
+                try
+                {
+                    find.Invoke(null, new object[] { "none", Enum.ToObject(find.GetParameters()[1].ParameterType, 0) });
+                    break;
+                }
+                catch (TargetInvocationException) { }
+            }
         }
 
         public static int FreePort()
