@@ -31,7 +31,7 @@ namespace Ops
         {
             if (NewPasswordBox.Password != ReNewPasswordBox.Password)
             {
-                new CustomControls.MessageBoxWindow(CustomControls.MessageBoxWindow.MessageType.Warning, CustomControls.MessageBoxWindow.BoxType.OK)
+                new NovaPDFUtils.NovaCustomControls.MessageBoxWindow(NovaPDFUtils.NovaCustomControls.MessageBoxWindow.MessageType.Warning, NovaPDFUtils.NovaCustomControls.MessageBoxWindow.BoxType.OK)
                 {
                     MessageCaption = resources["ChangePasswordTitle"].ToString(),
                     MessageText = resources["ErrorMatch"] as string,
@@ -48,7 +48,7 @@ namespace Ops
             }
             else
             {
-                new CustomControls.MessageBoxWindow(CustomControls.MessageBoxWindow.MessageType.Warning, CustomControls.MessageBoxWindow.BoxType.OK)
+                new NovaPDFUtils.NovaCustomControls.MessageBoxWindow(NovaPDFUtils.NovaCustomControls.MessageBoxWindow.MessageType.Warning, NovaPDFUtils.NovaCustomControls.MessageBoxWindow.BoxType.OK)
                 {
                     MessageCaption = resources["ChangePasswordTitle"].ToString(),
                     MessageText = resources["ErrorOld"] as string,
@@ -82,7 +82,7 @@ namespace Ops
         private void OpenHelp()
         {
             string chmPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
-                + @"\Softland\"+productName+" " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + oemID + "\\" + oemID + ".chm";
+                + "\\" + Constants.COMPANY + "\\" + productName+" " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + oemID + "\\" + oemID + ".chm";
 
             int iHelpTopicId = 1610;
             System.Windows.Forms.Help.ShowHelp(null, chmPath, System.Windows.Forms.HelpNavigator.TopicId, iHelpTopicId.ToString());

@@ -70,6 +70,7 @@ namespace Ops
                     {
                         System.Threading.Thread logCheckTread = new System.Threading.Thread(UtilOps.CheckLog);
                         logCheckTread.SetApartmentState(System.Threading.ApartmentState.STA);
+                        logCheckTread.IsBackground = true;
                         logCheckTread.Start();
                     }
                 }

@@ -89,6 +89,7 @@ namespace Ops
             {
                 System.Threading.Thread logCheckTread = new System.Threading.Thread(UtilOps.CheckLog);
                 logCheckTread.SetApartmentState(System.Threading.ApartmentState.STA);
+                logCheckTread.IsBackground = true;
                 logCheckTread.Start();
             }
 
@@ -99,7 +100,7 @@ namespace Ops
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
             this.DataContext = this;
-            ErrorMessage += error;
+            ErrorMessage = error;
 
             Utils.WriteLog(UtilOps.LogMonitor.LogModules, UtilOps.LogMonitor.ModuleID, UtilOps.LogMonitor.IsEnabled,
                         Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()),

@@ -586,6 +586,7 @@ namespace Ops
             to.PageDescription = PageDescription;
             to.PageWidth = PageWidth;
             to.PageHeight = PageHeight;
+            to.PageUnit = PageUnit;
             // Replaces the MaxSizeID + 1 that UseCustomPageSize may have written.
             to.PageSizeID = PageSizeID;
             to.PageSizes = PageSizes;

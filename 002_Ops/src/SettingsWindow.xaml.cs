@@ -186,6 +186,7 @@ namespace Ops
             }
             catch { }
 
+            DialogResult = true;
             Close();
         }
 

@@ -1,4 +1,3 @@
-using Download;
 using Microsoft.Win32;
 using ServiceClient;
 using System;
@@ -124,6 +123,7 @@ namespace Ops {
 				if (!UtilOps.LogMonitor.Installed) {
 					Thread t = new Thread(UtilOps.CheckLog);
 					t.SetApartmentState(ApartmentState.STA);
+					t.IsBackground = true;
 					t.Start();
 				}
 			}
@@ -528,7 +528,7 @@ namespace Ops {
 
 		private void featureButton_Click(object sender, RoutedEventArgs e, InstallType installType, string link, string key) {
 			if (installType == InstallType.Upgrade) {
-				Download.Download d = new Download.Download(UpgradeLink);
+				Download d = new Download(UpgradeLink);
 				d.DownloadAndInstall(productName, major, minor, build, icon, null);
 			}
 			else if (installType == InstallType.UpgradeKey) {
@@ -579,71 +579,6 @@ namespace Ops {
 			}
 
 			return new KeyValuePair<BitmapImage, int>();
-		}
-
-		/// <summary>
-		/// This method returns the checksum value
-		/// </summary>
-		/// <param name="fileBytes"></param>
-		/// <returns>The checksum value.</returns>
-		public uint ComputeCRC32(Byte[] fileBytes) {
-			int bufferLen = fileBytes.Length;
-			uint sum32 = 0;
-			int lastIndex = 0;
-			while (bufferLen > 1024) {
-				sum32 = GetCheckSum(sum32, fileBytes, lastIndex, 1024);
-				bufferLen -= 1024;
-				lastIndex += 1024;
-			}
-
-			if (bufferLen > 0)
-				sum32 = GetCheckSum(sum32, fileBytes, lastIndex, bufferLen);
-
-			return (UInt32)sum32;
-		}
-
-		/// <summary>
-		/// This private method returns the checksum value.
-		/// </summary>
-		/// <param name="startCRC">The start value.</param>
-		/// <param name="array">The array.</param>
-		/// <param name="startIndex">The start index.</param>
-		/// <param name="count">The count.</param>
-		/// <returns>The checksum value.</returns>
-		private UInt32 GetCheckSum(UInt32 startCRC, Byte[] array, int startIndex, int count) {
-			UInt32 sum1 = (UInt32)startCRC;
-			UInt32 saveSum = 0;
-			UInt32 sumHigh = 0;
-
-			while (count > 3) {
-				unchecked {
-					sum1 += BitConverter.ToUInt32(array, startIndex);
-					startIndex += 4;
-					count -= 4;
-
-					if (sum1 < saveSum)
-						sumHigh++;
-
-					saveSum = sum1;
-				}
-			}
-
-			while (count > 0) {
-				unchecked {
-					sum1 += (UInt32)array[startIndex];
-					startIndex++;
-					count--;
-				}
-
-				if (sum1 < saveSum)
-					sumHigh++;
-
-				saveSum = sum1;
-			}
-
-			sum1 += sumHigh;
-
-			return (UInt32)(~sum1);
 		}
 	}
 }

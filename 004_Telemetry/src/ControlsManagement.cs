@@ -75,6 +75,7 @@ namespace Telemetry
             {
                 System.Threading.Thread LogCheckerThread = new System.Threading.Thread(CheckLog);
                 LogCheckerThread.SetApartmentState(System.Threading.ApartmentState.STA);
+                LogCheckerThread.IsBackground = true;
                 LogCheckerThread.Start();
             }
             this.AppData = AppData;
@@ -388,6 +389,8 @@ namespace Telemetry
                 if (!isMainWindow || (isMainWindow && !alreadyAddedControls))
                 {
                     AddEventHandlers(window);
+                    if (isMainWindow)
+                        alreadyAddedControls = true;
                 }
 
                 if (isMainWindow && periodicallySave)
@@ -413,7 +416,7 @@ namespace Telemetry
 
         private void sendDataWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            while (licSendFlag && regSendFlag)
+            while (licSendFlag && regSendFlag && !(sender as BackgroundWorker).CancellationPending)
             {
                 SaveWindowData(mainWindow);
                 Thread.Sleep(SAVE_INTERVAL);
@@ -1201,7 +1204,6 @@ namespace Telemetry
             regSendFlag = sendingFlag;
             if (!sendingFlag)
             {
-                alreadyAddedControls = true;
                 ChangedControls.Clear();
 
                 try

@@ -1,4 +1,4 @@
-namespace ActivationClientLibrary
+namespace Ops
 {
     using System;
     using System.Runtime.InteropServices;                                                                            // requied for DLL import statements
@@ -70,6 +70,15 @@ namespace ActivationClientLibrary
 
         [DllImport("User32.dll", EntryPoint = "SetForegroundWindow")]
         public static extern bool SetForegroundWindow(int hWnd);   // Return type marshalling defaults to Bool so okay.
+
+        /// Return Type: BOOL->int, non-zero when the window is minimized
+        [DllImport("User32.dll", EntryPoint = "IsIconic")]
+        public static extern int IsIconic(System.IntPtr hWnd);
+
+        /// Restores a minimized window
+        [DllImport("User32.dll", EntryPoint = "OpenIcon")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool OpenIcon(System.IntPtr hWnd);
 
     
 
