@@ -1,0 +1,31 @@
+using CryptUtil;
+using NovaPDFComponent.AfterSaveCopyComponentNamespace;
+using Xunit;
+
+namespace FrontEnd.Tests.NovaPDFComponentTests
+{
+    public class StoredPasswordTests
+    {
+        // The save checks decrypt a preset's passwords, so they must always be stored encrypted;
+        // retyping the same password must not mark the preset as modified.
+        [Fact]
+        public void PasswordViewStoresEncryptedAndIgnoresAnUnchangedText()
+        {
+            AfterSaveCopyPreset preset = new AfterSaveCopyPreset();
+            preset.Default();
+            AfterSaveCopyComponent component = new AfterSaveCopyComponent { CurrentPreset = preset };
+            int modifications = 0;
+            component.PreModifyEvent += (sender, info) => modifications++;
+
+            Assert.Equal(string.Empty, NovaCryptUtil.DecryptString(preset.DestinationPassword, "ENCRYPTION_KEY_PLACEHOLDER"));
+            component.SourcePasswordView = "secret";
+            string stored = preset.SourcePassword;
+            component.SourcePasswordView = "secret";
+
+            Assert.NotEqual("secret", stored);
+            Assert.Equal("secret", NovaCryptUtil.DecryptString(stored, "ENCRYPTION_KEY_PLACEHOLDER"));
+            Assert.Same(stored, preset.SourcePassword);
+            Assert.Equal(1, modifications);
+        }
+    }
+}
