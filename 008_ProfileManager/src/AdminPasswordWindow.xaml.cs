@@ -63,12 +63,12 @@ namespace ProfileManager
             }
             else
             {              
-                WAFramework.MessageBoxWindow msg = new WAFramework.MessageBoxWindow(WAFramework.MessageBoxWindow.MessageType.Question, WAFramework.MessageBoxWindow.BoxType.Yes_No);
+                NovaPDFUtils.NovaCustomControls.MessageBoxWindow msg = new NovaPDFUtils.NovaCustomControls.MessageBoxWindow(NovaPDFUtils.NovaCustomControls.MessageBoxWindow.MessageType.Question, NovaPDFUtils.NovaCustomControls.MessageBoxWindow.BoxType.Yes_No);
                 msg.MessageCaption = App._resources["MainWindowTitle"].ToString();
                 msg.MessageText = App._resources["ImportPublicProfilesWarning"].ToString();
                 msg.Owner = this;
                 msg.ShowDialog();
-                if (msg.Result == WAFramework.MessageBoxWindow.ActualResult.OK)
+                if (msg.Result == NovaPDFUtils.NovaCustomControls.MessageBoxWindow.ActualResult.OK)
                     AllowImport = true;
                 else
                     AllowImport = false;

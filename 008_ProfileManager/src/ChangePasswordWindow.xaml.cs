@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using WAFramework;
+using NovaPDFUtils.NovaCustomControls;
 
 namespace ProfileManager
 {

@@ -41,6 +41,24 @@ namespace ProfileManager
             set { SetValue(GroupTitleProperty, value); }
         }
 
+        /// <summary>
+        /// The title as the groups' XAML names it; it is shown as GroupTitle.
+        /// </summary>
+        public string Header
+        {
+            get { return (string)GetValue(HeaderProperty); }
+            set { SetValue(HeaderProperty, value); }
+        }
+
+        /// <summary>
+        /// A line of explanation under the title.
+        /// </summary>
+        public string Caption
+        {
+            get { return (string)GetValue(CaptionProperty); }
+            set { SetValue(CaptionProperty, value); }
+        }
+
         public Visibility AddButtonVisibility
         {
             get { return (Visibility)GetValue(AddButtonVisibilityProperty); }
@@ -59,6 +77,13 @@ namespace ProfileManager
 
         public static readonly DependencyProperty GroupTitleProperty =
             DependencyProperty.Register("GroupTitle", typeof(string), typeof(GroupHeader));
+
+        public static readonly DependencyProperty HeaderProperty =
+            DependencyProperty.Register("Header", typeof(string), typeof(GroupHeader),
+            new PropertyMetadata(null, (d, e) => ((GroupHeader)d).GroupTitle = (string)e.NewValue));
+
+        public static readonly DependencyProperty CaptionProperty =
+            DependencyProperty.Register("Caption", typeof(string), typeof(GroupHeader));
 
         /// <summary>
         /// Defaults to Collapsed, so the add button stays hidden unless the host sets it to

@@ -9,7 +9,6 @@ using ServiceClient.WAFService;
 using System.Diagnostics;
 using NovaPDFUtils;
 using WAFramework;
-using NovaPDFUtilsInstall;
 using System.Collections.ObjectModel;
 using ActivationClientLibrary;
 using NovaPDFComponent.EmailMapiComponentNamespace;

@@ -14,7 +14,6 @@ using Telemetry;
 
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using Microsoft.WindowsAPICodePack.Dialogs;
 
 using NovaPDFComponent;
 using NovaPDFComponent.NovaProfileComponentNamespace;

@@ -25,6 +25,7 @@ using Ops;
 using ServiceClient;
 using ServiceClient.WAFService;
 using System.Security;
+using Preset = WAFramework.Preset;
 
 namespace ProfileManager
 {

@@ -6,7 +6,6 @@ using ServiceClient;
 using NovaPDFUtils;
 using NovaPDFUtils.NovaCustomControls;
 using NovaPDFUtils.BreadcrumbDefinition;
-using ProfileManager.Controls;
 using ProfileManager.Pages;
 using ProfileManager.Groups;
 using Telemetry;
@@ -48,7 +47,6 @@ namespace ProfileManager
         private bool _changed = false;
         private bool _shouldJump = false;
 
-        public static bool ApplyFilters;
 
         private NovaCrumb _deletedNovaCrumb = null;
         private Window aboutWindow = null;
@@ -90,9 +88,14 @@ namespace ProfileManager
             return Assembly.GetExecutingAssembly().GetName().Name;
         }
 
-        public Version GetAppVersion()
+        public System.Version GetAppVersion()
         {
             return Assembly.GetEntryAssembly().GetName().Version;
+        }
+
+        public string GetProductName()
+        {
+            return App.ProductName;
         }
 
         public bool IsUserInteraction()

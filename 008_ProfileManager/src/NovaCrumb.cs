@@ -1,7 +1,6 @@
 using System;
 using WAFramework;
 using System.Collections.ObjectModel;
-using Microsoft.WindowsAPICodePack.Shell;
 using System.Windows.Controls;
 
 namespace ProfileManager

@@ -1,6 +1,5 @@
 using System;
 using WAFramework;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace ProfileManager
 {

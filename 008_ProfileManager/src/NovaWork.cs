@@ -447,6 +447,28 @@ namespace ProfileManager
             }
         }
 
+        // Named by the Bookmarks and SFTP groups' XAML. The atoms change the view values
+        // themselves; these tell the window that the preset changed, or reapply the restrictions.
+        protected void PresetMetadata_Click(object sender, RoutedEventArgs e)
+        {
+            RootComponent.OnPreModify();
+        }
+
+        protected void PresetMetadata_TagChanged(object sender, RoutedEventArgs e)
+        {
+            RootComponent.OnPreModify();
+        }
+
+        protected void AdminToolsAtom_Admin(object sender, RoutedEventArgs e)
+        {
+            RootComponent.OnPreModify();
+        }
+
+        protected void EnforceRestrictions_Click(object sender, RoutedEventArgs e)
+        {
+            ApplyRestrictions(null);
+        }
+
         private void PresetsBoxList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             e.RoutedEvent = NewActionAddedEvent;

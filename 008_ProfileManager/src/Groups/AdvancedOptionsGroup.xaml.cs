@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using NovaProfile;
 using NovaPDFComponent.AdvancedOptionsComponentNamespace;
 using System.Windows.Forms;
 using WAFramework;

@@ -1,6 +1,4 @@
 using NovaPDFComponent.DocumentRightsComponentNamespace;
-using ProfileManager.Management;
-using ProfileManager.NovaGroups;
 using System.Windows;
 
 namespace ProfileManager.Groups

@@ -1,6 +1,5 @@
 using System.Windows;
 using WAFramework;
-using NovaPDFComponent.IntVectorNamespace;
 
 namespace ProfileManager.Groups
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using FirstFloor.ModernUI.Windows.Controls;
 using NovaPDFComponent;
 using NovaPDFComponent.EmailsComponentNamespace;
 using WAFramework;

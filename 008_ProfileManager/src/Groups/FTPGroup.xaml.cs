@@ -6,7 +6,7 @@ using NovaPDFComponent.FTPComponentNamespace;
 
 namespace ProfileManager.Groups
 {
-    public partial class FTPGroup : NovaPDFComponent.NovaWork
+    public partial class FTPGroup : ProfileManager.NovaWork
     {
         public FTPGroup()
         {

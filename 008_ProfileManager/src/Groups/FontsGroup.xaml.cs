@@ -6,7 +6,7 @@ using NovaPDFComponent.FontsComponentNamespace;
 
 namespace ProfileManager.Groups
 {
-    public partial class FontsGroup : NovaPDFComponent.NovaWork
+    public partial class FontsGroup : ProfileManager.NovaWork
     {
         public FontsGroup()
         {

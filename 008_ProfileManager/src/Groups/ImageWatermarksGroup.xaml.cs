@@ -6,7 +6,7 @@ using NovaPDFComponent.ImageWatermarksComponentNamespace;
 
 namespace ProfileManager.Groups
 {
-    public partial class ImageWatermarksGroup : NovaPDFComponent.NovaWork
+    public partial class ImageWatermarksGroup : ProfileManager.NovaWork
     {
         public ImageWatermarksGroup()
         {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using NovaProfile;
 using NovaPDFComponent.MergeComponentNamespace;
 using WAFramework;
 

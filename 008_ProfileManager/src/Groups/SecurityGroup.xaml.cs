@@ -6,7 +6,6 @@ using ServiceClient;
 using NovaPDFUtils.NovaCustomControls;
 using System.Windows.Controls;
 
-using ProfileManager.Common;
 using Ops;
 
 

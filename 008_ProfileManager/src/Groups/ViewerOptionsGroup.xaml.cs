@@ -4,7 +4,6 @@ using System.Windows.Controls.Primitives;
 using WAFramework;
 using NovaPDFComponent;
 using NovaPDFComponent.ViewerOptionsComponentNamespace;
-using TelemetryServices;
 
 namespace ProfileManager.Groups
 {
@@ -24,7 +23,7 @@ namespace ProfileManager.Groups
 
             RootComponent = new ViewerOptionsComponent();
             RootComponent.InitView();
-            RootComponent.PreModifyEvent += new PreModifyEventHandler(this.PreModifyHandler);
+            RootComponent.PreModifyEvent += new Component.PreModifyEventHandler(this.PreModifyHandler);
             RootComponent.PostModifyEvent += new Component.PostModifyEventHandler(this.PostModifyValue);
 
             ViewerOptionsSelectionAtom.ManageButtonVisibility = enableManagement ? Visibility.Visible : Visibility.Collapsed;

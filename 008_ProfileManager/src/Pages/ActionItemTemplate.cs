@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using NovaPDFComponent.ActionComponentNamespace;
 using WAFramework;
-using LayoutEditor.Atoms;
 using LayoutEditor;
 
 namespace ProfileManager.Pages
@@ -21,7 +20,7 @@ namespace ProfileManager.Pages
             set;
         }
 
-        public Component ActualComponent { get; set; } 
+        public WAFramework.Component ActualComponent { get; set; } 
 
         private bool _updateInfo;
         public bool UpdateInfo

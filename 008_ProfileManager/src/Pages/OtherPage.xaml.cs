@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using NovaPDFUtils;
-using NovaProfile;
 using NovaPDFComponent.NovaProfileComponentNamespace;
 
 namespace ProfileManager.Pages

@@ -11,13 +11,10 @@ using LayoutEditor;
 using NovaPDFUtils;
 using NovaPDFUtils.NovaCustomControls;
 using Path = System.IO.Path;
-using FirstFloor.ModernUI.Windows.Controls;
 using NovaPDFComponent.NovaProfileComponentNamespace;
 using Encoding = System.Text.Encoding;
 using NovaPDFComponent.SaveOptionsComponentNamespace;
-using NovaPDFComponent.ActionsComponentNamespace;
 using NovaPDFComponent.FontsComponentNamespace;
-using NovaPDFUtils.UserRestrictionsDescriptor;
 using CTLUtil;
 using System.Configuration;
 using System.IO;
@@ -25,7 +22,7 @@ using System.IO;
 
 namespace ProfileManager.Pages
 {
-    public partial class ProfilePages : NovaWork, ILayoutEditorData, ProfileManager.Pages.IAfterSaveActionsData
+    public partial class ProfilePages : NovaWork, ILayoutEditorData, ProfileManager.IAfterSaveActionsData
     {
         #region Variables
 

@@ -1,0 +1,228 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Windows;
+using CryptUtil;
+using Microsoft.Win32;
+using Ops;
+using ServiceClient;
+using ServiceClient.WAFService;
+using Telemetry;
+using WAFramework;
+
+namespace ProfileManager
+{
+    /// <summary>
+    /// The profile manager's start. The suite starts it as
+    /// ProfileManager.exe /OemID=&lt;oem&gt; /Port=&lt;service port&gt; /PrinterName=&lt;printer&gt;
+    /// (the switches are the fields of CommandLineParameter); it reads the switches, the strings,
+    /// the logging and the licence values, builds the window and its pages, and opens the
+    /// profiles of the printer.
+    /// </summary>
+    public partial class App : Application
+    {
+        #region Members
+
+        public static ResourceDictionary _resources;
+        public static CommandLineParameter Parameters;
+        public static UserPreferences UserPrefs;
+
+        public static string commandLine;
+        public static string OEMID;
+        // Stays null when the switch is missing: callers test it against null.
+        public static string Port;
+        public static string Host = "localhost";
+        public static string RemoteAddress;
+        public static string PrinterName;
+        public static string RemotePrinterName;
+        public static string ActiveProfile = string.Empty;
+        public static string FilesPath;
+        public static string ProductName;
+        // The macro names of NovaPDFUtils.NovaUtil.MacroTemplates carry their brackets already.
+        public static string MacroStart = string.Empty;
+        public static string MacroStop = string.Empty;
+
+        public static bool VendorMode;
+        public static bool IsOEMVersion;
+        public static bool IsSDKVersion;
+        public static bool Rebranded;
+        public static bool IsTrial;
+        public static bool Remote;
+        public static bool licenseFailed;
+
+        #endregion Members
+
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            ProfileManager.MainWindow.IsAppLoading = true;
+
+            // 1. switches, logging, strings, window placement
+            commandLine = string.Join(" ", e.Args);
+            Parameters = ParseCommandLine(commandLine);
+            SetParameters();
+            Utils.LogClient = Logging.TryInitializeLogging();
+            _resources = new ResourceDictionary { Source = new Uri("pack://application:,,,/ProfileManager;component/resources.xaml") };
+            Resources.MergedDictionaries.Add(_resources);
+            UserPrefs = new UserPreferences();
+            IsTrial = UtilOps.IsTrial(OEMID);
+
+            // 2. the profile service's views, restrictions and licence features
+            NovaUtil novaUtil = NovaUtil.Instance;
+
+            // 3. the window, and the page of each view
+            MainWindow window = new MainWindow();
+            MainWindow = window;
+            ReadCustomization(window);
+            window.SetGuiHandlers();
+
+            // 4. each page reports its changes to the window (ModifyChanged enables Save)
+            foreach (NovaView view in novaUtil.Views.Values)
+            {
+                NovaWork page = view.GuiHandler;
+                if (page == null)
+                {
+                    continue;
+                }
+                page.PreModifyHandler = (s, info) => window.ModifyChanged();
+                page.ChangedValueHandler = window.AddContextMenuHandler;
+                page.SemanticPath = view.Semantic;
+                page.InitComponents(true);
+                page.ApplyComponent();
+                page.ApplyRestrictions(null);
+                if (novaUtil.AdminMode)
+                {
+                    page.ShowAdminTools();
+                }
+            }
+
+            // 5. the components reach the window through the global values
+            WafGlobalInformation.Instance.Values["MainWindow"] = window;
+            WafGlobalInformation.Instance.OnValuesUpdated();
+
+            // 6. what needs the pages built
+            window.DelayedInit();
+            window.HideUnnecessaryTabs();
+            window.DelayedLink();
+            window.GetShowSelectProfileDialog();
+            window.GetInvisibleProfiles();
+
+            // 7. telemetry, when the licence allows it
+            ProfileManager.MainWindow.controlsManagement = new ControlsManagement(window, UtilOps.GetKey(OEMID, "KST") == "1", true);
+            ProfileManager.MainWindow.controlsManagement.AddWindowEventHandlers(window, true);
+
+            // 8. the profiles, with the active one selected
+            NovaStateMachine.Instance.Jump(novaUtil.ComponentGuids[typeof(NovaPDFComponent.NovaProfileComponentNamespace.NovaProfileComponent)], "profile");
+            window.SelectActiveProfile();
+            window.Show();
+            ProfileManager.MainWindow.IsAppLoading = false;
+        }
+
+        /// <summary>
+        /// /key=value switches, keys named as the fields of CommandLineParameter (any case);
+        /// a value runs to the next '/' (a printer name may hold spaces).
+        /// </summary>
+        public static CommandLineParameter ParseCommandLine(string arguments)
+        {
+            object parameters = new CommandLineParameter();
+            foreach (string argument in arguments.Split('/'))
+            {
+                int pos = argument.IndexOf('=');
+                if (pos > 0)
+                {
+                    FieldInfo field = typeof(CommandLineParameter).GetField(argument.Substring(0, pos).Trim(), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                    if (field != null)
+                    {
+                        field.SetValue(parameters, argument.Substring(pos + 1).Trim());
+                    }
+                }
+            }
+            return (CommandLineParameter)parameters;
+        }
+
+        /// <summary>
+        /// The statics the screens read. A printer named \\server\printer is served by the
+        /// profile service of that server, whose files (licence, customization, help, database)
+        /// are in the folder FilePath names.
+        /// </summary>
+        private static void SetParameters()
+        {
+            OEMID = Parameters.OemID;
+            Port = string.IsNullOrEmpty(Parameters.Port) ? null : Parameters.Port;
+            PrinterName = RemotePrinterName = Parameters.PrinterName ?? string.Empty;
+            ActiveProfile = Parameters.ActiveProfile ?? string.Empty;
+            VendorMode = string.Equals(Parameters.Mode, "vendor", StringComparison.OrdinalIgnoreCase);
+            ProductName = UtilOps.GetProductName();
+
+            if (PrinterName.StartsWith(@"\\"))
+            {
+                Host = PrinterName.Substring(2).Split('\\')[0];
+            }
+            Remote = !string.Equals(Host, "localhost", StringComparison.OrdinalIgnoreCase) && !string.Equals(Host, Environment.MachineName, StringComparison.OrdinalIgnoreCase);
+
+            string major = Assembly.GetEntryAssembly().GetName().Version.Major.ToString();
+            FilesPath = Remote ? Parameters.FilePath
+                : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Constants.COMPANY, ProductName + " " + major) + @"\";
+
+            string port = Port;
+            if (port == null)
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Constants.SOFTWARE_KEY + @"\" + Constants.COMPANY + @"\" + ProductName + " " + major))
+                {
+                    object value = key == null ? null : key.GetValue(Constants.SERVICE_PORT);
+                    port = value == null ? null : value.ToString();
+                }
+            }
+            RemoteAddress = port != null ? "http://" + Host + ":" + port + "/" + ProductName + major + "Service/Soap"
+                : new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract").Endpoint.Address.ToString();
+        }
+
+        /// <summary>
+        /// The OEM's customization (edition, product name, rebranding), read as the About window
+        /// reads it; without it the defaults stay.
+        /// </summary>
+        private static void ReadCustomization(Window owner)
+        {
+            try
+            {
+                AboutWindow about = new AboutWindow(UtilOps.ComputerCode, owner.Icon);
+                if (about.LoadData(true))
+                {
+                    IsOEMVersion = about.IsOEMVersion;
+                    IsSDKVersion = about.IsSDKVersion;
+                    Rebranded = about.Rebranded;
+                    ProductName = string.IsNullOrEmpty(about.ProductName) ? ProductName : about.ProductName;
+                }
+                about.Close();
+            }
+            catch (Exception ex)
+            {
+                Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "WARNING", "ReadCustomization: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// A value of the licence or activation file at path (the About window's reader).
+        /// </summary>
+        public static string GetKey(string key, string path)
+        {
+            if (path != null && path.EndsWith(".lic", StringComparison.OrdinalIgnoreCase))
+            {
+                return UtilOps.GetKeyFromCustomPath(key, path);
+            }
+            return UtilOps.GetKey(OEMID, key, FileType.ActivationFile, Remote ? FilesPath : null);
+        }
+
+        /// <summary>
+        /// Runs the activation client's reactivation (force: even when none is due; showStatus:
+        /// it shows its result) and waits for it; licenseFailed tells whether the licence is
+        /// still unusable afterwards.
+        /// </summary>
+        public static void CheckReactivation(bool force, bool showStatus)
+        {
+            UtilOps.StartApplication(OEMID, Constants.ACTIVATIONCLIENT_APP, -1, "/silent" + (force ? " /forceReactivation" : string.Empty)
+                + " /source=ProfileManagerReactivationLink" + (showStatus ? " /showReactivationStatus" : string.Empty), true);
+            licenseFailed = !UtilOps.IsTrial(OEMID) && !UtilOps.ValidActivationLicense(OEMID);
+        }
+    }
+}
