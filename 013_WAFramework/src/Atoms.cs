@@ -166,14 +166,15 @@ namespace WAFramework
         }
     }
 
-    /// <summary>Where the preset's file lives (LocationView: Local, Network or Server).</summary>
+    /// <summary>
+    /// Where the preset's file lives: the component's LocationListView (ViewItems of Local, Network,
+    /// Server; texts LocationLocal, LocationNetwork, LocationServer) and LocationView, the chosen item.
+    /// </summary>
     public class LocationAtom : PropertyAtom
     {
         public LocationAtom()
             : base("LocationView", AtomControlKind.ComboBox)
         {
-            string[] keys = { "LocationLocal", "LocationNetwork", "LocationServer" };
-            SetChoices(new object[] { NovaUtil.LocationType.Local, NovaUtil.LocationType.Network, NovaUtil.LocationType.Server }, v => FindString(keys[(int)v]));
         }
 
         /// <summary>Target of Component.Refresh: reads the location again after a change of the component.</summary>

@@ -1,0 +1,34 @@
+using WAFramework;
+
+namespace NovaPDFComponent.OpenViewerComponentNamespace
+{
+    /// <summary>Opens the saved PDF (OpenOriginalFile) or another file in the default viewer after the save.</summary>
+    public class OpenViewerPreset : Preset
+    {
+        public OpenViewerPreset()
+        {
+            Default();
+        }
+
+        public OpenViewerPreset(OpenViewerPreset other)
+            : base(other)
+        {
+        }
+
+        public bool OpenOriginalFile { get; set; }
+        public string CustomSourceFile { get; set; }
+
+        public override void Default()
+        {
+            base.Default();
+            OpenOriginalFile = true;
+            CustomSourceFile = string.Empty;
+        }
+    }
+
+    public class OpenViewerComponent : Component
+    {
+        public bool OpenOriginalFileView { get { return GetView<bool>("OpenOriginalFile"); } set { SetView("OpenOriginalFile", value); } }
+        public string CustomFileView { get { return GetView<string>("CustomSourceFile"); } set { SetView("CustomSourceFile", value); } }
+    }
+}

@@ -1,0 +1,33 @@
+using NovaPDFUtils;
+using WAFramework;
+
+namespace NovaPDFComponent.OverlaysComponentNamespace
+{
+    /// <summary>A PDF laid over the pages; its place is the "layout" reference. OverlayRepeat is the number of the repeat mode.</summary>
+    public class OverlaysPreset : Preset
+    {
+        public OverlaysPreset()
+        {
+            Default();
+        }
+
+        public OverlaysPreset(OverlaysPreset other)
+            : base(other)
+        {
+        }
+
+        public string OverlayFile { get; set; }
+        public NovaUtil.LocationType Location { get; set; }
+        public string UserName { get; set; }
+        public string OverlayPassword { get; set; }
+        public int OverlayRepeat { get; set; }
+
+        public override void Default()
+        {
+            base.Default();
+            OverlayFile = UserName = Password = OverlayPassword = string.Empty;
+            Location = NovaUtil.LocationType.Local;
+            OverlayRepeat = 0;
+        }
+    }
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using NovaPDFComponent.ImageWatermarksComponentNamespace;
+using NovaPDFComponent.LayoutComponentNamespace;
+using NovaPDFComponent.MergeComponentNamespace;
+using NovaPDFComponent.MetadataComponentNamespace;
+using NovaPDFComponent.NovaProfileComponentNamespace;
+using NovaPDFComponent.SaveOptionsComponentNamespace;
+using NovaPDFComponent.SecurityComponentNamespace;
+using NovaPDFComponent.SignaturesComponentNamespace;
+using NovaPDFComponent.TextWatermarksComponentNamespace;
+using NovaPDFComponent.ViewerOptionsComponentNamespace;
+using NovaPDFUtils;
+using WAFramework;
+using Xunit;
+
+namespace FrontEnd.Tests.ComponentTests
+{
+    public class PresetXmlTests
+    {
+        /// <summary>The sub-presets of a profile as the import fills them (MainWindow.Import.cs).</summary>
+        private static List<Preset> Profile()
+        {
+            NovaProfilePreset profile = new NovaProfilePreset { PDFVersion = PDFVersionListIndex.Pdf17, PDFARGB = true, EnableMerge = true };
+            SaveOptionsPreset save = new SaveOptionsPreset { PromptSaveType = PromptSaveDialogTypes.DisableShowPrompt, FileExistsAction = FileExistsActionTypes.CancelIfOpen, Location = NovaUtil.LocationType.Network, SelectedFolder = @"\\srv\out", SelectedFolderType = 3 };
+            MergePreset merge = new MergePreset { MergeType = MergeType.Before, MergeWithExistingFile = false, MergeFile = "a.pdf" };
+            SignaturesPreset signature = new SignaturesPreset { CertificateType = CertificateType.FromSystem };
+            signature.SystemCertificateData.ExpirationDate = new DateTime(2030, 1, 2, 3, 4, 0);
+            signature.FileCertificateData.CertificateFile = "c.pfx";
+            MetadataPreset metadata = new MetadataPreset();
+            metadata.ItemsData.Add(new ItemsData { Key = "Project", Value = "X" });
+            return new List<Preset>
+            {
+                profile, save, merge, signature, metadata,
+                new SecurityPreset { SelectedEncryptionLevel = EncryptionLevel.AesBit256, PrintDocument = false, OwnerPassword = "enc" },
+                new ViewerOptionsPreset { Zoom = ZoomType.Zoom150, PageMode = PageModeType.UseThumbs, PageNumber = 4 },
+                new TextWatermarksPreset { WatermarkText = "Draft", FontType = NovaUtil.FontType.BoldItalic, FontSize = 12.5 }
+            };
+        }
+
+        [Fact]
+        public void ProfilePresetsRoundTripThroughTheServiceXml()
+        {
+            foreach (Preset preset in Profile())
+            {
+                string xml = preset.Serialize();
+                Assert.Equal(preset.GetType().Name, XmlRoot(xml).Name);
+                Assert.Equal(xml, Preset.Deserialize(xml, preset.GetType()).Serialize());
+            }
+
+            List<Preset> presets = Profile();
+            Assert.Equal("InsertBefore", Text(presets[2], "MergeType"));
+            Assert.Equal("System", Text(presets[3], "CertificateType"));
+            MetadataPreset metadata = (MetadataPreset)Preset.Deserialize(presets[4].Serialize(), typeof(MetadataPreset));
+            Assert.Equal("X", Assert.Single(metadata.ItemsData).Value);
+            SignaturesPreset signature = (SignaturesPreset)Preset.Deserialize(presets[3].Serialize(), typeof(SignaturesPreset));
+            Assert.Equal(new DateTime(2030, 1, 2, 3, 4, 0), signature.SystemCertificateData.ExpirationDate);
+        }
+
+        [Fact]
+        public void OlderProfilesSpellingsAreRead()
+        {
+            string xml = new SaveOptionsPreset().Serialize().Replace("<PromptSaveType>Normal</PromptSaveType>", "<PromptSaveType>None</PromptSaveType>");
+            Assert.Equal(PromptSaveDialogTypes.NoDialog, ((SaveOptionsPreset)Preset.Deserialize(xml, typeof(SaveOptionsPreset))).PromptSaveType);
+        }
+
+        /// <summary>The reads and writes of 006_NovaPlugin/src/NovaPlugin.cs ComputeLayoutValues on a layout the profile manager made.</summary>
+        [Fact]
+        public void LayoutXmlHasWhatTheLayoutPluginReadsAndTakesWhatItWrites()
+        {
+            LayoutsPreset layout = new LayoutsPreset { Rotation = Math.PI / 2, ZIndex = 10 };
+            layout.RightAnchor.Offset = 5000;
+            XmlDocument xd = new XmlDocument();
+            xd.LoadXml(layout.Serialize());
+            XmlNode presetNode = xd.SelectSingleNode("LayoutsPreset");
+
+            Assert.Equal(Math.PI / 2, Convert.ToDouble(presetNode["Rotation"].InnerText, System.Globalization.CultureInfo.InvariantCulture));
+            foreach (string anchor in new[] { "LeftAnchor", "RightAnchor", "TopAnchor", "BottomAnchor", "HorizontalAnchor", "VerticalAnchor" })
+            {
+                XmlNode anchorNode = presetNode.SelectSingleNode(anchor);
+                Convert.ToBoolean(anchorNode.SelectSingleNode("IsUsed").InnerText);
+                Convert.ToDouble(anchorNode.SelectSingleNode("Offset").InnerText);
+                Convert.ToBoolean(anchorNode.SelectSingleNode("UsedPercentage").InnerText);
+            }
+            Assert.True(Convert.ToBoolean(presetNode.SelectSingleNode("LeftAnchor/IsUsed").InnerText));
+            Assert.Equal("5000", presetNode.SelectSingleNode("RightAnchor/Offset").InnerText);
+            Convert.ToBoolean(presetNode["WidthHeightSet"].InnerText);
+            Assert.True(Convert.ToBoolean(presetNode["UseAspectRatio"].InnerText));
+            Assert.False(Convert.ToBoolean(presetNode["AllowStretching"].InnerText));
+            Assert.Equal("210000", presetNode.SelectSingleNode("FormWidth").InnerText);
+            Assert.Equal("297000", presetNode.SelectSingleNode("FormHeight").InnerText);
+            Assert.Equal("millimeter", presetNode.SelectSingleNode("Unit").InnerText.Trim().ToLower());
+            foreach (string name in new[] { "Width", "Height", "OriginalWidth", "OriginalHeight", "BoundingWidth", "BoundingHeight", "InitialFormWidth", "InitialFormHeight", "XStretching", "YStretching", "RotationXStretching", "RotationYStretching", "InitialBoundingWidth", "InitialBoundingHeight", "TempInitialBoundingWidth", "TempInitialBoundingHeight" })
+            {
+                Assert.NotNull(presetNode.SelectSingleNode(name));
+            }
+            Assert.Equal(6, presetNode.SelectSingleNode("ScaleValues").SelectNodes("double").Count);
+
+            // the plug-in's writes: stretching as fractions, the matrix emptied and refilled
+            presetNode.SelectSingleNode("XStretching").InnerText = "0.8524";
+            presetNode.SelectSingleNode("AllowStretching").InnerText = "true";
+            presetNode.SelectSingleNode("ScaleValues").RemoveAll();
+            foreach (string value in new[] { "0", "1", "-1", "0", "37.7953", "75.5906" })
+            {
+                XmlElement ch = xd.CreateElement("double");
+                ch.InnerText = value;
+                presetNode.SelectSingleNode("ScaleValues").AppendChild(ch);
+            }
+            LayoutsPreset back = (LayoutsPreset)Preset.Deserialize(xd.OuterXml, typeof(LayoutsPreset));
+            Assert.Equal(0.8524, back.XStretching);
+            Assert.True(back.AllowStretching);
+            Assert.Equal(new[] { 0, 1, -1, 0, 37.7953, 75.5906 }, back.ScaleValues);
+            Assert.Equal(10, back.ZIndex);
+        }
+
+        /// <summary>The elements the layout plug-in reads from the object presets (NovaPlugin.GetPreview, ScaleLayout) and writes into a text watermark.</summary>
+        [Fact]
+        public void WatermarkXmlHasWhatThePluginsReadAndWrite()
+        {
+            XmlDocument xd = new XmlDocument();
+            xd.LoadXml(new TextWatermarksPreset { WatermarkText = "Draft" }.Serialize());
+            XmlNode watermarkNode = xd.SelectSingleNode("TextWatermarksPreset");
+            foreach (string name in new[] { "Color", "FontName", "FontSize", "WatermarkText", "Bold", "Italic", "Outline", "Underline", "Opacity" })
+            {
+                Assert.NotNull(watermarkNode[name]);
+            }
+            watermarkNode.SelectSingleNode("TextCorrection").InnerText = "1.5";
+            watermarkNode.SelectSingleNode("UnderlinePosition").InnerText = "-2";
+            watermarkNode.SelectSingleNode("UnderlineThickness").InnerText = "0.75";
+            TextWatermarksPreset text = (TextWatermarksPreset)Preset.Deserialize(xd.OuterXml, typeof(TextWatermarksPreset));
+            Assert.Equal(new[] { 1.5, -2, 0.75 }, new[] { text.TextCorrection, text.UnderlinePosition, text.UnderlineThickness });
+
+            XmlDocument image = new XmlDocument();
+            image.LoadXml(new ImageWatermarksPreset { ImageFile = @"C:\logo.png" }.Serialize());
+            Assert.Equal("Local", image.GetElementsByTagName("Location")[0].InnerText);
+            Assert.Equal(@"C:\logo.png", image.GetElementsByTagName("ImageFile")[0].InnerText);
+            Assert.NotNull(image.GetElementsByTagName("UserName")[0]);
+            Assert.NotNull(image.GetElementsByTagName("Password")[0]);
+        }
+
+        /// <summary>The licence flags SecurityGroup sets decide which encryption levels can be chosen.</summary>
+        [Fact]
+        public void EncryptionLevelsFollowTheLicenceFlags()
+        {
+            SecurityComponent security = new SecurityComponent { Has40And128BitFeature = true };
+            security.InitView();
+            security.CurrentPreset = new SecurityPreset();
+            Assert.Equal(new[] { EncryptionLevel.ApsBit40, EncryptionLevel.ApsBit128 }, security.EncryptionLevels);
+
+            security.SelectedEncryptionLevelView = EncryptionLevel.AesBit256;
+            Assert.Equal(EncryptionLevel.ApsBit128, ((SecurityPreset)security.CurrentPreset).SelectedEncryptionLevel);
+
+            security.HasAESFeature = true;
+            security.SelectedEncryptionLevelView = EncryptionLevel.AesBit256;
+            Assert.Equal(EncryptionLevel.AesBit256, ((SecurityPreset)security.CurrentPreset).SelectedEncryptionLevel);
+        }
+
+        private static XmlElement XmlRoot(string xml)
+        {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(xml);
+            return document.DocumentElement;
+        }
+
+        private static string Text(Preset preset, string element)
+        {
+            return XmlRoot(preset.Serialize())[element].InnerText;
+        }
+    }
+}
