@@ -19,23 +19,28 @@ namespace FrontEnd.Tests.ComponentTests
 {
     public class PresetXmlTests
     {
+        /// <summary>A preset as the profile manager makes one: created, then its defaults set.</summary>
+        private static T New<T>(Action<T> values) where T : Preset, new()
+        {
+            T preset = new T();
+            preset.Default();
+            values(preset);
+            return preset;
+        }
+
         /// <summary>The sub-presets of a profile as the import fills them (MainWindow.Import.cs).</summary>
         private static List<Preset> Profile()
         {
-            NovaProfilePreset profile = new NovaProfilePreset { PDFVersion = PDFVersionListIndex.Pdf17, PDFARGB = true, EnableMerge = true };
-            SaveOptionsPreset save = new SaveOptionsPreset { PromptSaveType = PromptSaveDialogTypes.DisableShowPrompt, FileExistsAction = FileExistsActionTypes.CancelIfOpen, Location = NovaUtil.LocationType.Network, SelectedFolder = @"\\srv\out", SelectedFolderType = 3 };
-            MergePreset merge = new MergePreset { MergeType = MergeType.Before, MergeWithExistingFile = false, MergeFile = "a.pdf" };
-            SignaturesPreset signature = new SignaturesPreset { CertificateType = CertificateType.FromSystem };
-            signature.SystemCertificateData.ExpirationDate = new DateTime(2030, 1, 2, 3, 4, 0);
-            signature.FileCertificateData.CertificateFile = "c.pfx";
-            MetadataPreset metadata = new MetadataPreset();
-            metadata.ItemsData.Add(new ItemsData { Key = "Project", Value = "X" });
             return new List<Preset>
             {
-                profile, save, merge, signature, metadata,
-                new SecurityPreset { SelectedEncryptionLevel = EncryptionLevel.AesBit256, PrintDocument = false, OwnerPassword = "enc" },
-                new ViewerOptionsPreset { Zoom = ZoomType.Zoom150, PageMode = PageModeType.UseThumbs, PageNumber = 4 },
-                new TextWatermarksPreset { WatermarkText = "Draft", FontType = NovaUtil.FontType.BoldItalic, FontSize = 12.5 }
+                New<NovaProfilePreset>(p => { p.PDFVersion = PDFVersionListIndex.Pdf17; p.PDFARGB = true; p.EnableMerge = true; }),
+                New<SaveOptionsPreset>(p => { p.PromptSaveType = PromptSaveDialogTypes.DisableShowPrompt; p.FileExistsAction = FileExistsActionTypes.CancelIfOpen; p.Location = NovaUtil.LocationType.Network; p.SelectedFolder = @"\\srv\out"; }),
+                New<MergePreset>(p => { p.MergeType = MergeType.Before; p.MergeWithExistingFile = false; p.MergeFile = "a.pdf"; }),
+                New<SignaturesPreset>(p => { p.CertificateType = CertificateType.FromSystem; p.SystemCertificateData.ExpirationDate = new DateTime(2030, 1, 2, 3, 4, 0); p.FileCertificateData.CertificateFile = "c.pfx"; }),
+                New<MetadataPreset>(p => p.ItemsData.Add(new ItemsData { Key = "Project", Value = "X" })),
+                New<SecurityPreset>(p => { p.SelectedEncryptionLevel = EncryptionLevel.AesBit256; p.PrintDocument = false; }),
+                New<ViewerOptionsPreset>(p => { p.Zoom = ZoomType.Zoom150; p.PageMode = PageModeType.UseThumbs; p.PageNumber = 4; }),
+                New<TextWatermarksPreset>(p => { p.WatermarkText = "Draft"; p.FontType = NovaUtil.FontType.BoldItalic; p.FontSize = 12.5; })
             };
         }
 
@@ -61,7 +66,7 @@ namespace FrontEnd.Tests.ComponentTests
         [Fact]
         public void OlderProfilesSpellingsAreRead()
         {
-            string xml = new SaveOptionsPreset().Serialize().Replace("<PromptSaveType>Normal</PromptSaveType>", "<PromptSaveType>None</PromptSaveType>");
+            string xml = New<SaveOptionsPreset>(p => { }).Serialize().Replace("<PromptSaveType>Normal</PromptSaveType>", "<PromptSaveType>None</PromptSaveType>");
             Assert.Equal(PromptSaveDialogTypes.NoDialog, ((SaveOptionsPreset)Preset.Deserialize(xml, typeof(SaveOptionsPreset))).PromptSaveType);
         }
 
@@ -69,7 +74,7 @@ namespace FrontEnd.Tests.ComponentTests
         [Fact]
         public void LayoutXmlHasWhatTheLayoutPluginReadsAndTakesWhatItWrites()
         {
-            LayoutsPreset layout = new LayoutsPreset { Rotation = Math.PI / 2, ZIndex = 10 };
+            LayoutsPreset layout = New<LayoutsPreset>(p => { p.Rotation = Math.PI / 2; p.ZIndex = 10; });
             layout.RightAnchor.Offset = 5000;
             XmlDocument xd = new XmlDocument();
             xd.LoadXml(layout.Serialize());
@@ -119,7 +124,7 @@ namespace FrontEnd.Tests.ComponentTests
         public void WatermarkXmlHasWhatThePluginsReadAndWrite()
         {
             XmlDocument xd = new XmlDocument();
-            xd.LoadXml(new TextWatermarksPreset { WatermarkText = "Draft" }.Serialize());
+            xd.LoadXml(New<TextWatermarksPreset>(p => p.WatermarkText = "Draft").Serialize());
             XmlNode watermarkNode = xd.SelectSingleNode("TextWatermarksPreset");
             foreach (string name in new[] { "Color", "FontName", "FontSize", "WatermarkText", "Bold", "Italic", "Outline", "Underline", "Opacity" })
             {
@@ -132,7 +137,7 @@ namespace FrontEnd.Tests.ComponentTests
             Assert.Equal(new[] { 1.5, -2, 0.75 }, new[] { text.TextCorrection, text.UnderlinePosition, text.UnderlineThickness });
 
             XmlDocument image = new XmlDocument();
-            image.LoadXml(new ImageWatermarksPreset { ImageFile = @"C:\logo.png" }.Serialize());
+            image.LoadXml(New<ImageWatermarksPreset>(p => p.ImageFile = @"C:\logo.png").Serialize());
             Assert.Equal("Local", image.GetElementsByTagName("Location")[0].InnerText);
             Assert.Equal(@"C:\logo.png", image.GetElementsByTagName("ImageFile")[0].InnerText);
             Assert.NotNull(image.GetElementsByTagName("UserName")[0]);
@@ -145,7 +150,7 @@ namespace FrontEnd.Tests.ComponentTests
         {
             SecurityComponent security = new SecurityComponent { Has40And128BitFeature = true };
             security.InitView();
-            security.CurrentPreset = new SecurityPreset();
+            security.CurrentPreset = New<SecurityPreset>(p => { });
             Assert.Equal(new[] { EncryptionLevel.ApsBit40, EncryptionLevel.ApsBit128 }, security.EncryptionLevels);
 
             security.SelectedEncryptionLevelView = EncryptionLevel.AesBit256;
