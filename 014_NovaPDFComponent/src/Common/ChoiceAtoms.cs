@@ -2,13 +2,13 @@
 // resources.xaml, keyed by the atom's class name).
 using System;
 using System.ComponentModel;
-using Component = WAFramework.Component;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using NovaPDFUtils;
 using WAFramework;
+using Component = WAFramework.Component;
 
 namespace NovaPDFComponent
 {

@@ -1,16 +1,7 @@
-using System;
 using WAFramework;
 
 namespace NovaPDFComponent.LayoutComponentNamespace
 {
-    /// <summary>The unit the layout's values are shown in (the values themselves are kept in µm and page fractions).</summary>
-    public enum MeasurementUnit
-    {
-        Millimeter,
-        Centimeter,
-        Inch
-    }
-
     /// <summary>Ties one side (or the centre line) of an object to the page: Offset in µm, or in percent when UsedPercentage.</summary>
     public class Anchor
     {
@@ -42,7 +33,8 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         public Anchor BottomAnchor { get; set; }
         public Anchor HorizontalAnchor { get; set; }
         public Anchor VerticalAnchor { get; set; }
-        public MeasurementUnit Unit { get; set; }
+        /// <summary>The unit the editor shows the values in: millimeter, centimeter or inch (the values stay in µm).</summary>
+        public string Unit { get; set; }
         public double Rotation { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
@@ -83,7 +75,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             BottomAnchor = new Anchor();
             HorizontalAnchor = new Anchor();
             VerticalAnchor = new Anchor();
-            Unit = MeasurementUnit.Millimeter;
+            Unit = "millimeter";
             Rotation = 0;
             Width = Height = BoundingWidth = BoundingHeight = 1;
             FormWidth = InitialFormWidth = OriginalWidth = 210000;

@@ -1,6 +1,6 @@
-using NovaPDFUtils;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
+using NovaPDFUtils;
 using WAFramework;
 
 namespace NovaPDFComponent.MergeComponentNamespace
