@@ -288,7 +288,7 @@ namespace NovaPlugin
                     {
                         height = Convert.ToDouble(presetNode.SelectSingleNode("Height").InnerText);
                         keepAspectRatio = false;
-                        presetNode.SelectSingleNode("UseAspectRatio").InnerText = keepAspectRatio.ToString();
+                        presetNode.SelectSingleNode("UseAspectRatio").InnerText = keepAspectRatio.ToString().ToLower();
                     }
                     else
                     {
@@ -306,7 +306,7 @@ namespace NovaPlugin
                     {
                         width = Convert.ToDouble(presetNode.SelectSingleNode("Width").InnerText);
                         keepAspectRatio = false;
-                        presetNode.SelectSingleNode("UseAspectRatio").InnerText = keepAspectRatio.ToString();
+                        presetNode.SelectSingleNode("UseAspectRatio").InnerText = keepAspectRatio.ToString().ToLower();
                     }
                     else
                     {
