@@ -67,13 +67,28 @@ namespace ProfileManager
             UserPrefs = new UserPreferences();
             IsTrial = UtilOps.IsTrial(OEMID);
 
-            // 2. the profile service's views, restrictions and licence features
+            // 2. the profile service, the components and their views, the licensed features
             NovaUtil novaUtil = NovaUtil.Instance;
+            novaUtil.Client = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract", RemoteAddress);
+            novaUtil.OemID = OEMID;
+            novaUtil.PrinterName = PrinterName;
+            novaUtil.VendorMode = VendorMode;
+            novaUtil.AdminMode = VendorMode || string.Equals(Parameters.Mode, "admin", StringComparison.OrdinalIgnoreCase);
+            novaUtil.RegisterComponents(typeof(NovaPDFComponent.NovaProfileComponentNamespace.NovaProfileComponent).Assembly);
+            novaUtil.LoadLicenseFeatures(Remote ? FilesPath : null);
 
             // 3. the window, and the page of each view
             MainWindow window = new MainWindow();
             MainWindow = window;
             ReadCustomization(window);
+            try
+            {
+                novaUtil.PrinterGuid = window.GetPrinterGUID(RemotePrinterName);
+            }
+            catch (Exception ex)
+            {
+                Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "WARNING", "Application_Startup: no id of printer " + RemotePrinterName + " - " + ex.Message);
+            }
             window.SetGuiHandlers();
 
             // 4. each page reports its changes to the window (ModifyChanged enables Save)
@@ -100,19 +115,21 @@ namespace ProfileManager
             WafGlobalInformation.Instance.Values["MainWindow"] = window;
             WafGlobalInformation.Instance.OnValuesUpdated();
 
-            // 6. what needs the pages built
+            // 6. the window's data: the breadcrumb, the tabs the licence allows, the printer's settings
             window.DelayedInit();
             window.HideUnnecessaryTabs();
-            window.DelayedLink();
+            window.SetActiveProfile();
             window.GetShowSelectProfileDialog();
             window.GetInvisibleProfiles();
 
-            // 7. telemetry, when the licence allows it
+            // 7. telemetry, when the licence allows it (the groups register with it as they are built)
             ProfileManager.MainWindow.controlsManagement = new ControlsManagement(window, UtilOps.GetKey(OEMID, "KST") == "1", true);
             ProfileManager.MainWindow.controlsManagement.AddWindowEventHandlers(window, true);
 
-            // 8. the profiles, with the active one selected
-            NovaStateMachine.Instance.Jump(novaUtil.ComponentGuids[typeof(NovaPDFComponent.NovaProfileComponentNamespace.NovaProfileComponent)], "profile");
+            // 8. the profiles; the first one shown builds the profile's groups, which DelayedLink
+            // then joins to the profile's checks; the active profile is selected
+            NovaStateMachine.Instance.Jump(NovaUtil.ProfileComponent, "profile");
+            window.DelayedLink();
             window.SelectActiveProfile();
             window.Show();
             ProfileManager.MainWindow.IsAppLoading = false;
@@ -183,6 +200,8 @@ namespace ProfileManager
         /// </summary>
         private static void ReadCustomization(Window owner)
         {
+            // a client printer's files are the server's (the About window reads them there too)
+            AboutWindow.IsClientPrinter = Remote;
             try
             {
                 AboutWindow about = new AboutWindow(UtilOps.ComputerCode, owner.Icon);

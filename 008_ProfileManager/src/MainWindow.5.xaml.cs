@@ -585,32 +585,22 @@ namespace ProfileManager
         
         void AboutButton_Click(object sender, RoutedEventArgs e)
         {
-            Ops.AboutControl aboutC = new Ops.AboutControl();
+            AboutWindow aboutC = new AboutWindow(Ops.UtilOps.GetHardwareId(), this.Icon);
 
             if (aboutWindow == null)
             {
-                aboutWindow = new Window();
+                aboutWindow = aboutC;
                 aboutWindow.ShowInTaskbar = false;
                 aboutWindow.Closed += new EventHandler(aboutWindow_Closed);
             }
 
-            aboutWindow.Content = aboutC;
-            aboutC.Margin = new Thickness(0, 0, 0, 0);
             aboutWindow.Width = 720;
             aboutWindow.Height = 560;
             aboutWindow.Icon = this.Icon;
 
-            aboutC.LoadAboutData(App.OEMID,
-                        App.IsOEMVersion,
-                        App.IsSDKVersion,
-                        App.Rebranded,
-                        App.IsTrial,
-                        App.ProductName,
-                        App.Remote,
-                        App.Host,
-                        Convert.ToInt32(App.Port));
+            aboutC.LoadData(false);
 
-            Ops.AboutControl.IsOpened = true;
+            AboutWindow.IsOpened = true;
 
             aboutWindow.Owner = this;
             aboutWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -620,7 +610,7 @@ namespace ProfileManager
         
         void aboutWindow_Closed(object sender, EventArgs e)
         {
-            Ops.AboutControl.IsOpened = false;
+            AboutWindow.IsOpened = false;
             aboutWindow = null;
         }
         

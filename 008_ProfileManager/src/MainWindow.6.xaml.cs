@@ -103,7 +103,7 @@ namespace ProfileManager
 
         private int GetHelpContext()
         {
-            if(AboutControl.IsOpened)
+            if(AboutWindow.IsOpened)
             {
                 return 1529;
             }

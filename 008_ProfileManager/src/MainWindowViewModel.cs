@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using NovaPDFComponent.NovaProfileComponentNamespace;
 using WAFramework;
 
 namespace ProfileManager
@@ -28,8 +27,7 @@ namespace ProfileManager
             PresetList = new ObservableCollection<Preset>();
             InvisibleProfiles = new Collection<string>();
             CollectionViewSource.GetDefaultView(PresetList).Filter = PassesFilters;
-            NovaUtil novaUtil = NovaUtil.Instance;
-            NavTree = novaUtil.Views[novaUtil.ComponentGuids[typeof(NovaProfileComponent)]].Crumb;
+            NavTree = NovaUtil.Instance.Views[NovaUtil.ProfileComponent].Crumb;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
