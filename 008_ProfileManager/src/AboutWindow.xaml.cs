@@ -18,6 +18,7 @@ using System.Management;
 using System.Xml;
 using System.Security.Cryptography;
 using System.Net;
+using DeactivationClientLibrary;
 using System.ComponentModel;
 using ServiceClient;
 using System.IO.Compression;
