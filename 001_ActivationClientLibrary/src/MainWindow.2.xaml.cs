@@ -7,6 +7,7 @@ using System.Security.Authentication;
 using System.Text;
 using System.Windows;
 using CustomControls;
+using NovaPDFUtils.NovaCustomControls;
 using Microsoft.Win32;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
@@ -28,103 +29,22 @@ namespace ActivationClientLibrary
     {
         private string GetActivationServiceResponse(string hwdid, string systemDescription, string productVersion)
         {
-            string response = null;
-
             ActivationViewModel model = (ActivationViewModel)DataContext;
-            string licenseActivationPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\" + ProductName + " " + MajorVersion + '\\' + model.Oem + '\\' + model.Oem + ".lic";
-            string actActivationPath = licenseActivationPath.Substring(0, licenseActivationPath.Length - 4) + ".act";
-
-            if (File.Exists(licenseActivationPath) && (File.Exists(actActivationPath) || (UtilOps.HasRegistrationInfoInRegistry() && UtilOps.ValidRegistrationInfoInRegistry(UtilOps.GetKey(model.Oem, "KLK", FileType.XML)))))
+            string licenseActivationPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\" + Constants.COMPANY + @"\" + ProductName + " " + MajorVersion + '\\' + model.Oem + '\\' + model.Oem + ".lic";
+            ActivationCall call = new ActivationCall
             {
-                if (OnlineAutoActivation)
-                {
-                    try
-                    {
-                        if (File.Exists(actActivationPath))
-                        {
-                            response = activationClient.ChangeActivation(UtilOps.GetKey(model.Oem, "StickerCode", FileType.Obfuscated), model.ProductKey.Trim(), model.Oem, hwdid, model.Quantity, GenerateRegInfo(systemDescription, productVersion));
-                            newKey = true;
-                            DeleteFile(actActivationPath);
-                            DeleteFile(licenseActivationPath);
-                        }
-                        else
-                        {
-                            response = activationClient.Activate(model.ProductKey.Trim(), model.Oem, hwdid, model.Quantity, GenerateRegInfo(systemDescription, productVersion), false);
-                            newKey = true;
-                            DeleteFile(licenseActivationPath);
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ActivateButton_Click: Error in calling the Activate method on the server - " + e.Message);
-                        shownMessage = true;
-                        ShowConnectionError();
-                    }
-                }
-                else
-                {
-                    if (File.Exists(actActivationPath))
-                    {
-                        string stickerCodeOnDisk = UtilOps.GetKey(model.Oem, "StickerCode", FileType.Obfuscated);
-                        try
-                        {
-                            if (UtilOps.GetKey(model.Oem, "KLK", FileType.XML) == stickerCodeOnDisk)
-                            {
-                                if (Reactivation)
-                                {
-                                    response = activationClient.Activate(model.ProductKey.Trim(), model.Oem, hwdid, model.Quantity, GenerateRegInfo(systemDescription, productVersion), true);
-                                    newKey = false;
-                                }
-                                else
-                                {
-                                    response = activationClient.ChangeActivation(stickerCodeOnDisk, model.ProductKey.Trim(), model.Oem, hwdid, model.Quantity, GenerateRegInfo(systemDescription, productVersion));
-                                    newKey = true;
-                                }
-                            }
-                            else
-                            {
-                                response = activationClient.Activate(model.ProductKey.Trim(), model.Oem, hwdid, model.Quantity, GenerateRegInfo(systemDescription, productVersion), false); //Newkey with Reference
-                                newKey = true;
-                            }
-
-                        }
-                        catch (Exception e)
-                        {
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ActivateButton_Click: Error in calling the Activate method on the server (for reactivation) - " + e.Message);
-                            shownMessage = true;
-                            ShowConnectionError();
-                        }
-                    }
-                    else
-                    {
-                        try
-                        {
-                            response = activationClient.Activate(model.ProductKey.Trim(), model.Oem, hwdid, model.Quantity, GenerateRegInfo(systemDescription, productVersion), true);
-                            newKey = false;
-                        }
-                        catch (Exception e)
-                        {
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ActivateButton_Click: Error in calling the Activate method on the server - " + e.Message);
-                            shownMessage = true;
-                            ShowConnectionError();
-                        }
-                    }
-                }
-            }
-            else
-            {
-                try
-                {
-                    response = activationClient.Activate(model.ProductKey.Trim(), model.Oem, hwdid, model.Quantity, GenerateRegInfo(systemDescription, productVersion), false);
-                    newKey = true;
-                }
-                catch (Exception e)
-                {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ActivateButton_Click: Error in calling the Activate method on the server - " + e.Message);
-                    shownMessage = true;
-                    ShowConnectionError();
-                }
-            }
+                model = model,
+                activationClient = activationClient,
+                LogMonitor = LogMonitor,
+                OnlineAutoActivation = OnlineAutoActivation,
+                Reactivation = Reactivation,
+                licenseActivationPath = licenseActivationPath,
+                GenerateRegInfo = GenerateRegInfo,
+                ShowConnectionError = ShowConnectionError
+            };
+            string response = call.GetActivationServiceResponse(hwdid, systemDescription, productVersion);
+            newKey = call.newKey;
+            shownMessage = shownMessage || call.shownMessage;
             return response;
         }
 
@@ -353,7 +273,7 @@ namespace ActivationClientLibrary
             {
                 LoadCTMData();
             }
-            string DestinationFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\" + ProductName + " " + MajorVersion + @"\" + (DataContext as ActivationViewModel).Oem + @"\";
+            string DestinationFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\" + Constants.COMPANY + @"\" + ProductName + " " + MajorVersion + @"\" + (DataContext as ActivationViewModel).Oem + @"\";
 
             if (!File.Exists(DestinationFolder + "activation.desc"))
             {
@@ -380,7 +300,7 @@ namespace ActivationClientLibrary
             {
                 LoadCTMData();
             }
-            string licenseActivationPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\" + ProductName + " " + MajorVersion + '\\' + (DataContext as ActivationViewModel).Oem + '\\' + (DataContext as ActivationViewModel).Oem + ".lic";
+            string licenseActivationPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\" + Constants.COMPANY + @"\" + ProductName + " " + MajorVersion + '\\' + (DataContext as ActivationViewModel).Oem + '\\' + (DataContext as ActivationViewModel).Oem + ".lic";
             string actActivationPath = licenseActivationPath.Substring(0, licenseActivationPath.Length - 4) + ".act";
             if (!File.Exists(actActivationPath))
             {
@@ -407,7 +327,7 @@ namespace ActivationClientLibrary
             string prevSticker = string.Empty;
             if (!model.FirstActivation)
             {
-                string actFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\" + ProductName + " " + MajorVersion + '\\' + model.Oem + '\\' + model.Oem + ".act";
+                string actFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\" + Constants.COMPANY + @"\" + ProductName + " " + MajorVersion + '\\' + model.Oem + '\\' + model.Oem + ".act";
                 if (!File.Exists(actFile) || File.ReadAllLines(actFile, Encoding.Unicode) == null || File.ReadAllLines(actFile, Encoding.Unicode).Count() == 0)
                 {
                     MessageBoxWindow msgWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.OK);
@@ -529,6 +449,12 @@ namespace ActivationClientLibrary
             byte[] allLinesSignature = Convert.FromBase64String(allLines[1]);
 
             RsaKeyParameters publicKey = Cryptography.DecodeRSAPublicKey();
+            if (publicKey == null)
+            {
+                // Without the licence key no licence file verifies.
+                ShowMessage(_resources["InvalidLicFileErrorMessage"].ToString());
+                return null;
+            }
 
             ISigner sig = SignerUtilities.GetSigner("Sha1WithRSAEncryption");
             sig.Init(false, publicKey);

@@ -25,6 +25,7 @@ using Telemetry;
 using System.Diagnostics;
 using System.Resources;
 using CryptUtil;
+using novaPDF.Customization;
 
 namespace ActivationClientLibrary
 {
@@ -188,6 +189,7 @@ namespace ActivationClientLibrary
             if (!LogMonitor.Installed)
             {
                 Thread thread = new Thread(CheckLog);
+                thread.IsBackground = true;
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
             }
@@ -196,6 +198,7 @@ namespace ActivationClientLibrary
             ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "MainWindow : ActiovationClientLibrary version: " + v.Major.ToString() + "." + v.Minor.ToString() + "." + v.Build.ToString());
             //defines a message id for recalling the existing window, if a new instance will be activated
             WM_ACTIVATE_WINDOW = MessageHelper.RegisterWindowMessage("ActivateWindow");
+            WM_SHOW_EXISTING = MessageHelper.RegisterWindowMessage("ActivationClient" + MajorVersion + "ShowExisting");
             singleClient = new SingleClient("ActivationClient" + MajorVersion);
             try
             {
@@ -283,6 +286,7 @@ namespace ActivationClientLibrary
             if (!LogMonitor.Installed)
             {
                 Thread thread = new Thread(CheckLog);
+                thread.IsBackground = true;
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
             }
@@ -346,7 +350,7 @@ namespace ActivationClientLibrary
                 }
                 handled = true;
             }//end
-            else if (msg == WM_SEND_TELEMETRY)
+            else if (WM_SEND_TELEMETRY != 0 && msg == WM_SEND_TELEMETRY)
             {
                 // message to change telemetry global variable
                 controlsManagement.SetSendingFlag((int)wParam == 1 ? true : false);
@@ -357,7 +361,7 @@ namespace ActivationClientLibrary
                 }
 
             }
-            else if (msg == WM_SHOW_EXISTING)
+            else if (WM_SHOW_EXISTING != 0 && msg == WM_SHOW_EXISTING)
             {
                 int res = FindWindow(null, Title);
                 //get a handle to the running window

@@ -123,13 +123,8 @@ namespace Ops
         /// </summary>
         public static string GetKey(string oem, string key, FileType fileType = FileType.License, string path = null, bool nullIfMissing = false)
         {
-            string value = null;
-            if (fileType == FileType.License)
-            {
-                value = FindValue(ReadSignedLicense(OemFile(oem, path, ".lic")), key);
-            }
-            // The activation file is written in the vendor's format, which no part of the suite
-            // writes or reads: its values answer as absent.
+            // The activation file (<oem>.act) is signed text in the licence file's form.
+            string value = FindValue(ReadSignedLicense(OemFile(oem, path, fileType == FileType.License ? ".lic" : ".act")), key);
             return value ?? (nullIfMissing ? null : string.Empty);
         }
 
@@ -156,19 +151,37 @@ namespace Ops
         }
 
         /// <summary>
-        /// The text of a signed licence file: "SLIC#01" and the Base64 of its UTF-8 KEY=VALUE lines
-        /// on the first line, the Base64 SHA1withRSA signature of those lines on the second, checked
-        /// with the licence key of Cryptography.DecodeRSAPublicKey(). null unless it verifies.
+        /// The value of key in signed text of a licence or activation file, or null unless the
+        /// text verifies and holds the key.
         /// </summary>
+        public static string GetKeyFromSignedText(string text, string key)
+        {
+            return text == null ? null : FindValue(ReadSignedLines(text.Replace("\r", "").Split('\n'), "signed text"), key);
+        }
+
         private static string ReadSignedLicense(string path)
         {
             try
             {
-                if (path == null || !File.Exists(path))
-                {
-                    return null;
-                }
-                string[] lines = File.ReadAllLines(path, Encoding.Unicode);
+                return path == null || !File.Exists(path) ? null : ReadSignedLines(File.ReadAllLines(path, Encoding.Unicode), path);
+            }
+            catch (Exception ex)
+            {
+                Log("ERROR", "ReadSignedLicense: " + path + " - " + ex.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The text of a signed licence or activation file: "SLIC#01" and the Base64 of its UTF-8
+        /// KEY=VALUE lines on the first line, the Base64 SHA1withRSA signature of those lines on the
+        /// second, checked with the licence key of Cryptography.DecodeRSAPublicKey(). null unless it
+        /// verifies.
+        /// </summary>
+        private static string ReadSignedLines(string[] lines, string path)
+        {
+            try
+            {
                 if (lines.Length < 2 || !lines[0].StartsWith("SLIC#01"))
                 {
                     return null;
@@ -212,6 +225,38 @@ namespace Ops
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The KEY=value lines of the OEM's customisation file (&lt;oem&gt;.ctm: Unicode, "NCTM#01" and
+        /// the lines encrypted with NovaCryptUtil), or null when it is missing or of another version.
+        /// </summary>
+        public static Dictionary<string, string> ReadCustomization(string oem)
+        {
+            try
+            {
+                string content = File.ReadAllText(OemFile(oem, null, ".ctm"), Encoding.Unicode);
+                if (!content.StartsWith("NCTM#01"))
+                {
+                    Log("ERROR", "ReadCustomization: invalid CTM file version");
+                    return null;
+                }
+                Dictionary<string, string> values = new Dictionary<string, string>();
+                foreach (string line in NovaCryptUtil.DecryptString(content.Substring(7), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD).Split('\n'))
+                {
+                    int equals = line.IndexOf('=');
+                    if (equals > 0)
+                    {
+                        values[line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim();
+                    }
+                }
+                return values;
+            }
+            catch (Exception ex)
+            {
+                Log("ERROR", "ReadCustomization: " + ex.Message);
+                return null;
+            }
         }
 
         #endregion
