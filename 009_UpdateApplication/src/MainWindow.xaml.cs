@@ -43,6 +43,7 @@ namespace UpdateApplication
         private bool silent;
 
         public bool showWindow;
+        private bool updateAvailable;
 
         private string buyNowLink;
         private string tryFreeLink;
@@ -275,14 +276,20 @@ namespace UpdateApplication
             BottomStackPanel.Refresh();
 
             this.stickerCode = GetLICInfo("KLK");
-            bool updateAvailable=LoadXML(this.stickerCode, checkUpdate);
+            updateAvailable=LoadXML(this.stickerCode, checkUpdate);
 
             WaitForUpdates = false;
             ShowUpdates = true;
             WaitGrid.Refresh();
             TreeScrollViewer.Refresh();
             BottomStackPanel.Refresh();
+        }
 
+        /// <summary>
+        /// Offers the newest build that Update found; the window must be shown first (it owns the offer).
+        /// </summary>
+        public void ShowUpgradeWindow()
+        {
             if (updateAvailable)
             {
                 UpgradeWindow win = new UpgradeWindow(GetProductName(),
@@ -366,42 +373,12 @@ namespace UpdateApplication
                 try
                 {
                     string changelogUrl = this.GetUpdatesURL();
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(changelogUrl, this.stickerCode, Assembly.GetEntryAssembly().GetName().Version.Major + "_" + Assembly.GetEntryAssembly().GetName().Version.Minor + "_" + Assembly.GetEntryAssembly().GetName().Version.Build));
-                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                    Stream dataStream = response.GetResponseStream();
-                    StreamReader reader = new StreamReader(dataStream);
-                    StreamWriter writer = new StreamWriter(newChangelogPath);
+                    DateTime updateTime;
 
-                    writer.Write(reader.ReadToEnd());
-                    reader.Close();
-                    writer.Close();
-                    dataStream.Close();
-
-                    if (File.Exists(changelogPath))
+                    if (!UpdateRules.GetChangelog(changelogUrl, this.stickerCode, this.oemID, changelogPath, newChangelogPath, out updateTime))
                     {
-                        var oldCrc = UtilOps.ComputeCRC32(File.ReadAllBytes(changelogPath));
-                        var newCrc = UtilOps.ComputeCRC32(File.ReadAllBytes(newChangelogPath));
-                        
-                        if (oldCrc == newCrc)
-                        {
-                            this.showWindow = false;
-                        }
-                        else
-                        {
-                            File.Copy(newChangelogPath, changelogPath, true);
-                        }
+                        this.showWindow = false;
                     }
-                    else
-                    {
-                        File.Copy(newChangelogPath, changelogPath);
-                    }
-
-                    File.Delete(newChangelogPath);
-
-
-                    DateTime updateTime = DateTime.Now;
-                    string oem_keyPath = "HKEY_CURRENT_USER\\SOFTWARE\\Prilaria\\novaPDF 8\\" + this.oemID;
-                    Registry.SetValue(oem_keyPath, "UpdateDate", updateTime, RegistryValueKind.String);
 
                     LastUpdateLabel.Content = "Last check on " + updateTime.ToString("MMMM dd, yyyy H:mm:ss");
                 }
@@ -626,7 +603,7 @@ namespace UpdateApplication
                                         }
                                     }
 
-                                    if (!IsLowerVersion(Convert.ToInt32(majorVer), Convert.ToInt32(minorVer), Convert.ToInt32(build)))
+                                    if (!UpdateRules.IsLowerVersion(Convert.ToInt32(majorVer), Convert.ToInt32(minorVer), Convert.ToInt32(build)))
                                     {
                                         if (!retVal)
                                         {
@@ -940,7 +917,7 @@ namespace UpdateApplication
             {
                 if (decryptedText.StartsWith("NCTM#01"))
                 {
-                    decryptedText = NovaCryptUtil.DecryptString(decryptedText.Substring(7), "CTM_DECRYPTION_KEY_PLACEHOLDER");
+                    decryptedText = NovaCryptUtil.DecryptString(decryptedText.Substring(7), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD);
 
                     string[] splitLines = decryptedText.Split('\n');
 
@@ -980,7 +957,7 @@ namespace UpdateApplication
             {
                 if (decryptedText.StartsWith("NCTM#01"))
                 {
-                    decryptedText = NovaCryptUtil.DecryptString(decryptedText.Substring(7), "CTM_DECRYPTION_KEY_PLACEHOLDER");
+                    decryptedText = NovaCryptUtil.DecryptString(decryptedText.Substring(7), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD);
 
                     string[] splitLines = decryptedText.Split('\n');
 
@@ -1007,36 +984,6 @@ namespace UpdateApplication
             }
 
             return retval;
-        }
-
-        private bool IsLowerVersion(int majorVersion, int minorVersion, int buildVersion)
-        {
-            Assembly currentAssembly = Assembly.GetExecutingAssembly();
-            FileVersionInfo verInfo = FileVersionInfo.GetVersionInfo(currentAssembly.Location);
-
-            int major = verInfo.ProductMajorPart;
-            if (major > majorVersion)
-            {
-                return true;
-            }
-            else if (major == majorVersion)
-            {
-                int minor = verInfo.ProductMinorPart;
-                if (minor > minorVersion)
-                {
-                    return true;
-                }
-                else if (minor == minorVersion)
-                {
-                    int build = verInfo.ProductBuildPart;
-                    if (build >= buildVersion)
-                    {
-                        return true;
-                    }
-                }
-            }
-
-            return false;
         }
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
@@ -1071,7 +1018,7 @@ namespace UpdateApplication
             {
                 if (decryptedText.StartsWith("NCTM#01"))
                 {
-                    decryptedText = NovaCryptUtil.DecryptString(decryptedText.Substring(7), "CTM_DECRYPTION_KEY_PLACEHOLDER");
+                    decryptedText = NovaCryptUtil.DecryptString(decryptedText.Substring(7), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD);
 
                     string[] splitLines = decryptedText.Split('\n');
 
