@@ -27,6 +27,7 @@ using ServiceClient;
 using ServiceClient.WAFService;
 using ServiceClient.ActivationWebService;
 using WAFramework;
+using NovaPDFUtils.NovaCustomControls;
 
 namespace Startup
 {
@@ -465,7 +466,7 @@ namespace Startup
             if (content.StartsWith("NCTM#")) {
                 if (content.StartsWith("NCTM#01")) {
 
-                    content = NovaCryptUtil.DecryptString(content.Substring(7), "CTM_DECRYPTION_KEY_PLACEHOLDER");
+                    content = NovaCryptUtil.DecryptString(content.Substring(7), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD);
                     string[] fileContent = content.Split('\n');
                     foreach (string fileLine in fileContent) {
                         if (fileLine.Contains("=")) {
@@ -620,6 +621,9 @@ namespace Startup
         }   
 
         public bool LoadData() {
+            if (UtilOps.ComputerCode == null || UtilOps.ComputerCode == string.Empty) {
+                UtilOps.GetHardwareId();
+            }
             // BEGIN:ComputerCode*************************************************************************
             string tempComputerCode = string.Empty;
             if (UtilOps.ComputerCode != string.Empty && UtilOps.ComputerCode != null) {
@@ -678,9 +682,6 @@ namespace Startup
             if (LoadCTMData() == false)
                 return false;
             AboutForm.DataContext = this;
-            if (UtilOps.ComputerCode == null || UtilOps.ComputerCode == string.Empty) {
-                UtilOps.GetHardwareId();
-            }
             return true;
 
         }
@@ -975,7 +976,9 @@ namespace Startup
                         keyActivation = UtilOps.GetKey(model.Oem, "KLK", FileType.KeyFile);
                         if (keyActivation == string.Empty) {
                             System.Windows.Forms.MessageBox.Show(win._resources["InvalidLicenceFileErrorMessage"].ToString(), string.Format(win._resources["MainWindowTitle"].ToString(), ProductName), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            win.singleClient.releaseMutex();
                             win.Close();
+                            return;
                         }
                         hwid = UtilOps.GetHardwareId();
                         if (hwid == string.Empty) {
