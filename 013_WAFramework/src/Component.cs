@@ -54,11 +54,24 @@ namespace WAFramework
             StoreEnabled = true;
             PredefinedSelectedValue = string.Empty;
             GlobalValues = WafGlobalInformation.Instance.Values;
+            GUID = TypeGuid(GetType());
+        }
+
+        /// <summary>
+        /// The GUID of a component (or preset) class that names none of its own: the same for every instance
+        /// and every run, made from the class's full name. A component with a fixed GUID sets it in its constructor.
+        /// </summary>
+        public static Guid TypeGuid(Type type)
+        {
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(type.FullName)));
+            }
         }
 
         #region properties
 
-        /// <summary>The component's GUID (key of the profile manager's views; Preset.Component of its presets).</summary>
+        /// <summary>The component's GUID (key of the profile manager's views; Preset.Component of its presets); TypeGuid unless set.</summary>
         public Guid GUID { get; set; }
 
         public ObservableCollection<Preset> Presets { get; private set; }

@@ -21,6 +21,7 @@ namespace Stubs.ProfileService
             public readonly Dictionary<Guid, Preset> Presets = new Dictionary<Guid, Preset>();
             public readonly List<Link> Links = new List<Link>();
             public readonly Dictionary<Guid, User> Users = new Dictionary<Guid, User>();
+            public readonly Dictionary<string, PrinterProfilesData> Printers = new Dictionary<string, PrinterProfilesData>(StringComparer.OrdinalIgnoreCase);
             public readonly List<KeyValuePair<string, DateTime>> Telemetry = new List<KeyValuePair<string, DateTime>>();
             public string AdminPassword, ClientPath, UnblockingEndDate;
             public DateTime ManualActivationStart = DateTime.MinValue, ReactivationStart = DateTime.MinValue;
@@ -70,8 +71,12 @@ namespace Stubs.ProfileService
         /// <summary>The OEM's own database, at the path the suite gives it (008's export reads it by path).</summary>
         private Store Oem(string oemID)
         {
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + Major + @"\" + oemID + @"\" + oemID + ".db";
-            return AtPath(path, true);
+            return AtPath(OemPath(oemID), true);
+        }
+
+        private static string OemPath(string oemID)
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + Major + @"\" + oemID + @"\" + oemID + ".db";
         }
 
         /// <summary>The database at a path; null when none is kept there and create is false.</summary>
@@ -101,21 +106,24 @@ namespace Stubs.ProfileService
             return store == null ? null : new Collection<Preset>(store.Presets.Values.Where(filter).ToList());
         }
 
+        /// <summary>
+        /// A preset (first) with the presets below it. Links belong to the tree (Context) they were saved in,
+        /// so a preset shared by several trees has its own sub-presets in each (a profile's action order).
+        /// </summary>
         private static PresetTreeData LoadTree(Store store, Guid rootId)
         {
             Preset root;
             if (store == null || !store.Presets.TryGetValue(rootId, out root))
                 return null;
             PresetTreeData tree = new PresetTreeData { Presets = new Collection<Preset> { root }, Links = new Collection<Link>() };
-            for (int i = 0; i < tree.Presets.Count; i++)
+            foreach (Link link in store.Links.Where(l => l.Context == rootId))
             {
-                foreach (Link link in store.Links.Where(l => l.ParentId == tree.Presets[i].Id))
-                {
-                    tree.Links.Add(link);
-                    Preset child;
-                    if (store.Presets.TryGetValue(link.ChildId, out child) && !tree.Presets.Contains(child))
-                        tree.Presets.Add(child);
-                }
+                Preset child;
+                if (!store.Presets.TryGetValue(link.ChildId, out child))
+                    continue;
+                tree.Links.Add(link);
+                if (!tree.Presets.Contains(child))
+                    tree.Presets.Add(child);
             }
             User owner;
             store.Users.TryGetValue(root.Owner, out owner);
@@ -123,28 +131,72 @@ namespace Stubs.ProfileService
             return tree;
         }
 
-        /// <summary>Stores a tree: its user (matched by name and domain), its presets owned by that user, and its links.</summary>
-        private static string SaveTree(Store store, PresetTreeData tree)
+        /// <summary>
+        /// Stores a tree: its user (matched by name and domain), its presets owned by that user, and its links,
+        /// which replace the links saved before in the tree of its first preset. With keepOwners a preset
+        /// already stored keeps its owner (a profile that uses another user's public preset).
+        /// </summary>
+        private static string SaveTree(Store store, PresetTreeData tree, bool keepOwners = false)
         {
-            if (tree == null || tree.Presets == null)
+            if (tree == null || tree.Presets == null || tree.Presets.Count == 0)
                 return "No preset tree given";
-            User user = null;
-            if (tree.User != null)
-            {
-                user = store.Users.Values.FirstOrDefault(u => u.Name == tree.User.Name && u.Domain == tree.User.Domain);
-                if (user == null)
-                    store.Users[tree.User.Id] = user = tree.User;
-            }
+            User user = FindUser(store, tree.User);
+            if (user == null && tree.User != null)
+                store.Users[tree.User.Id] = user = tree.User;
             foreach (Preset preset in tree.Presets)
             {
-                if (user != null && !preset.IsVendor)
+                Preset stored;
+                if (keepOwners && store.Presets.TryGetValue(preset.Id, out stored) && stored.Owner != Guid.Empty)
+                    preset.Owner = stored.Owner;
+                else if (user != null && !preset.IsVendor)
                     preset.Owner = user.Id;
                 store.Presets[preset.Id] = preset;
             }
-            store.Links.RemoveAll(l => tree.Presets.Any(p => p.Id == l.ParentId));
+            store.Links.RemoveAll(l => l.Context == tree.Presets[0].Id);
             if (tree.Links != null)
                 store.Links.AddRange(tree.Links);
             return string.Empty;
+        }
+
+        /// <summary>The stored user with the same name and domain.</summary>
+        private static User FindUser(Store store, User user)
+        {
+            return user == null ? null : store.Users.Values.FirstOrDefault(u => u.Name == user.Name && u.Domain == user.Domain);
+        }
+
+        /// <summary>
+        /// Removes a preset with the links of its own tree. The links to it (and the sub-preset links below
+        /// them) move to the replacement, or are removed when there is none; so do printers' active profiles.
+        /// </summary>
+        private static void Remove(Store store, Guid id, Guid replacement)
+        {
+            if (replacement == id || !store.Presets.ContainsKey(replacement))
+                replacement = Guid.Empty;
+            store.Presets.Remove(id);
+            List<Guid> dropped = new List<Guid>();
+            for (int i = 0; i < store.Links.Count; i++)
+            {
+                Link l = store.Links[i];
+                bool under = dropped.Contains(l.ParentLinkId);
+                bool touches = l.ChildId == id || l.ParentId == id;
+                if (l.Context == id || under || (touches && replacement == Guid.Empty))
+                {
+                    dropped.Add(l.LinkId);
+                    store.Links.RemoveAt(i--);
+                }
+                else if (touches)
+                {
+                    store.Links[i] = new Link { LinkId = l.LinkId, ParentId = l.ParentId == id ? replacement : l.ParentId, ParentLinkId = l.ParentLinkId, ChildId = l.ChildId == id ? replacement : l.ChildId, Context = l.Context, Semantic = l.Semantic };
+                }
+            }
+            foreach (PrinterProfilesData printer in store.Printers.Values.Where(p => SameId(p.ActiveProfile, id)))
+                printer.ActiveProfile = replacement == Guid.Empty ? null : replacement.ToString();
+        }
+
+        private static bool SameId(string text, Guid id)
+        {
+            Guid parsed;
+            return Guid.TryParse(text, out parsed) && parsed == id;
         }
 
         private static long LastSave(Store store, Guid id)
@@ -153,7 +205,7 @@ namespace Stubs.ProfileService
             return store != null && store.Presets.TryGetValue(id, out preset) ? preset.LastSave.Ticks : 0;
         }
 
-        private static User FindUser(Store store, Guid id)
+        private static User FindUserById(Store store, Guid id)
         {
             User user;
             return store != null && store.Users.TryGetValue(id, out user) ? user : null;
@@ -347,7 +399,7 @@ namespace Stubs.ProfileService
         public User GetUser(Guid id, string oemID)
         {
             lock (stores)
-                return FindUser(Oem(oemID), id);
+                return FindUserById(Oem(oemID), id);
         }
 
         public string SaveCompletePresetTree(PresetTreeData presetTree, string oemID)
@@ -374,6 +426,140 @@ namespace Stubs.ProfileService
             return string.Empty;
         }
 
+        /// <summary>The public presets of the component and the user's own; vendor presets unless excluded.</summary>
+        public Collection<Preset> GetPresetsByComponent(PresetsByUserRequest request, string oemID, bool considerVendorDefinedPresets, string printer)
+        {
+            if (request == null)
+                return null;
+            lock (stores)
+            {
+                User user = FindUser(Oem(oemID), request.User);
+                return Select(Oem(oemID), p => p.Component == request.ComponentId && (considerVendorDefinedPresets || !p.IsVendor) && (!p.IsPrivate || (user != null && p.Owner == user.Id)));
+            }
+        }
+
+        public string SavePresetTree(PresetTreeData presetTree, string oemID)
+        {
+            lock (stores)
+                return SaveTree(Oem(oemID), presetTree, true);
+        }
+
+        public PresetTreeData LoadPresetTree(Guid rootId, string oemID)
+        {
+            lock (stores)
+                return LoadTree(Oem(oemID), rootId);
+        }
+
+        public string RemovePreset(Link pair, string oemID)
+        {
+            lock (stores)
+            {
+                Store store = Oem(oemID);
+                if (pair == null || !store.Presets.ContainsKey(pair.ChildId))
+                    return "Preset not found";
+                Remove(store, pair.ChildId, pair.ParentId);
+                return string.Empty;
+            }
+        }
+
+        public Collection<Link> GetPresetLinksByChild(Guid childId, string oemID)
+        {
+            lock (stores)
+                return new Collection<Link>(Oem(oemID).Links.Where(l => l.ChildId == childId).ToList());
+        }
+
+        public Collection<Preset> GetAllPublicProfiles(string oemID)
+        {
+            lock (stores)
+                return Select(Oem(oemID), p => p.IsProfile && !p.IsPrivate);
+        }
+
+        public string GetPresetsUsedByOtherUsers(User user, string oemID)
+        {
+            lock (stores)
+            {
+                Store store = Oem(oemID);
+                User owner = FindUser(store, user);
+                HashSet<Guid> own = new HashSet<Guid>(store.Presets.Values.Where(p => owner != null && p.Owner == owner.Id && !p.IsVendor).Select(p => p.Id));
+                if (own.Count == 0)
+                    return null;
+                IEnumerable<string> others = store.Links.Where(l => own.Contains(l.ChildId) && store.Presets.ContainsKey(l.Context))
+                    .Select(l => FindUserById(store, store.Presets[l.Context].Owner)).Where(u => u != null && u.Id != owner.Id).Select(u => u.Name).Distinct();
+                return string.Join(", ", others);
+            }
+        }
+
+        /// <summary>Removes the user's own presets; the trees that used them get the component's default instead.</summary>
+        public string ResetDefaults(User user, string oemID)
+        {
+            lock (stores)
+            {
+                Store store = Oem(oemID);
+                User owner = FindUser(store, user);
+                if (owner == null)
+                    return string.Empty;
+                foreach (Preset preset in store.Presets.Values.Where(p => p.Owner == owner.Id && !p.IsVendor).ToList())
+                {
+                    Preset standard = store.Presets.Values.FirstOrDefault(p => p.Component == preset.Component && p.IsDefault && p.Owner != owner.Id);
+                    Remove(store, preset.Id, standard == null ? Guid.Empty : standard.Id);
+                }
+                return string.Empty;
+            }
+        }
+
+        public string ResetFactory(string oemID)
+        {
+            return ResetFactoryCustomPath(OemPath(oemID));
+        }
+
+        #endregion
+
+        #region Printers' profiles
+
+        /// <summary>What the administrator set for a printer; null when nothing was set.</summary>
+        public PrinterProfilesData GetPrinterActiveProfileData(string printer, string oemID)
+        {
+            lock (stores)
+            {
+                PrinterProfilesData data;
+                return printer != null && Oem(oemID).Printers.TryGetValue(printer, out data) ? data : null;
+            }
+        }
+
+        public Collection<string> GetPrintersForActiveProfile(string activeProfile, string oemID)
+        {
+            Guid id;
+            if (!Guid.TryParse(activeProfile, out id))
+                return null;
+            lock (stores)
+                return new Collection<string>(Oem(oemID).Printers.Where(p => SameId(p.Value.ActiveProfile, id)).Select(p => p.Key).ToList());
+        }
+
+        /// <summary>Sets (or with null clears) the public active profile of the printers.</summary>
+        public string UpdatePrintersActiveProfile(Collection<string> printers, string activeProfile, string oemID)
+        {
+            if (printers == null)
+                return "No printers given";
+            lock (stores)
+            {
+                foreach (string printer in printers)
+                {
+                    PrinterProfilesData data;
+                    if (!Oem(oemID).Printers.TryGetValue(printer, out data))
+                        Oem(oemID).Printers[printer] = data = new PrinterProfilesData { AllowPrivateProfiles = true, AllowHideDialog = true };
+                    data.ActiveProfile = activeProfile;
+                }
+            }
+            return string.Empty;
+        }
+
+        /// <summary>The public profiles a printer offers; the stand-in hides none of them.</summary>
+        public Collection<PrinterInfo> GetPrinterPublicProfilesInfo(string printer, string oemID)
+        {
+            Collection<Preset> profiles = GetAllPublicProfiles(oemID);
+            return new Collection<PrinterInfo>(profiles.Select(p => new PrinterInfo { ProfileGuid = p.Id.ToString(), IsVisible = true }).ToList());
+        }
+
         #endregion
 
         #region Preset databases at a file path
@@ -396,7 +582,7 @@ namespace Stubs.ProfileService
         public User GetUserCustomPath(Guid id, string path)
         {
             lock (stores)
-                return FindUser(AtPath(path, false), id);
+                return FindUserById(AtPath(path, false), id);
         }
 
         public Collection<Preset> GetAllPublicProfilesCustomPath(string path)
@@ -448,6 +634,7 @@ namespace Stubs.ProfileService
                     store.Presets.Remove(id);
                 store.Links.RemoveAll(l => !store.Presets.ContainsKey(l.ParentId) || !store.Presets.ContainsKey(l.ChildId));
                 store.Users.Clear();
+                store.Printers.Clear();
                 store.AdminPassword = null;
             }
             return string.Empty;

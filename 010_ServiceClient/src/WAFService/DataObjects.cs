@@ -158,6 +158,27 @@ namespace ServiceClient.WAFService
         public Collection<Guid> Guids { get; set; }
     }
 
+    /// <summary>The presets of one component that a user may see: the public ones and the user's own.</summary>
+    [DataContract(Namespace = WAFDataObjects.Namespace)]
+    [Serializable]
+    public partial class PresetsByUserRequest : IExtensibleDataObject
+    {
+        [NonSerialized]
+        private ExtensionDataObject extensionData;
+
+        public ExtensionDataObject ExtensionData
+        {
+            get { return extensionData; }
+            set { extensionData = value; }
+        }
+
+        [DataMember(EmitDefaultValue = false)]
+        public User User { get; set; }
+
+        [DataMember(EmitDefaultValue = false)]
+        public Guid ComponentId { get; set; }
+    }
+
     [DataContract(Namespace = WAFDataObjects.Namespace)]
     [Serializable]
     public partial class PasswordPair : IExtensibleDataObject

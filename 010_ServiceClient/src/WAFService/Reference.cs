@@ -97,6 +97,51 @@ namespace ServiceClient.WAFService
         [OperationContract]
         string UpdateLinksModifiedPresets(Dictionary<Guid, Guid> modifiedPresets, string oemID);
 
+        [OperationContract]
+        Collection<Preset> GetPresetsByComponent(PresetsByUserRequest request, string oemID, bool considerVendorDefinedPresets, string printer);
+
+        [OperationContract]
+        string SavePresetTree(PresetTreeData presetTree, string oemID);
+
+        [OperationContract]
+        PresetTreeData LoadPresetTree(Guid rootId, string oemID);
+
+        /// <summary>Removes pair.ChildId; links to it are pointed at pair.ParentId when that names another preset.</summary>
+        [OperationContract]
+        string RemovePreset(Link pair, string oemID);
+
+        [OperationContract]
+        Collection<Link> GetPresetLinksByChild(Guid childId, string oemID);
+
+        [OperationContract]
+        Collection<Preset> GetAllPublicProfiles(string oemID);
+
+        /// <summary>null when the user owns no preset, else the names of the other users whose presets use them ("" for none).</summary>
+        [OperationContract]
+        string GetPresetsUsedByOtherUsers(User user, string oemID);
+
+        [OperationContract]
+        string ResetDefaults(User user, string oemID);
+
+        [OperationContract]
+        string ResetFactory(string oemID);
+
+        #endregion
+
+        #region Printers' profiles
+
+        [OperationContract]
+        PrinterProfilesData GetPrinterActiveProfileData(string printer, string oemID);
+
+        [OperationContract]
+        Collection<string> GetPrintersForActiveProfile(string activeProfile, string oemID);
+
+        [OperationContract]
+        string UpdatePrintersActiveProfile(Collection<string> printers, string activeProfile, string oemID);
+
+        [OperationContract]
+        Collection<PrinterInfo> GetPrinterPublicProfilesInfo(string printer, string oemID);
+
         #endregion
 
         #region Preset databases at a file path (export and import)
@@ -206,6 +251,32 @@ namespace ServiceClient.WAFService
         public string SaveCompletePresetTree(PresetTreeData presetTree, string oemID) { return Channel.SaveCompletePresetTree(presetTree, oemID); }
 
         public string UpdateLinksModifiedPresets(Dictionary<Guid, Guid> modifiedPresets, string oemID) { return Channel.UpdateLinksModifiedPresets(modifiedPresets, oemID); }
+
+        public Collection<Preset> GetPresetsByComponent(PresetsByUserRequest request, string oemID, bool considerVendorDefinedPresets, string printer) { return Channel.GetPresetsByComponent(request, oemID, considerVendorDefinedPresets, printer); }
+
+        public string SavePresetTree(PresetTreeData presetTree, string oemID) { return Channel.SavePresetTree(presetTree, oemID); }
+
+        public PresetTreeData LoadPresetTree(Guid rootId, string oemID) { return Channel.LoadPresetTree(rootId, oemID); }
+
+        public string RemovePreset(Link pair, string oemID) { return Channel.RemovePreset(pair, oemID); }
+
+        public Collection<Link> GetPresetLinksByChild(Guid childId, string oemID) { return Channel.GetPresetLinksByChild(childId, oemID); }
+
+        public Collection<Preset> GetAllPublicProfiles(string oemID) { return Channel.GetAllPublicProfiles(oemID); }
+
+        public string GetPresetsUsedByOtherUsers(User user, string oemID) { return Channel.GetPresetsUsedByOtherUsers(user, oemID); }
+
+        public string ResetDefaults(User user, string oemID) { return Channel.ResetDefaults(user, oemID); }
+
+        public string ResetFactory(string oemID) { return Channel.ResetFactory(oemID); }
+
+        public PrinterProfilesData GetPrinterActiveProfileData(string printer, string oemID) { return Channel.GetPrinterActiveProfileData(printer, oemID); }
+
+        public Collection<string> GetPrintersForActiveProfile(string activeProfile, string oemID) { return Channel.GetPrintersForActiveProfile(activeProfile, oemID); }
+
+        public string UpdatePrintersActiveProfile(Collection<string> printers, string activeProfile, string oemID) { return Channel.UpdatePrintersActiveProfile(printers, activeProfile, oemID); }
+
+        public Collection<PrinterInfo> GetPrinterPublicProfilesInfo(string printer, string oemID) { return Channel.GetPrinterPublicProfilesInfo(printer, oemID); }
 
         public string GetDBVersionCustomPath(string path) { return Channel.GetDBVersionCustomPath(path); }
 
