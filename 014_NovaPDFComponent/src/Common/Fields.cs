@@ -1,9 +1,11 @@
 // Shared pieces of the profile components: a value atom whose labels come from this assembly,
 // atoms made of several value fields, and the stored form of the passwords a preset keeps.
 using System;
+using System.Collections;
 using System.Reflection;
 using System.Windows.Controls;
 using CryptUtil;
+using CustomControls;
 using WAFramework;
 
 namespace NovaPDFComponent
@@ -11,7 +13,7 @@ namespace NovaPDFComponent
     /// <summary>
     /// A PropertyAtom of this assembly (its label is looked up in this assembly's resources.xaml).
     /// ChooseFrom lists the values of an enum in a ComboBox atom; each value is shown by the
-    /// resource "EnumType_Value".
+    /// resource "EnumType_Value" (or the key given with the values).
     /// </summary>
     public class ValueAtom : PropertyAtom
     {
@@ -22,7 +24,22 @@ namespace NovaPDFComponent
 
         public void ChooseFrom(Type enumType)
         {
-            SetChoices(Enum.GetValues(enumType), v => FindString(enumType.Name + "_" + v));
+            ChooseFrom(Enum.GetValues(enumType), v => enumType.Name + "_" + v);
+        }
+
+        /// <summary>Lists the given values, each shown by the resource labelKey(value).</summary>
+        public ValueAtom ChooseFrom(IEnumerable values, Func<object, string> labelKey)
+        {
+            SetChoices(values, v => FindString(labelKey(v)));
+            return this;
+        }
+
+        /// <summary>Limits a Numeric atom.</summary>
+        public ValueAtom Range(double minimum, double maximum)
+        {
+            ((NumericSpin)ValueControl).Minimum = minimum;
+            ((NumericSpin)ValueControl).Maximum = maximum;
+            return this;
         }
     }
 
