@@ -816,7 +816,7 @@ namespace ProfileManager
                 if (ctm.StartsWith("NCTM#01"))
                 {
                     string hexCtm = ctm.Substring("NCTM#01".Length);
-                    ctm = NovaCryptUtil.DecryptString(hexCtm, "<CTM_DECRYPTION_KEY>");
+                    ctm = NovaCryptUtil.DecryptString(hexCtm, NovaCryptUtil.FILE_ENCRYPTION_PASSWORD);
                     ctmLines = ctm.Split('\n');
                     foreach (var entry in ctmLines)
                     {

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using System.Windows;
 using CryptUtil;
 using Microsoft.Win32;
@@ -204,7 +205,7 @@ namespace ProfileManager
             AboutWindow.IsClientPrinter = Remote;
             try
             {
-                AboutWindow about = new AboutWindow(UtilOps.ComputerCode, owner.Icon);
+                AboutWindow about = new AboutWindow(string.Empty, owner.Icon);
                 if (about.LoadData(true))
                 {
                     IsOEMVersion = about.IsOEMVersion;
@@ -218,6 +219,21 @@ namespace ProfileManager
             {
                 Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "WARNING", "ReadCustomization: " + ex.Message);
             }
+        }
+
+        /// <summary>
+        /// The computer code the About window shows: the CRC-32 of the hardware id in groups of four
+        /// hex digits, as the start-up program's About window shows it.
+        /// </summary>
+        public static string GetComputerCode()
+        {
+            string hardwareId = UtilOps.GetHardwareId();
+            if (hardwareId.Length == 0)
+            {
+                return string.Empty;
+            }
+            string hex = BitConverter.ToString(new Crc32().ComputeHash(Encoding.UTF8.GetBytes(hardwareId))).Replace("-", string.Empty);
+            return " " + hex.Substring(0, 4) + "-" + hex.Substring(4);
         }
 
         /// <summary>

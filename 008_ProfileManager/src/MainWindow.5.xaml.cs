@@ -585,7 +585,7 @@ namespace ProfileManager
         
         void AboutButton_Click(object sender, RoutedEventArgs e)
         {
-            AboutWindow aboutC = new AboutWindow(Ops.UtilOps.GetHardwareId(), this.Icon);
+            AboutWindow aboutC = new AboutWindow(App.GetComputerCode(), this.Icon);
 
             if (aboutWindow == null)
             {
