@@ -66,7 +66,7 @@ namespace ProfileManager
             _resources = new ResourceDictionary { Source = new Uri("pack://application:,,,/ProfileManager;component/resources.xaml") };
             Resources.MergedDictionaries.Add(_resources);
             UserPrefs = new UserPreferences();
-            IsTrial = UtilOps.IsTrial(OEMID);
+            IsTrial = UtilOps.GetKey(OEMID, "KTR", FileType.License, Remote ? FilesPath : null) == "1";
 
             // 2. the profile service, the components and their views, the licensed features
             NovaUtil novaUtil = NovaUtil.Instance;
@@ -124,7 +124,7 @@ namespace ProfileManager
             window.GetInvisibleProfiles();
 
             // 7. telemetry, when the licence allows it (the groups register with it as they are built)
-            ProfileManager.MainWindow.controlsManagement = new ControlsManagement(window, UtilOps.GetKey(OEMID, "KST") == "1", true);
+            ProfileManager.MainWindow.controlsManagement = new ControlsManagement(window, UtilOps.GetKey(OEMID, "KST", FileType.License, Remote ? FilesPath : null) == "1", true);
             ProfileManager.MainWindow.controlsManagement.AddWindowEventHandlers(window, true);
 
             // 8. the profiles; the first one shown builds the profile's groups, which DelayedLink
@@ -237,15 +237,12 @@ namespace ProfileManager
         }
 
         /// <summary>
-        /// A value of the licence or activation file at path (the About window's reader).
+        /// A value of the licence or activation file at path (the About window's reader; both
+        /// files are signed text of the same form).
         /// </summary>
         public static string GetKey(string key, string path)
         {
-            if (path != null && path.EndsWith(".lic", StringComparison.OrdinalIgnoreCase))
-            {
-                return UtilOps.GetKeyFromCustomPath(key, path);
-            }
-            return UtilOps.GetKey(OEMID, key, FileType.ActivationFile, Remote ? FilesPath : null);
+            return UtilOps.GetKeyFromCustomPath(key, path);
         }
 
         /// <summary>
