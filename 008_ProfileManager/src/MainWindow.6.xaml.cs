@@ -25,6 +25,7 @@ using Ops;
 using ServiceClient;
 using ServiceClient.WAFService;
 using System.Security;
+using Preset = WAFramework.Preset;
 
 namespace ProfileManager
 {
@@ -102,7 +103,7 @@ namespace ProfileManager
 
         private int GetHelpContext()
         {
-            if(AboutControl.IsOpened)
+            if(AboutWindow.IsOpened)
             {
                 return 1529;
             }
