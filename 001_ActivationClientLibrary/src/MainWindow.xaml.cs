@@ -198,7 +198,6 @@ namespace ActivationClientLibrary
             ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "MainWindow : ActiovationClientLibrary version: " + v.Major.ToString() + "." + v.Minor.ToString() + "." + v.Build.ToString());
             //defines a message id for recalling the existing window, if a new instance will be activated
             WM_ACTIVATE_WINDOW = MessageHelper.RegisterWindowMessage("ActivateWindow");
-            WM_SHOW_EXISTING = MessageHelper.RegisterWindowMessage("ActivationClient" + MajorVersion + "ShowExisting");
             singleClient = new SingleClient("ActivationClient" + MajorVersion);
             try
             {
