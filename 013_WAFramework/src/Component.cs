@@ -184,12 +184,6 @@ namespace WAFramework
             PreModifyEvent?.Invoke(this, info);
         }
 
-        /// <summary>An atom opened a context menu of one of this component's values.</summary>
-        public void OnChangedValue(object sender, ContextMenu contextMenu)
-        {
-            ChangedValueEvent?.Invoke(sender, contextMenu);
-        }
-
         public T GetView<T>(string presetProperty)
         {
             object value = ReadValue(_currentPreset, presetProperty);
