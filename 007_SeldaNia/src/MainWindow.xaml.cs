@@ -205,7 +205,7 @@ namespace SeldaNia
             }
 
             // Check that the fax number box doesnt have errors
-            if (string.IsNullOrWhiteSpace(newUserContactFaxNumberBox.Text))
+            if (string.IsNullOrWhiteSpace(newUserContactFaxNumberBox.PhoneNumberText.Text))
             {
                 this.newUserContactFaxNumberBox.BorderBrush = Brushes.Red;
                 canSave = false;
@@ -354,7 +354,7 @@ namespace SeldaNia
             }
 
             // Check that the fax number box doesnt have errors
-            if (string.IsNullOrWhiteSpace(newCompanyContactFaxNumberBox.Text))
+            if (string.IsNullOrWhiteSpace(newCompanyContactFaxNumberBox.PhoneNumberText.Text))
             {
                 this.newCompanyContactFaxNumberBox.BorderBrush = Brushes.Red;
                 canSave = false;
@@ -463,7 +463,7 @@ namespace SeldaNia
             }
 
             // Check that the fax number box doesnt have errors
-            if (string.IsNullOrWhiteSpace(newDepartmentContactFaxNumberBox.Text))
+            if (string.IsNullOrWhiteSpace(newDepartmentContactFaxNumberBox.PhoneNumberText.Text))
             {
                 this.newDepartmentContactFaxNumberBox.BorderBrush = Brushes.Red;
                 canSave = false;
