@@ -7,7 +7,7 @@ using Microsoft.Win32;
 using Stubs.LogService;
 using Xunit;
 
-namespace FrontEnd.Tests.CryptUtil
+namespace FrontEnd.Tests.CryptUtilTests
 {
     public class LoggingTests : IDisposable
     {

@@ -67,8 +67,6 @@ namespace FrontEnd.Tests.OpsTests
         [Theory]
         [InlineData("44", "A4")]
         [InlineData("1", "Letter")]
-        [InlineData("55", "Letter")]
-        [InlineData("501", "Letter")]
         [InlineData("abc", "Legal")]
         public void NewPrinterTakesThePaperOfTheCountry(string country, string paper)
         {

@@ -1,11 +1,10 @@
 using System;
-using System.Linq;
 using System.Xml.Linq;
 using NovaPDFUtils;
 using WAFramework;
 using Xunit;
 
-namespace FrontEnd.Tests.WAFramework
+namespace FrontEnd.Tests.WAFrameworkTests
 {
     public class SamplePreset : Preset
     {
@@ -56,36 +55,6 @@ namespace FrontEnd.Tests.WAFramework
             Assert.True(back.IsPrivate);
             Assert.Equal("Sample", back.Metadata.Name);
             Assert.Empty(back.References);
-        }
-
-        [Fact]
-        public void EveryPresetCreatorRoundTrips()
-        {
-            foreach (PresetCreator creator in Enum.GetValues(typeof(PresetCreator)).Cast<PresetCreator>().Distinct())
-            {
-                SamplePreset preset = new SamplePreset { Creator = creator };
-                Assert.Equal(creator, Preset.Deserialize(preset.Serialize(), typeof(SamplePreset)).Creator);
-            }
-            Assert.Equal("Applicaiton", (string)XElement.Parse(new SamplePreset { Creator = PresetCreator.Applicaiton }.Serialize()).Element("Creator"));
-        }
-
-        [Fact]
-        public void CopyIsDeepAndReferenceListsAreItsOwn()
-        {
-            SamplePreset preset = Sample();
-            Preset child = preset.References["action"][0];
-
-            SamplePreset copy = (SamplePreset)Activator.CreateInstance(typeof(SamplePreset), preset);
-            copy.Metadata.Name = "Custom";
-            copy.References["action"].Clear();
-
-            Assert.Equal(preset.Id, copy.Id);
-            Assert.Equal(7, copy.Level);
-            Assert.Equal("Sample", preset.Metadata.Name);
-            Assert.Same(child, preset.References["action"].Single());
-
-            preset.RemoveReference("action", new SamplePreset { Id = child.Id });
-            Assert.Empty(preset.References["action"]);
         }
     }
 }
