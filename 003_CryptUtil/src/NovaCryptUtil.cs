@@ -8,6 +8,7 @@ namespace CryptUtil
     /// <summary>
     /// Round-trip cipher for the data the suite writes itself (stored passwords, install id,
     /// customisation files it creates). The keys below are placeholders.
+    /// An empty text stays empty both ways (a preset's unset password is stored as "").
     /// </summary>
     public static class NovaCryptUtil
     {
@@ -18,6 +19,7 @@ namespace CryptUtil
 
         public static string EncryptString(string text, string key)
         {
+            if (string.IsNullOrEmpty(text)) return string.Empty;
             using (Aes aes = CreateAes(key))
             {
                 aes.GenerateIV();
@@ -36,6 +38,7 @@ namespace CryptUtil
 
         public static string DecryptString(string text, string key)
         {
+            if (string.IsNullOrEmpty(text)) return string.Empty;
             byte[] data = Convert.FromBase64String(text.Trim());
             using (Aes aes = CreateAes(key))
             {

@@ -1375,10 +1375,10 @@ namespace ProfileManager
                 case 0:
                     System.Windows.Forms.MessageBox.Show(mainWindow._resources["DeactivationSuccess"].ToString(), App._resources["MainWindowTitle"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                     break;
-                case 13:
+                case 32:
                     System.Windows.Forms.MessageBox.Show(mainWindow._resources["StickerNotFound"].ToString(), App._resources["MainWindowTitle"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
                     break;
-                case 32:
+                case 13:
                     System.Windows.Forms.MessageBox.Show(mainWindow._resources["NoActivation"].ToString(), App._resources["MainWindowTitle"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
                     break;
             }

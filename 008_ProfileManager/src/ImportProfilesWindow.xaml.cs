@@ -1478,7 +1478,7 @@ namespace ProfileManager
                 int end = presetData.IndexOf("</" + xmlTag + ">");
                 return presetData.Substring(0, start) + newValue + presetData.Substring(end);
             }
-            return string.Empty;
+            return presetData;
         }
 
         private string RemovePresetXmlData(string presetData, string xmlTag)
@@ -1489,7 +1489,7 @@ namespace ProfileManager
                 int end = presetData.IndexOf("</" + xmlTag + ">") + xmlTag.Length + 2;
                 return presetData.Substring(0, start) + presetData.Substring(end);
             }
-            return string.Empty;
+            return presetData;
         }
 
         private string AddPresetXmlData(string presetData, string xmlTag, string value)
@@ -1500,46 +1500,7 @@ namespace ProfileManager
 
         public uint ComputeCRC32(byte[] fileBytes)
         {
-            const int bufIncr = 1024;
-            int count = fileBytes.Length;
-            uint crc = 0;
-            int currIndex = 0;
-            while (count > bufIncr)
-            {
-                crc = GetCheckSum(crc, fileBytes, currIndex, bufIncr);
-                count = count - bufIncr;
-                currIndex = currIndex + bufIncr;
-            }
-            if (count > 0)
-            {
-                crc = GetCheckSum(crc, fileBytes, currIndex, count);
-            }
-            return crc;
-        }
-
-        private uint GetCheckSum(uint startCRC, byte[] array, int startIndex, int count)
-        {
-            uint crcTemp = startCRC;
-            uint lastCRC = 0;
-            uint overflows = 0;
-            while (count > 3)
-            {
-                crcTemp += BitConverter.ToUInt32(array, startIndex);
-                startIndex += 4; count -= 4;
-                if (crcTemp < lastCRC)
-                    overflows++;
-                lastCRC = crcTemp;
-            }
-            while (count > 0)
-            {
-                crcTemp += array[startIndex];
-                startIndex++; count--;
-                if (crcTemp < lastCRC)
-                    overflows++;
-                lastCRC = crcTemp;
-            }
-            crcTemp += overflows;
-            return ~crcTemp;
+            return Ops.UtilOps.ComputeCRC32(fileBytes);
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)

@@ -37,15 +37,15 @@ namespace ProfileManager
         {
             if (selectedPreset is ImageWatermarksPreset && !(selectedPreset as ImageWatermarksPreset).ImageFile.Contains("\\"))
             {
-                (NovaUtil.Instance.Views[NovaStateMachine.Instance.CurrentState.Component].GuiHandler.RootComponent as ImageWatermarksComponent).ImageFileView = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + (selectedPreset as ImageWatermarksPreset).ImageFile;
+                (NovaUtil.Instance.Views[NovaStateMachine.Instance.CurrentState.Component].GuiHandler.RootComponent as ImageWatermarksComponent).ImageFileView = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Ops.Constants.COMPANY + @"\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + (selectedPreset as ImageWatermarksPreset).ImageFile;
             }
             else if (selectedPreset is SignaturesPreset)
             {
-                (selectedPreset as SignaturesPreset).ImageFileName = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + (selectedPreset as SignaturesPreset).ImageFileName;
+                (selectedPreset as SignaturesPreset).ImageFileName = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Ops.Constants.COMPANY + @"\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + (selectedPreset as SignaturesPreset).ImageFileName;
             }
             else if (selectedPreset is OverlaysPreset)
             {
-                (selectedPreset as OverlaysPreset).OverlayFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + ((selectedPreset as OverlaysPreset).OverlayFile);
+                (selectedPreset as OverlaysPreset).OverlayFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Ops.Constants.COMPANY + @"\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + ((selectedPreset as OverlaysPreset).OverlayFile);
             }
         }
 

@@ -64,7 +64,7 @@ namespace ProfileManager
         void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             LayoutEditorControl.Operation = OperationType.View;
-            Preset selectedPreset = PresetListBox.SelectedItems[0] as Preset;
+            Preset selectedPreset = PresetListBox.SelectedItem as Preset;
 
             MainWindowViewModel data = this.DataContext as MainWindowViewModel;
 
@@ -538,7 +538,7 @@ namespace ProfileManager
 
                 if (dialogResult.HasValue)
                 {
-                    if (mb.Result == MessageBoxWindow.ActualResult.Yes)
+                    if (mb.Result == MessageBoxWindow.ActualResult.Yes || mb.Result == MessageBoxWindow.ActualResult.OK)
                     {
                         if (nameNotSet)
                         {

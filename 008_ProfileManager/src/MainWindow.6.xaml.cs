@@ -294,7 +294,7 @@ namespace ProfileManager
             if (msg == WM_LICENSE_CHANGED
                 || msg == WM_LANGUAGE_CHANGED)
             {
-                TrySaveBeforeClosing(false, null);
+                TrySaveBeforeClosing(false, new System.ComponentModel.CancelEventArgs());
                 // if the change is from remote server, give server time to clean registries
                 System.Threading.Thread.Sleep(3000);
                 Process.Start(Application.ResourceAssembly.Location, App.commandLine);
@@ -302,7 +302,7 @@ namespace ProfileManager
             }
             else if (msg == WM_LICENSE_DEACTIVATED)
             {
-                TrySaveBeforeClosing(false, null);
+                TrySaveBeforeClosing(false, new System.ComponentModel.CancelEventArgs());
                 Application.Current.Shutdown();
             }
             if(msg == NovaUtil.WM_PROFILE_ACTIVE_CHANGED)
@@ -334,7 +334,7 @@ namespace ProfileManager
         {
             PrinterProfilesData printerActiveProfileData = NovaUtil.GetPrinterActiveProfileData(GetPrinterGUID(App.RemotePrinterName));
 
-            if (sender != null && (printerActiveProfileData == null || !String.IsNullOrEmpty(printerActiveProfileData.ActiveProfile)))
+            if (sender != null && printerActiveProfileData != null && !String.IsNullOrEmpty(printerActiveProfileData.ActiveProfile))
             {
                 MessageBoxWindow mb = new MessageBoxWindow(MessageBoxWindow.MessageType.Warning, MessageBoxWindow.BoxType.OkOnly);
                 mb.MessageCaption = App._resources["MainWindowTitle"].ToString();

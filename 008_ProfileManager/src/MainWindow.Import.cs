@@ -491,7 +491,7 @@ namespace ProfileManager
                         if (tmpFdef == 0)
                         {
                             contentCompressionPreset.CompressTypeM = NovaPDFComponent.ContentCompressionComponentNamespace.CompressType.Flate;
-                            tmpFdef = Convert.ToInt32(parser.GetSetting(profile, "MonochromeMonochrome Compression Level"));
+                            tmpFdef = Convert.ToInt32(parser.GetSetting(profile, "Monochrome Compression Level"));
                             if (tmpFdef == 5)
                                 contentCompressionPreset.CompressLevelM = NovaPDFComponent.ContentCompressionComponentNamespace.CompressLevel.Medium;
                             else
@@ -651,7 +651,7 @@ namespace ProfileManager
                             if (tmpFdef == 0)
                             {
                                 contentCompressionPreset.CompressTypeM = NovaPDFComponent.ContentCompressionComponentNamespace.CompressType.Flate;
-                                tmpFdef = Convert.ToInt32(parser.GetSetting(profile, "MonochromeMonochrome Compression Level"));
+                                tmpFdef = Convert.ToInt32(parser.GetSetting(profile, "Monochrome Compression Level"));
                                 if (tmpFdef == 5)
                                     contentCompressionPreset.CompressLevelM = NovaPDFComponent.ContentCompressionComponentNamespace.CompressLevel.Medium;
                                 else
@@ -1392,8 +1392,8 @@ namespace ProfileManager
                             generalLayoutPreset4.RightAnchor.Offset = (double)0;
                             generalLayoutPreset4.TopAnchor.Offset = (double)0;
 
-                            generalLayoutPreset4.BoundingWidth = ((Math.Abs(Math.Cos(generalLayoutPreset4.Rotation * Math.PI / 180)) * generalLayoutPreset4.Width * LayoutEditor.LayoutEditorControl.PageWidth) + (Math.Abs(Math.Sin(generalLayoutPreset4.Rotation * Math.PI / 180)) * generalLayoutPreset4.Height * LayoutEditor.LayoutEditorControl.PageHeight)) / LayoutEditor.LayoutEditorControl.PageWidth;
-                            generalLayoutPreset4.BoundingHeight = ((Math.Abs(Math.Sin(generalLayoutPreset4.Rotation * Math.PI / 180)) * generalLayoutPreset4.Width * LayoutEditor.LayoutEditorControl.PageWidth) + (Math.Abs(Math.Cos(generalLayoutPreset4.Rotation * Math.PI / 180)) * generalLayoutPreset4.Height * LayoutEditor.LayoutEditorControl.PageHeight)) / LayoutEditor.LayoutEditorControl.PageHeight;
+                            generalLayoutPreset4.BoundingWidth = ((Math.Abs(Math.Cos(generalLayoutPreset4.Rotation)) * generalLayoutPreset4.Width * LayoutEditor.LayoutEditorControl.PageWidth) + (Math.Abs(Math.Sin(generalLayoutPreset4.Rotation)) * generalLayoutPreset4.Height * LayoutEditor.LayoutEditorControl.PageHeight)) / LayoutEditor.LayoutEditorControl.PageWidth;
+                            generalLayoutPreset4.BoundingHeight = ((Math.Abs(Math.Sin(generalLayoutPreset4.Rotation)) * generalLayoutPreset4.Width * LayoutEditor.LayoutEditorControl.PageWidth) + (Math.Abs(Math.Cos(generalLayoutPreset4.Rotation)) * generalLayoutPreset4.Height * LayoutEditor.LayoutEditorControl.PageHeight)) / LayoutEditor.LayoutEditorControl.PageHeight;
 
                             generalLayoutPreset4.TempInitialBoundingHeight = generalLayoutPreset4.InitialBoundingHeight = (generalLayoutPreset4.OriginalHeight * LayoutEditor.LayoutEditorControl.PageHeight) / generalLayoutPreset4.FormHeight;
                             generalLayoutPreset4.TempInitialBoundingWidth = generalLayoutPreset4.InitialBoundingWidth = (generalLayoutPreset4.OriginalWidth * LayoutEditor.LayoutEditorControl.PageWidth) / generalLayoutPreset4.FormWidth;

@@ -572,11 +572,15 @@ namespace ProfileManager
             return preset;
         }
 
-        /// <summary>The vendor's default of a component, with a default below it for each child semantic.</summary>
+        /// <summary>
+        /// The vendor's default of a component, with a default below it for each child semantic; named by the
+        /// string key of its kind (NovaProfile, SaveOptions...), which the screens translate as for every vendor preset.
+        /// </summary>
         private Preset NewDefault(Entry entry)
         {
             Preset preset = (Preset)Activator.CreateInstance(entry.PresetType);
             preset.Default();
+            preset.Metadata.Name = ClassName(entry.Semantic);
             preset.Component = entry.Guid;
             preset.Creator = PresetCreator.Vendor;
             preset.IsDefault = true;

@@ -83,7 +83,7 @@ namespace NovaPDFComponent
 
     /// <summary>
     /// A password as a preset keeps it: encrypted with NovaCryptUtil under the key the profile
-    /// manager uses ("" is kept encrypted too, so a stored password always decrypts).
+    /// manager uses (an unset password stays "", as the save checks expect).
     /// </summary>
     public static class StoredPassword
     {

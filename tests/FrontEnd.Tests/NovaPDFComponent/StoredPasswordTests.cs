@@ -6,8 +6,8 @@ namespace FrontEnd.Tests.NovaPDFComponentTests
 {
     public class StoredPasswordTests
     {
-        // The save checks decrypt a preset's passwords, so they must always be stored encrypted;
-        // retyping the same password must not mark the preset as modified.
+        // A typed password is stored encrypted and an unset one stays "" (the save checks test it
+        // for emptiness and decrypt it); retyping the same password must not mark the preset as modified.
         [Fact]
         public void PasswordViewStoresEncryptedAndIgnoresAnUnchangedText()
         {
@@ -17,7 +17,7 @@ namespace FrontEnd.Tests.NovaPDFComponentTests
             int modifications = 0;
             component.PreModifyEvent += (sender, info) => modifications++;
 
-            Assert.Equal(string.Empty, NovaCryptUtil.DecryptString(preset.DestinationPassword, "ENCRYPTION_KEY_PLACEHOLDER"));
+            Assert.Equal(string.Empty, preset.DestinationPassword);
             component.SourcePasswordView = "secret";
             string stored = preset.SourcePassword;
             component.SourcePasswordView = "secret";
