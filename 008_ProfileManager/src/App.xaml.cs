@@ -31,7 +31,8 @@ namespace ProfileManager
 
         public static string commandLine;
         public static string OEMID;
-        // Stays null when the switch is missing: callers test it against null.
+        // The /Port= switch, else the service's port in the registry; null when neither gives one
+        // (callers test it against null before they use RemoteAddress).
         public static string Port;
         public static string Host = "localhost";
         public static string RemoteAddress;
@@ -182,16 +183,15 @@ namespace ProfileManager
             FilesPath = Remote ? Parameters.FilePath
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Constants.COMPANY, ProductName + " " + major) + @"\";
 
-            string port = Port;
-            if (port == null)
+            if (Port == null)
             {
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Constants.SOFTWARE_KEY + @"\" + Constants.COMPANY + @"\" + ProductName + " " + major))
                 {
                     object value = key == null ? null : key.GetValue(Constants.SERVICE_PORT);
-                    port = value == null ? null : value.ToString();
+                    Port = value == null ? null : value.ToString();
                 }
             }
-            RemoteAddress = port != null ? "http://" + Host + ":" + port + "/" + ProductName + major + "Service/Soap"
+            RemoteAddress = Port != null ? "http://" + Host + ":" + Port + "/" + ProductName + major + "Service/Soap"
                 : new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract").Endpoint.Address.ToString();
         }
 

@@ -54,6 +54,20 @@ namespace FrontEnd.Tests.ProfileManagerTests
         public int ExecutionIndex { get; set; }
     }
 
+    public class TextWatermarksPreset : Preset
+    {
+        public TextWatermarksPreset() { }
+        public TextWatermarksPreset(TextWatermarksPreset other) : base(other) { }
+        public string WatermarkText { get; set; }
+    }
+
+    public class LayoutsPreset : Preset
+    {
+        public LayoutsPreset() { }
+        public LayoutsPreset(LayoutsPreset other) : base(other) { }
+        public double Rotation { get; set; }
+    }
+
     /// <summary>The profile service stand-in, and NovaUtil set up on it as the profile manager's start does.</summary>
     public sealed class ProfileServiceFixture : IDisposable
     {
@@ -70,6 +84,8 @@ namespace FrontEnd.Tests.ProfileManagerTests
             NovaUtil.Instance.Register("border", typeof(BordersPreset), null);
             NovaUtil.Instance.Register("generate PDF", typeof(GeneratePDFPreset), null);
             NovaUtil.Instance.Register("action", typeof(ActionPreset), null);
+            NovaUtil.Instance.Register("text watermark", typeof(TextWatermarksPreset), null);
+            NovaUtil.Instance.Register("layout", typeof(LayoutsPreset), null);
         }
 
         public void Dispose()
@@ -121,6 +137,27 @@ namespace FrontEnd.Tests.ProfileManagerTests
             Assert.NotEqual(profile.Id, copy.Id);
             Assert.NotEqual(loaded.References["save option"][0].Id, copy.References["save option"][0].Id);
             Assert.Equal(loaded.References["link"][0].Id, copy.References["link"][0].Id);
+        }
+
+        // The layout editor adds an object as a new preset of "profile/<kind>" placed by a new "profile/<kind>/layout".
+        [Fact]
+        public void ContextualPresetsAreNewOnesOfThisUserAndOnlyTheLayoutIsTemporary()
+        {
+            NovaUtil.Instance.OemID = "oemContext";
+            Preset watermark = NovaUtil.CreateNewContextualPreset("profile/text watermark");
+            Preset layout = NovaUtil.CreateNewContextualPreset("profile/text watermark/layout");
+            Preset again = NovaUtil.CreateNewContextualPreset("profile/text watermark/layout");
+
+            Assert.IsType<TextWatermarksPreset>(watermark);
+            Assert.False(watermark.IsTemporary || watermark.IsDefault);
+            Assert.IsType<LayoutsPreset>(watermark.References["layout"][0]);
+            Assert.IsType<LayoutsPreset>(layout);
+            Assert.True(layout.IsTemporary);
+            Assert.Equal(PresetCreator.User, layout.Creator);
+            Assert.NotEqual(layout.Id, again.Id);
+            Preset vendorDefault = NovaUtil.GetDefaultPresetByComponent(watermark.Component);
+            Assert.NotEqual(vendorDefault.Id, watermark.Id);
+            Assert.Equal("TextWatermarks", vendorDefault.Metadata.Name);
         }
 
         [Fact]
