@@ -5,8 +5,8 @@ using WAFramework;
 namespace ProfileManager.Groups
 {
     /// <summary>
-    /// Interaction logic for DocumentInfoGroup.xaml: the preset's name, description and admin tools (the
-    /// component has no atoms of its own).
+    /// Interaction logic for DocumentInfoGroup.xaml: the preset's name, description and admin tools,
+    /// and the document information the PDF carries.
     /// </summary>
     public partial class DocumentInfoGroup : NovaWork
     {

@@ -5,8 +5,8 @@ using WAFramework;
 namespace ProfileManager.Groups
 {
     /// <summary>
-    /// Interaction logic for OpenViewerGroup.xaml: the preset's name, description and admin tools (the
-    /// component has no atoms of its own).
+    /// Interaction logic for OpenViewerGroup.xaml: the preset's name, description and admin tools, and
+    /// which file the viewer opens (the saved PDF or another).
     /// </summary>
     public partial class OpenViewerGroup : NovaWork
     {

@@ -5,8 +5,8 @@ using WAFramework;
 namespace ProfileManager.Groups
 {
     /// <summary>
-    /// Interaction logic for SignaturesGroup.xaml: the preset's name, description and admin tools (the
-    /// component has no atoms of its own).
+    /// Interaction logic for SignaturesGroup.xaml: the preset's name, description and admin tools,
+    /// and the certificate file that signs.
     /// </summary>
     public partial class SignaturesGroup : NovaWork
     {

@@ -36,4 +36,7 @@ namespace NovaPDFComponent.OpenViewerComponentNamespace
         public bool OpenOriginalFileView { get { return GetView<bool>("OpenOriginalFile"); } set { SetView("OpenOriginalFile", value); } }
         public string CustomFileView { get { return GetView<string>("CustomSourceFile"); } set { SetView("CustomSourceFile", value); } }
     }
+
+    public class OpenOriginalFileAtom : PropertyAtom { public OpenOriginalFileAtom() : base("OpenOriginalFileView", AtomControlKind.CheckBox) { } }
+    public class OpenCustomFileAtom : PropertyAtom { public OpenCustomFileAtom() : base("CustomFileView", AtomControlKind.TextBox) { } }
 }

@@ -106,7 +106,15 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
         }
     }
 
+    /// <summary>The certificate file and its password, which a signature needs before it can be saved.</summary>
     public class SignaturesComponent : Component
     {
+        private FileCertificateData File { get { SignaturesPreset preset = CurrentPreset as SignaturesPreset; return preset == null ? null : preset.FileCertificateData; } }
+
+        public string CertificateFileView { get { return File == null ? string.Empty : File.CertificateFile; } set { SetView(File, "CertificateFile", value); } }
+        public string CertificatePasswordView { get { return StoredPassword.Get(File, "CertificatePassword"); } set { StoredPassword.Set(this, File, "CertificatePassword", value, "CertificatePasswordView"); } }
     }
+
+    public class CertificateFileAtom : PropertyAtom { public CertificateFileAtom() : base("CertificateFileView", AtomControlKind.TextBox) { } }
+    public class CertificatePasswordAtom : PropertyAtom { public CertificatePasswordAtom() : base("CertificatePasswordView", AtomControlKind.Password) { } }
 }
