@@ -57,11 +57,6 @@ namespace NovaPDFUtils.NovaCustomControls
             NO = No
         }
 
-        public MessageBoxWindow()
-            : this(MessageType.Info, BoxType.OK)
-        {
-        }
-
         public MessageBoxWindow(MessageType messageType, BoxType boxType)
         {
             InitializeComponent();
