@@ -88,6 +88,13 @@ namespace FrontEnd.Tests.FaxClient
         }
 
         [Fact]
+        public void UnknownCompanyKey_IsRefused()
+        {
+            Session.AuthKey = Guid.NewGuid().ToString();
+            Assert.ThrowsAny<Exception>(() => Session.User());
+        }
+
+        [Fact]
         public async Task Users_AreListedCreatedAndUpdated_AndAUserWithoutRightsIsRefused()
         {
             UserResponse admin = Session.User();
@@ -106,21 +113,41 @@ namespace FrontEnd.Tests.FaxClient
             await Assert.ThrowsAsync<HttpRequestException>(() => UserLib.UpdateUser(created.ToRequest(Session.AuthKey, created.id)));
         }
 
-        [Fact]
-        public async Task EditedContact_IsSavedThroughTheUpdateOfItsKind()
+        [Theory]
+        [InlineData("User")]
+        [InlineData("Company")]
+        [InlineData("Department")]
+        public async Task Contact_OfEachKind_IsAddedListedEditedAndDeleted(string kind)
         {
-            // Contact.NewCompanyContact ends in a toast, a WPF call Mono cannot load, so its request is sent here as it sends it.
-            await Call(HttpMethod.Post, "Contacts/NewCompanyContact", Lib.ObjToHttp(new NewCompanyContactRequest { UserID = Session.UserID, AuthKey = Session.AuthKey, Name = "Bob", CompanyName = "Acme", FaxNumber = "+15550100" }));
-            CompanyContactResponse contact = (await Contact.GetAllCompanyContacts()).Single(c => c.Name == "Bob");
+            // Contact.New*Contact and Delete*Contact end or start in WPF calls (toast, confirmation)
+            // that Mono cannot load, so their requests are sent here as they send them.
+            NewUserContactRequest added = new NewUserContactRequest { UserID = Session.UserID, AuthKey = Session.AuthKey, Name = "Bob " + kind, CompanyName = "Acme", FaxNumber = "+15550100" };
+            await Call(HttpMethod.Post, "Contacts/New" + kind + "Contact", Lib.ObjToHttp(added));
+            UserContactResponse contact = (await List(kind)).Single(c => c.Name == added.Name);
 
-            // Built from the chosen contact as the main window's Edit handler builds it.
-            EditContactViewModel edit = new EditContactViewModel
+            EditContactViewModel edit = new EditContactViewModel();
+            // Built from the chosen contact as the main window's Edit handlers build it.
+            UpdateDepartmentContactRequest request = new UpdateDepartmentContactRequest
             {
-                CompanyReq = new UpdateCompanyContactRequest { ContactID = contact.id, Name = "Rob", CompanyName = contact.CompanyName, FaxNumber = contact.FaxNumber, CompanyID = contact.CompanyID, AuthKey = Session.AuthKey, UserID = Session.UserID }
+                ContactID = contact.id, Name = "Rob", CompanyName = contact.CompanyName, FaxNumber = contact.FaxNumber,
+                CompanyID = (contact as CompanyContactResponse)?.CompanyID ?? 0, DepartmentID = (contact as DepartmentContactResponse)?.DepartmentID ?? 0,
+                AuthKey = Session.AuthKey, UserID = Session.UserID
             };
-            await edit.Save();
+            if (kind == "Department")
+            {
+                // Contact.UpdateDepartmentContact ends in a toast as well.
+                await Call(HttpMethod.Post, "Contacts/UpdateDepartmentContact", Lib.ObjToHttp(request));
+            }
+            else
+            {
+                edit.UserReq = kind == "User" ? request : null;
+                edit.CompanyReq = kind == "Company" ? request : null;
+                await edit.Save();
+            }
+            Assert.Equal("Rob", (await List(kind)).Single(c => c.id == contact.id).Name);
 
-            Assert.Equal("Rob", (await Contact.GetAllCompanyContacts()).Single(c => c.id == contact.id).Name);
+            await Call(HttpMethod.Delete, "Contacts/Delete" + kind + "Contact?contactid=" + contact.id + "&userid=" + Session.UserID + "&authkey=" + Session.AuthKey, null);
+            Assert.DoesNotContain(await List(kind), c => c.id == contact.id);
         }
 
         [Fact]
@@ -143,6 +170,13 @@ namespace FrontEnd.Tests.FaxClient
 
             Assert.True(Fax.Send(pdf, new SendFaxRequest { ContactType = "user", ContactID = rita.id, UserID = Session.UserID, AuthKey = Session.AuthKey }));
             Assert.Equal(rita.id, (await Contact.GetRecentUserContacts()).First().id);
+        }
+
+        private static async Task<IEnumerable<UserContactResponse>> List(string kind)
+        {
+            return kind == "User" ? await Contact.GetAllUserContacts()
+                : kind == "Company" ? await Contact.GetAllCompanyContacts()
+                : await Contact.GetAllDepartmentContacts();
         }
 
         private static async Task Call(HttpMethod method, string route, HttpContent body)
