@@ -47,9 +47,6 @@ namespace ProfileManager
 
         public static bool VendorMode;
         public static bool IsOEMVersion;
-        public static bool IsSDKVersion;
-        public static bool Rebranded;
-        public static bool IsTrial;
         public static bool Remote;
         public static bool licenseFailed;
 
@@ -67,7 +64,6 @@ namespace ProfileManager
             _resources = new ResourceDictionary { Source = new Uri("pack://application:,,,/ProfileManager;component/resources.xaml") };
             Resources.MergedDictionaries.Add(_resources);
             UserPrefs = new UserPreferences();
-            IsTrial = UtilOps.GetKey(OEMID, "KTR", FileType.License, Remote ? FilesPath : null) == "1";
 
             // 2. the profile service, the components and their views, the licensed features
             NovaUtil novaUtil = NovaUtil.Instance;
@@ -82,6 +78,12 @@ namespace ProfileManager
             // 3. the window, and the page of each view
             MainWindow window = new MainWindow();
             MainWindow = window;
+            // admin (and vendor) mode only with the administrator's password; Exit ends the program
+            if (novaUtil.AdminMode && new PasswordWindow().ShowDialog() != true)
+            {
+                Shutdown();
+                return;
+            }
             ReadCustomization(window);
             try
             {
@@ -196,7 +198,7 @@ namespace ProfileManager
         }
 
         /// <summary>
-        /// The OEM's customization (edition, product name, rebranding), read as the About window
+        /// The OEM's customization (OEM edition, product name), read as the About window
         /// reads it; without it the defaults stay.
         /// </summary>
         private static void ReadCustomization(Window owner)
@@ -209,8 +211,6 @@ namespace ProfileManager
                 if (about.LoadData(true))
                 {
                     IsOEMVersion = about.IsOEMVersion;
-                    IsSDKVersion = about.IsSDKVersion;
-                    Rebranded = about.Rebranded;
                     ProductName = string.IsNullOrEmpty(about.ProductName) ? ProductName : about.ProductName;
                 }
                 about.Close();
