@@ -13,7 +13,7 @@ namespace CryptUtil
         public static LogServiceContractClient LogClient = null;
         private static int logLevel = -1;
 
-        public static void WriteLog(LogServiceContractClient LogClient, string file, int line, string level, string message)
+        public static void WriteLog(LogServiceContractClient LogClient, string file, int line, string level, string message, Assembly module = null)
         {
             if (LogClient != null)
             {
@@ -24,7 +24,7 @@ namespace CryptUtil
                         LogClient.LogEntry(new LogService.Entry()
                         {
                             ApplicationName = Process.GetCurrentProcess().ProcessName.Contains(".") ? Process.GetCurrentProcess().ProcessName.Substring(0, Process.GetCurrentProcess().ProcessName.LastIndexOf(".")) : Process.GetCurrentProcess().ProcessName,
-                            Module = Assembly.GetCallingAssembly().GetName().Name,
+                            Module = (module ?? Assembly.GetCallingAssembly()).GetName().Name,
                             File = file,
                             Line = line,
                             Level = level,

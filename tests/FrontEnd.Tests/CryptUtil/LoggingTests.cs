@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using CryptUtil;
 using CryptUtil.LogService;
 using Microsoft.Win32;
@@ -41,12 +40,14 @@ namespace FrontEnd.Tests.CryptUtilTests
         }
 
         [Fact]
-        public void EnabledLoggingSendsEntriesUpToTheLevel()
+        public void LoggingSendsEntriesUpToTheLevelOnlyWhenEnabled()
         {
-            SetLogKey(1, 1);
+            SetLogKey(0, 1);
             var client = Logging.TryInitializeLogging();
             Assert.NotNull(client);
+            Logging.WriteLog(client, "File.cs", 41, "ERROR", "not sent while disabled");
 
+            SetLogKey(1, 1);
             Logging.WriteLog(client, "File.cs", 42, "WARNING", "disk almost full");
             Logging.WriteLog(client, "File.cs", 43, "INFO", "not sent above level 1");
 
@@ -57,14 +58,6 @@ namespace FrontEnd.Tests.CryptUtilTests
             Assert.Equal("disk almost full", entry.Message);
             Assert.Equal("FrontEnd.Tests", entry.Module);
             Assert.True(entry.Timestamp > 0);
-        }
-
-        [Fact]
-        public void DisabledLoggingSendsNothing()
-        {
-            SetLogKey(0, 3);
-            Logging.WriteLog(Logging.TryInitializeLogging(), "File.cs", 1, "ERROR", "off");
-            Assert.Empty(service.Entries);
         }
 
         [Fact]
@@ -79,7 +72,7 @@ namespace FrontEnd.Tests.CryptUtilTests
             ServiceClient.Utils.WriteLog(monitor.LogModules, "Telemetry", monitor.IsEnabled, ServiceClient.Utils.LogClient, "C.cs", 7, "ERROR", "sent");
             ServiceClient.Utils.WriteLog(monitor.LogModules, "Ops", monitor.IsEnabled, ServiceClient.Utils.LogClient, "C.cs", 8, "ERROR", "not monitored");
 
-            Assert.Equal(new[] { "sent" }, service.Entries.Select(e => e.Message).ToArray());
+            Assert.Equal(new[] { "sent by FrontEnd.Tests" }, service.Entries.Select(e => e.Message + " by " + e.Module).ToArray());
         }
     }
 }
