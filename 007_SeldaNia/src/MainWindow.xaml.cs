@@ -89,7 +89,7 @@ namespace SeldaNia
             // Only administrators check for application updates
             if (Lib.IsAdmin())
             {
-                AutoUpdater.Start("https://fax.example/appcast/planetfax.xml");
+                AutoUpdater.Start(Properties.Settings.Default.UpdateAddr);
             }
 
             // Permissions only disable controls. Nothing here re-enables them, so this runs once

@@ -51,5 +51,14 @@ namespace SeldaNia.Properties {
                 return ((string)(this["ApiAddr"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://fax.example/appcast/planetfax.xml")]
+        public string UpdateAddr {
+            get {
+                return ((string)(this["UpdateAddr"]));
+            }
+        }
     }
 }
