@@ -25,7 +25,6 @@ namespace Stubs.ProfileService
             public readonly List<KeyValuePair<string, DateTime>> Telemetry = new List<KeyValuePair<string, DateTime>>();
             public string AdminPassword, ClientPath, UnblockingEndDate;
             public DateTime ManualActivationStart = DateTime.MinValue, ReactivationStart = DateTime.MinValue;
-            public ProxyData Proxy;
         }
 
         private static readonly int Major = typeof(ProfileServiceStandIn).Assembly.GetName().Version.Major;
@@ -86,19 +85,6 @@ namespace Stubs.ProfileService
             if (path != null && !stores.TryGetValue(path, out store) && create)
                 stores[path] = store = new Store();
             return store;
-        }
-
-        /// <summary>Proxy settings the service hands to callers (set by the host, as the installer would).</summary>
-        public void StoreProxySettings(string oemID, ProxyData proxy)
-        {
-            lock (stores)
-                Oem(oemID).Proxy = proxy;
-        }
-
-        public List<KeyValuePair<string, DateTime>> TelemetryData(string oemID)
-        {
-            lock (stores)
-                return new List<KeyValuePair<string, DateTime>>(Oem(oemID).Telemetry);
         }
 
         private static Collection<Preset> Select(Store store, Func<Preset, bool> filter)
@@ -278,10 +264,10 @@ namespace Stubs.ProfileService
             return string.Empty;
         }
 
+        /// <summary>No proxy is set: the programs reach the activation service directly.</summary>
         public ProxyData GetProxySettings(string oemID)
         {
-            lock (stores)
-                return Oem(oemID).Proxy;
+            return null;
         }
 
         #endregion
@@ -301,11 +287,13 @@ namespace Stubs.ProfileService
             return string.Empty;
         }
 
-        /// <summary>With no admin password set, every password passes.</summary>
+        /// <summary>An unset admin password is the empty one, as the programs send every password: its SHA-1 hash.</summary>
+        private static readonly string EmptyPassword = string.Concat(System.Security.Cryptography.SHA1.Create().ComputeHash(new byte[0]).Select(b => b.ToString("x2")));
+
         public bool CheckAdminPassword(string password, string oemID)
         {
             lock (stores)
-                return Oem(oemID).AdminPassword == null || Oem(oemID).AdminPassword == password;
+                return (Oem(oemID).AdminPassword ?? EmptyPassword) == password;
         }
 
         public string SetAdminPassword(PasswordPair passwords, string oemID)
@@ -313,7 +301,7 @@ namespace Stubs.ProfileService
             lock (stores)
             {
                 Store store = Oem(oemID);
-                if (passwords == null || (store.AdminPassword != null && store.AdminPassword != passwords.OldPassword))
+                if (passwords == null || (store.AdminPassword ?? EmptyPassword) != passwords.OldPassword)
                     return "The old password does not match";
                 store.AdminPassword = passwords.NewPassword;
                 return string.Empty;
@@ -622,7 +610,7 @@ namespace Stubs.ProfileService
                 return path == null ? "No path given" : SaveTree(AtPath(path, true), presetTree);
         }
 
-        /// <summary>Back to the factory state: only the vendor's presets and the links between them stay.</summary>
+        /// <summary>Back to the factory state: only the vendor's presets, the links between them and the admin password stay.</summary>
         public string ResetFactoryCustomPath(string path)
         {
             if (path == null)
@@ -635,7 +623,6 @@ namespace Stubs.ProfileService
                 store.Links.RemoveAll(l => !store.Presets.ContainsKey(l.ParentId) || !store.Presets.ContainsKey(l.ChildId));
                 store.Users.Clear();
                 store.Printers.Clear();
-                store.AdminPassword = null;
             }
             return string.Empty;
         }
