@@ -5,8 +5,8 @@ using System.Windows.Forms;
 namespace UpdateApplication
 {
     /// <summary>
-    /// A WebBrowser that also raises the browser's NavigateError event (the major upgrade page
-    /// uses it to keep a page that failed to load hidden).
+    /// A WebBrowser that also raises the browser's NavigateError event, which WebBrowser does not
+    /// expose (the major upgrade page notes with it that its page failed to load).
     /// </summary>
     public class WebBrowser2 : WebBrowser
     {
