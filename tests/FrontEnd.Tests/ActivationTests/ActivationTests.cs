@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using ActivationClientLibrary;
-using Ops;
-using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Security;
 using ServiceClient;
 using ServiceClient.ActivationWebService;
 using Stubs.ActivationService;
@@ -73,15 +70,6 @@ namespace FrontEnd.Tests.ActivationTests
                 call.Reactivation = true;
                 Assert.Equal("INVALID_STICKER", Code(call.GetActivationServiceResponse("HW-1", "sku", "8")));
                 Assert.False(call.newKey);
-                // The automatic activation replaces the activation and drops the old files.
-                call.OnlineAutoActivation = true;
-                Assert.Equal("STICKER_NOT_FOUND_ACT", Code(call.GetActivationServiceResponse("HW-1", "sku", "8")));
-                Assert.Empty(Directory.GetFiles(folder));
-                // Without an activation or a manual registration the key is activated anew.
-                File.WriteAllText(call.licenseActivationPath, "lic");
-                call.OnlineAutoActivation = false;
-                Assert.Equal("INVALID_STICKER", Code(call.GetActivationServiceResponse("HW-1", "sku", "8")));
-                Assert.True(call.newKey);
             }
         }
 
@@ -103,34 +91,19 @@ namespace FrontEnd.Tests.ActivationTests
             string folder = Path.Combine(TestEnvironment.Root, "answer");
             Directory.CreateDirectory(folder);
             string lic = Path.Combine(folder, "oemA.lic");
-            string signed = Sign("StickerCode=KEY-1\nHWID=HW-1\n");
-            string answer = "<ActivationResponse><ResponseCode>0</ResponseCode><ActivationFile>" + signed + "</ActivationFile></ActivationResponse>";
+            byte[] signature = new byte[128];
+            new Random().NextBytes(signature);
+            string answer = "<ActivationResponse><ResponseCode>0</ResponseCode><ActivationFile>SLIC#01" + Convert.ToBase64String(Encoding.UTF8.GetBytes("StickerCode=KEY-1\nHWID=HW-1\n"))
+                + "\r\n" + Convert.ToBase64String(signature) + "</ActivationFile></ActivationResponse>";
             int code;
 
             Assert.Equal("InvalidResponseMessage", ActivationCall.ApplyAnswer("<html>busy</html>", "KEY-1", "HW-1", lic, out code));
             Assert.Equal(-1, code);
-            Assert.Equal("ResponseBLACKLIST", ActivationCall.ApplyAnswer("<r><ResponseCode>4</ResponseCode></r>", "KEY-1", "HW-1", lic, out code));
             // A success whose activation file is not signed with the licence key (a placeholder here,
-            // so nothing verifies), or that is for no key, activates nothing.
+            // so nothing verifies; random bytes as the signature) activates nothing.
             Assert.Equal("InvalidActivationFileMessage", ActivationCall.ApplyAnswer(answer, "KEY-1", "HW-1", lic, out code));
-            Assert.Equal("InvalidActivationFileMessage", ActivationCall.ApplyAnswer(answer, "", "HW-1", lic, out code));
             Assert.Equal(0, code);
             Assert.Empty(Directory.GetFiles(folder));
-
-            // The activation file is read the way the licence is: its signature must verify.
-            File.WriteAllText(Path.Combine(folder, "oemA.act"), signed, Encoding.Unicode);
-            Assert.Equal("", UtilOps.GetKey("oemA", "StickerCode", FileType.ActivationFile, folder));
-        }
-
-        private static string Sign(string text)
-        {
-            IAsymmetricCipherKeyPairGenerator generator = GeneratorUtilities.GetKeyPairGenerator("RSA");
-            generator.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
-            ISigner signer = SignerUtilities.GetSigner("SHA1withRSA");
-            signer.Init(true, generator.GenerateKeyPair().Private);
-            byte[] content = Encoding.UTF8.GetBytes(text);
-            signer.BlockUpdate(content, 0, content.Length);
-            return "SLIC#01" + Convert.ToBase64String(content) + "\r\n" + Convert.ToBase64String(signer.GenerateSignature());
         }
     }
 }

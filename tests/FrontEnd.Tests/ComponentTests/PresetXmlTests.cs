@@ -70,15 +70,16 @@ namespace FrontEnd.Tests.ComponentTests
             Assert.Equal(PromptSaveDialogTypes.NoDialog, ((SaveOptionsPreset)Preset.Deserialize(xml, typeof(SaveOptionsPreset))).PromptSaveType);
         }
 
-        /// <summary>The reads and writes of 006_NovaPlugin/src/NovaPlugin.cs ComputeLayoutValues on a layout the profile manager made.</summary>
+        /// <summary>
+        /// The reads and writes of 006_NovaPlugin/src/NovaPlugin.cs on presets the profile manager made:
+        /// ComputeLayoutValues on a layout, GetPreview and ScaleLayout on the object presets.
+        /// </summary>
         [Fact]
-        public void LayoutXmlHasWhatTheLayoutPluginReadsAndTakesWhatItWrites()
+        public void PresetXmlHasWhatThePluginsReadAndTakesWhatTheyWrite()
         {
             LayoutsPreset layout = New<LayoutsPreset>(p => { p.Rotation = Math.PI / 2; p.ZIndex = 10; });
             layout.RightAnchor.Offset = 5000;
-            XmlDocument xd = new XmlDocument();
-            xd.LoadXml(layout.Serialize());
-            XmlNode presetNode = xd.SelectSingleNode("LayoutsPreset");
+            XmlElement presetNode = XmlRoot(layout.Serialize());
 
             Assert.Equal(Math.PI / 2, Convert.ToDouble(presetNode["Rotation"].InnerText, System.Globalization.CultureInfo.InvariantCulture));
             foreach (string anchor in new[] { "LeftAnchor", "RightAnchor", "TopAnchor", "BottomAnchor", "HorizontalAnchor", "VerticalAnchor" })
@@ -93,51 +94,42 @@ namespace FrontEnd.Tests.ComponentTests
             Convert.ToBoolean(presetNode["WidthHeightSet"].InnerText);
             Assert.True(Convert.ToBoolean(presetNode["UseAspectRatio"].InnerText));
             Assert.False(Convert.ToBoolean(presetNode["AllowStretching"].InnerText));
-            Assert.Equal("210000", presetNode.SelectSingleNode("FormWidth").InnerText);
-            Assert.Equal("297000", presetNode.SelectSingleNode("FormHeight").InnerText);
-            Assert.Equal("millimeter", presetNode.SelectSingleNode("Unit").InnerText.Trim().ToLower());
+            Assert.Equal("210000", presetNode["FormWidth"].InnerText);
+            Assert.Equal("297000", presetNode["FormHeight"].InnerText);
+            Assert.Equal("millimeter", presetNode["Unit"].InnerText.Trim().ToLower());
             foreach (string name in new[] { "Width", "Height", "OriginalWidth", "OriginalHeight", "BoundingWidth", "BoundingHeight", "InitialFormWidth", "InitialFormHeight", "XStretching", "YStretching", "RotationXStretching", "RotationYStretching", "InitialBoundingWidth", "InitialBoundingHeight", "TempInitialBoundingWidth", "TempInitialBoundingHeight" })
             {
-                Assert.NotNull(presetNode.SelectSingleNode(name));
+                Assert.NotNull(presetNode[name]);
             }
-            Assert.Equal(6, presetNode.SelectSingleNode("ScaleValues").SelectNodes("double").Count);
+            Assert.Equal(6, presetNode["ScaleValues"].SelectNodes("double").Count);
 
             // the plug-in's writes: stretching as fractions, the matrix emptied and refilled
-            presetNode.SelectSingleNode("XStretching").InnerText = "0.8524";
-            presetNode.SelectSingleNode("AllowStretching").InnerText = "true";
-            presetNode.SelectSingleNode("ScaleValues").RemoveAll();
+            presetNode["XStretching"].InnerText = "0.8524";
+            presetNode["AllowStretching"].InnerText = "true";
+            presetNode["ScaleValues"].RemoveAll();
             foreach (string value in new[] { "0", "1", "-1", "0", "37.7953", "75.5906" })
             {
-                XmlElement ch = xd.CreateElement("double");
-                ch.InnerText = value;
-                presetNode.SelectSingleNode("ScaleValues").AppendChild(ch);
+                presetNode["ScaleValues"].AppendChild(presetNode.OwnerDocument.CreateElement("double")).InnerText = value;
             }
-            LayoutsPreset back = (LayoutsPreset)Preset.Deserialize(xd.OuterXml, typeof(LayoutsPreset));
+            LayoutsPreset back = (LayoutsPreset)Preset.Deserialize(presetNode.OuterXml, typeof(LayoutsPreset));
             Assert.Equal(0.8524, back.XStretching);
             Assert.True(back.AllowStretching);
             Assert.Equal(new[] { 0, 1, -1, 0, 37.7953, 75.5906 }, back.ScaleValues);
             Assert.Equal(10, back.ZIndex);
-        }
 
-        /// <summary>The elements the layout plug-in reads from the object presets (NovaPlugin.GetPreview, ScaleLayout) and writes into a text watermark.</summary>
-        [Fact]
-        public void WatermarkXmlHasWhatThePluginsReadAndWrite()
-        {
-            XmlDocument xd = new XmlDocument();
-            xd.LoadXml(New<TextWatermarksPreset>(p => p.WatermarkText = "Draft").Serialize());
-            XmlNode watermarkNode = xd.SelectSingleNode("TextWatermarksPreset");
+            // the object presets: what the preview reads, and the text measures written into a text watermark
+            XmlElement watermarkNode = XmlRoot(New<TextWatermarksPreset>(p => p.WatermarkText = "Draft").Serialize());
             foreach (string name in new[] { "Color", "FontName", "FontSize", "WatermarkText", "Bold", "Italic", "Outline", "Underline", "Opacity" })
             {
                 Assert.NotNull(watermarkNode[name]);
             }
-            watermarkNode.SelectSingleNode("TextCorrection").InnerText = "1.5";
-            watermarkNode.SelectSingleNode("UnderlinePosition").InnerText = "-2";
-            watermarkNode.SelectSingleNode("UnderlineThickness").InnerText = "0.75";
-            TextWatermarksPreset text = (TextWatermarksPreset)Preset.Deserialize(xd.OuterXml, typeof(TextWatermarksPreset));
+            watermarkNode["TextCorrection"].InnerText = "1.5";
+            watermarkNode["UnderlinePosition"].InnerText = "-2";
+            watermarkNode["UnderlineThickness"].InnerText = "0.75";
+            TextWatermarksPreset text = (TextWatermarksPreset)Preset.Deserialize(watermarkNode.OuterXml, typeof(TextWatermarksPreset));
             Assert.Equal(new[] { 1.5, -2, 0.75 }, new[] { text.TextCorrection, text.UnderlinePosition, text.UnderlineThickness });
 
-            XmlDocument image = new XmlDocument();
-            image.LoadXml(New<ImageWatermarksPreset>(p => p.ImageFile = @"C:\logo.png").Serialize());
+            XmlElement image = XmlRoot(New<ImageWatermarksPreset>(p => p.ImageFile = @"C:\logo.png").Serialize());
             Assert.Equal("Local", image.GetElementsByTagName("Location")[0].InnerText);
             Assert.Equal(@"C:\logo.png", image.GetElementsByTagName("ImageFile")[0].InnerText);
             Assert.NotNull(image.GetElementsByTagName("UserName")[0]);

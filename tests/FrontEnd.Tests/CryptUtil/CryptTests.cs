@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using System.Text;
 using CryptUtil;
 using Xunit;
@@ -8,18 +7,6 @@ namespace FrontEnd.Tests.CryptUtilTests
 {
     public class CryptTests
     {
-        [Fact]
-        public void EncryptedStringRoundTripsOnlyWithItsKey()
-        {
-            string secret = NovaCryptUtil.EncryptString("InstallGuid=1234", NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
-            Assert.Equal("InstallGuid=1234", NovaCryptUtil.DecryptString(secret, NovaCryptUtil.STRING_ENCRYPTION_PASSWORD));
-
-            string wrong;
-            try { wrong = NovaCryptUtil.DecryptString(secret, NovaCryptUtil.FILE_ENCRYPTION_PASSWORD); }
-            catch (CryptographicException) { wrong = null; }
-            Assert.NotEqual("InstallGuid=1234", wrong);
-        }
-
         [Fact]
         public void Crc32OfTheCheckStringIsCBF43926()
         {

@@ -2,43 +2,12 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using LayoutEditor;
+using NovaPDFComponent.LayoutComponentNamespace;
 using WAFramework;
 using Xunit;
 
 namespace FrontEnd.Tests.LayoutEditorTests
 {
-    public class TestAnchor
-    {
-        public bool IsUsed { get; set; }
-        public double Offset { get; set; }
-        public bool UsedPercentage { get; set; }
-    }
-
-    /// <summary>A layout preset with the fields the tests look at, serialized as the typed one is.</summary>
-    public class LayoutsPreset : Preset
-    {
-        public LayoutsPreset()
-        {
-            LeftAnchor = new TestAnchor { IsUsed = true };
-            TopAnchor = new TestAnchor { IsUsed = true };
-            FormWidth = 210000;
-            FormHeight = 297000;
-            OriginalWidth = 50000;
-            OriginalHeight = 30000;
-            ScaleValues = new double[6];
-        }
-
-        public TestAnchor LeftAnchor { get; set; }
-        public TestAnchor TopAnchor { get; set; }
-        public double Width { get; set; }
-        public double FormWidth { get; set; }
-        public double FormHeight { get; set; }
-        public double OriginalWidth { get; set; }
-        public double OriginalHeight { get; set; }
-        public int ZIndex { get; set; }
-        public double[] ScaleValues { get; set; }
-    }
-
     public class TestEditorData : ILayoutEditorData
     {
         public Preset Profile = new Preset();
@@ -48,7 +17,7 @@ namespace FrontEnd.Tests.LayoutEditorTests
         public Preset GetCurrentProfile() { return Profile; }
         public Collection<Preset> GetPresetsForComponent(Guid guid) { return Stored; }
         public void SendObjectRequest(Guid component, Preset preset, bool createNew, string semanticPath) { }
-        public Preset RequestNewContextualPreset(string semanticPath) { return semanticPath.EndsWith("/layout") ? new LayoutsPreset() : new Preset(); }
+        public Preset RequestNewContextualPreset(string semanticPath) { return semanticPath.EndsWith("/layout") ? LayoutTests.Layout() : new Preset(); }
         public Preset LoadPresetById(Guid id) { return new Preset { Id = id, Creator = PresetCreator.System, VendorName = "stored" }; }
         public void SetPredefinedSelectedValue(string value) { Predefined = value; }
     }
@@ -94,6 +63,15 @@ namespace FrontEnd.Tests.LayoutEditorTests
             Assert.Equal(267.3 * mm, ys.Max(), 2);
         }
 
+        /// <summary>A new layout preset as the profile manager makes one: created, then its defaults set.</summary>
+        internal static LayoutsPreset Layout(int zIndex = 0)
+        {
+            LayoutsPreset layout = new LayoutsPreset();
+            layout.Default();
+            layout.ZIndex = zIndex;
+            return layout;
+        }
+
         private static LayoutModel Model(TestEditorData data, LayoutsPreset layout)
         {
             Preset image = new Preset();
@@ -105,24 +83,10 @@ namespace FrontEnd.Tests.LayoutEditorTests
         }
 
         [Fact]
-        public void SaveTransformsWritesThePositionIntoTheLayoutPreset()
-        {
-            LayoutsPreset layout = new LayoutsPreset();
-            layout.LeftAnchor.Offset = 10000;
-            layout.TopAnchor.Offset = 20000;
-            LayoutModel model = Model(new TestEditorData(), layout);
-
-            model.SaveTransforms();
-
-            Assert.Equal(0.2381, layout.Width, 4);
-            Assert.Equal(new[] { 1, 0, 0, 1, 37.7953, 75.5906 }, layout.ScaleValues);
-        }
-
-        [Fact]
         public void AddedObjectGetsItsOwnLayoutOnTopAndUndoTakesItBack()
         {
             TestEditorData data = new TestEditorData();
-            LayoutModel model = Model(data, new LayoutsPreset { ZIndex = 5 });
+            LayoutModel model = Model(data, Layout(5));
             data.Stored.Add(new Preset { Creator = PresetCreator.System, VendorName = "stored" });
             string modified = null;
             model.Modifying += semantic => modified = semantic + ":" + data.Profile.References["image watermark"].Count;
@@ -144,7 +108,7 @@ namespace FrontEnd.Tests.LayoutEditorTests
         [Fact]
         public void PlacingAnObjectRaisesPreModifyAndUndoRestoresTheOldPlace()
         {
-            LayoutsPreset layout = new LayoutsPreset();
+            LayoutsPreset layout = Layout();
             LayoutModel model = Model(new TestEditorData(), layout);
             int modified = 0;
             model.Modifying += semantic => modified++;

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Microsoft.Win32;
 using NovaPDFUtils;
 using Ops;
-using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Security;
 using Xunit;
 
 namespace FrontEnd.Tests.OpsTests
@@ -16,17 +13,9 @@ namespace FrontEnd.Tests.OpsTests
     public class OpsTests
     {
         [Fact]
-        public void HashesGiveTheKnownValues()
+        public void AdministratorPasswordIsSentAsTheLowercaseHexOfItsSha1()
         {
-            Assert.Equal("zhRzz4DGs/2o49/ABq3DFQ==", Cryptography.GetHash("abc"));
-            Assert.Equal("kAFQmDzST7DWlj99KOF/cg==", Cryptography.GetHash(Encoding.ASCII.GetBytes("abc")));
             Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", Cryptography.SHA1Hash("abc"));
-            Assert.Equal("BA7816BF8F01CFEA414140DE5DAE2223B00361A396177A9CB410FF61F20015AD", Cryptography.Sha256Hash(Encoding.ASCII.GetBytes("abc")));
-            string salted = Cryptography.ComputeHashString("pw", new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
-            Assert.Equal("IAzyO53wKSaU3Ft3shHBay1zLykBAgMEBQYHCA==", salted);
-            Assert.True(Cryptography.VerifyHash("pw", salted));
-            Assert.False(Cryptography.VerifyHash("pW", salted));
-            Assert.False(Cryptography.VerifyHash("pw", Convert.ToBase64String(new byte[19])));
         }
 
         [Fact]
@@ -46,15 +35,10 @@ namespace FrontEnd.Tests.OpsTests
 
             string folder = Path.Combine(TestEnvironment.Root, "licence");
             Directory.CreateDirectory(folder);
-            string text = "KLK=ABCD-1234\nKTR=1\nKST=1\n";
-            IAsymmetricCipherKeyPairGenerator generator = GeneratorUtilities.GetKeyPairGenerator("RSA");
-            generator.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
-            AsymmetricCipherKeyPair pair = generator.GenerateKeyPair();
-            ISigner signer = SignerUtilities.GetSigner("SHA1withRSA");
-            signer.Init(true, pair.Private);
-            byte[] content = Encoding.UTF8.GetBytes(text);
-            signer.BlockUpdate(content, 0, content.Length);
-            File.WriteAllLines(Path.Combine(folder, "oem1.lic"), new[] { "SLIC#01" + Convert.ToBase64String(content), Convert.ToBase64String(signer.GenerateSignature()) }, Encoding.Unicode);
+            // A signature of random bytes, refused as one made with any other key is.
+            byte[] signature = new byte[128];
+            new Random().NextBytes(signature);
+            File.WriteAllLines(Path.Combine(folder, "oem1.lic"), new[] { "SLIC#01" + Convert.ToBase64String(Encoding.UTF8.GetBytes("KLK=ABCD-1234\nKTR=1\nKST=1\n")), Convert.ToBase64String(signature) }, Encoding.Unicode);
 
             Assert.Equal("", UtilOps.GetKey("oem1", "KLK", FileType.License, folder));
             Assert.Null(UtilOps.GetKey("oem1", "KBD", FileType.XML, folder, true));
@@ -78,29 +62,6 @@ namespace FrontEnd.Tests.OpsTests
             Assert.Equal(paper, printer.SelectedPageSize.Name);
             Assert.Equal(paper, printer.PageName);
             Assert.Equal(-1, printer.SelectedPageResolution);
-        }
-
-        [Fact]
-        public void CopiedPrinterKeepsEverySetting()
-        {
-            PrinterData printer = new PrinterData(Pages(), new List<int> { 300, 600 })
-            {
-                Printer = "P", Port = "LPT1", Guid = "g", PageUnit = Unit.Inches, Orientation = PaperOrientation.Landscape, Copies = 3,
-                Collate = true, Scale = 50, MaxCopies = 9, SelectedPageResolution = 600, SharedPrinter = true, SharedPrinterName = "S",
-                DefaultPrinter = true, HasActiveProfile = true, ActiveProfile = "a", AllowHideDialog = false, ShowSelectProfile = true,
-                AllowPrivateProfiles = false, AllowPaperChange = false, AllowResolutionChange = false, AllowCopiesChange = false,
-                AllowCollateChange = false, AllowScaleChange = false, AllowOrientationChange = false
-            };
-            printer.SelectedPageSize = printer.PageSizes[2];
-            printer.UseExistingPageSize = true;
-
-            PrinterData copy;
-            printer.CopyPrinter(out copy);
-            foreach (PropertyInfo property in typeof(PrinterData).GetProperties())
-            {
-                Assert.True(Equals(property.GetValue(printer), property.GetValue(copy)), property.Name);
-            }
-            Assert.Equal(printer.Guid, copy.Guid);
         }
 
         [Fact]

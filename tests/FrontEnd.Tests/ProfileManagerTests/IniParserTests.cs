@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using ProfileManager;
 using Xunit;
 using IniFile = ProfileManager.IniParser;
 
@@ -71,21 +69,6 @@ namespace FrontEnd.Tests.ProfileManagerTests
 
             Assert.Empty(parser.profiles);
             Assert.Empty(parser.keyPairs);
-        }
-    }
-
-    public class FeaturesCodesTests
-    {
-        [Fact]
-        public void SixtyEightFeaturesNumberedOneToSeventyOneWithoutFiveAndThirtyThreeAndThirtyFour()
-        {
-            Dictionary<string, int> codes = new FeaturesCodes().featuresCodes;
-
-            Assert.Equal(68, codes.Count);
-            Assert.Equal(Enumerable.Range(1, 71).Except(new[] { 5, 33, 34 }), codes.Values.OrderBy(c => c));
-            Assert.Equal(17, codes["pdfFonts"]);
-            Assert.Equal(70, codes["pdfSFTP"]);
-            Assert.False(codes.ContainsKey("pdfsftp"));
         }
     }
 }

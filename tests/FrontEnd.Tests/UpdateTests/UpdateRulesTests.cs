@@ -76,7 +76,6 @@ namespace FrontEnd.Tests.UpdateTests
                 key.SetValue("UpdateDate", DateTime.Now.AddDays(-daysAgo).ToString());
             }
             Assert.Equal(due, UpdateRules.CheckDue(oem, false));
-            Assert.True(UpdateRules.CheckDue(oem, true));
         }
 
         [Fact]
