@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Microsoft.Win32;
 using NovaPDFUtils;
 using Ops;
@@ -73,6 +75,34 @@ namespace FrontEnd.Tests.OpsTests
             Assert.True(new SingleClient(name).existingClient);
             Assert.False(new SingleClient(name + "2").existingClient);
             first.releaseMutex();
+        }
+
+        [Fact]
+        public void ToolsPanelStartsEachProgramWithItsSwitchesAndTheUpdaterWithoutAPort()
+        {
+            // The install folder holds, in the programs' places, scripts that write down how they were started.
+            string folder = Directory.CreateDirectory(Path.Combine(TestEnvironment.Root, "install")).FullName, log = Path.Combine(folder, "started.txt");
+            string[] programs = { "PrinterManager.exe", "ActivationClient.exe", "UpdateApplication.exe" };
+            foreach (string program in programs)
+            {
+                File.WriteAllText(Path.Combine(folder, program), "#!/bin/sh\necho \"${0##*/} $*\" >> " + log + "\n");
+            }
+            Process.Start(new ProcessStartInfo("chmod", "+x " + string.Join(" ", programs)) { WorkingDirectory = folder, UseShellExecute = false }).WaitForExit();
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Prilaria\novaPDF " + new Version(UtilOps.GetProductVersion()).Major))
+            {
+                key.SetValue("DriverPath", folder);
+                key.SetValue("ServicePort", 8090);
+            }
+
+            UtilOps.StartApplication("oem1", "PrinterManager", 3);
+            UtilOps.StartApplication("oem1", "ActivationClient", -1);
+            UtilOps.StartApplication("oem1", Constants.UPDATEAPPLICATION_APP, -1, "/force", false, true);
+
+            for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 3); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal(new[] { "ActivationClient.exe /oem=oem1 /port=8090", "PrinterManager.exe /oem=oem1 /port=8090 /tab=3", "UpdateApplication.exe /oem=oem1 /force" }, File.ReadAllLines(log).OrderBy(l => l));
         }
 
         private static List<NovaUtil.PageSize> Pages()
