@@ -12,7 +12,7 @@ namespace NovaPDFUtils.NovaCustomControls
     /// either: the buttons come from BoxType (OK, OKCancel, YesNo, SaveDiscardCancel) or else from
     /// MessageType (OK, YesNo, YesNoCancel), OK when neither names any; the icon comes from
     /// MessageType (Question, Error, Info, Warning) or else from BoxType (WarningBox, Error).
-    /// Result is the button pressed (Save gives OK; closing the window gives Cancel).
+    /// Result is the button pressed (Save gives OK; closing the window gives Cancel); ShowDialog gives true for OK and Yes only.
     /// </summary>
     public partial class MessageBoxWindow : Window
     {
@@ -144,7 +144,7 @@ namespace NovaPDFUtils.NovaCustomControls
             Result = result;
             try
             {
-                DialogResult = result != ActualResult.Cancel;
+                DialogResult = result == ActualResult.OK || result == ActualResult.Yes;
             }
             catch (InvalidOperationException)
             {
