@@ -96,13 +96,28 @@ namespace LayoutEditor
                     RefreshIfStale();
                 }
             };
+            // the page's profile component: each profile it loads (selection, Cancel, Save) is followed while the page shows
+            DataContextChanged += (s, e) =>
+            {
+                if (e.NewValue is Component)
+                {
+                    ((Component)e.NewValue).PropertyChanged += (o, a) =>
+                    {
+                        if (IsVisible)
+                        {
+                            RefreshIfStale();
+                        }
+                    };
+                }
+            };
         }
 
-        /// <summary>Reads the objects again when the page now shows another profile than the one read.</summary>
+        /// <summary>Reads the objects again, and drops the undo history, when the page now shows another profile than the one read.</summary>
         private void RefreshIfStale()
         {
             if (LayoutEditorData != null && LayoutEditorData.GetCurrentProfile() != _model.Profile)
             {
+                ActionsCleaner.ClearActions();
                 Refresh();
             }
         }

@@ -528,6 +528,7 @@ namespace ProfileManager.Pages
             try
             {
                 LayoutEditor.LayoutEditorData = this;
+                LayoutEditor.DataContext = RootComponent;
                 LayoutEditor.MaxActionCount = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["MaxActionsCount"]);
                 ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "ApplyComponent: after setting layout editor data");
             }
