@@ -54,6 +54,16 @@ namespace NovaPDFComponent.NovaProfileComponentNamespace
         public bool EnableSendEmailsView { get { return GetView<bool>("EnableSendEmails"); } set { SetView("EnableSendEmails", value); } }
     }
 
+    public class PDFVersionAtom : ValueAtom
+    {
+        public PDFVersionAtom() : base("PDFVersionView", AtomControlKind.ComboBox) { }
+    }
+
+    public class PDFARGBAtom : ValueAtom
+    {
+        public PDFARGBAtom() : base("PDFARGBView", AtomControlKind.CheckBox) { }
+    }
+
     public class EnableMergeAtom : ValueAtom
     {
         public EnableMergeAtom() : base("EnableMergeView", AtomControlKind.CheckBox) { }
