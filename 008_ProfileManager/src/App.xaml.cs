@@ -113,6 +113,10 @@ namespace ProfileManager
                 {
                     page.ShowAdminTools();
                 }
+                if (VendorMode)
+                {
+                    page.ShowAdminDefault();
+                }
             }
 
             // 5. the components reach the window through the global values
