@@ -118,4 +118,23 @@ namespace ProfileManager
             throw new NotSupportedException();
         }
     }
+
+    /// <summary>
+    /// The name the list shows: a vendor preset named by a string key (the built-in defaults of
+    /// NovaUtil.NewDefault) shows the string, as NovaWork.SetPreset does; in vendor mode the key.
+    /// </summary>
+    public class PresetNameConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            Preset preset = value as Preset;
+            string name = preset == null || preset.Metadata == null ? null : preset.Metadata.Name;
+            return name != null && !App.VendorMode && preset.Creator == PresetCreator.Vendor && App._resources.Contains(name) ? App._resources[name] : name;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
 }
