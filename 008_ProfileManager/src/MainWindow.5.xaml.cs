@@ -473,7 +473,7 @@ namespace ProfileManager
         void Window_Closing(object sender, CancelEventArgs e)
         {
             bool canSave = true;
-            if (PresetListBox.SelectedItem != null)
+            if (PresetListBox.SelectedItem != null && SaveButton.IsEnabled)
             {
                 canSave = ValidateSavePreset(NovaUtil.Instance.Views[(PresetListBox.SelectedItem as Preset).Component].GuiHandler.RootComponent);
             }
