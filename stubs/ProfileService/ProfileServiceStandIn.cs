@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using Microsoft.Win32;
@@ -68,10 +69,14 @@ namespace Stubs.ProfileService
 
         #region Stores
 
-        /// <summary>The OEM's own database, at the path the suite gives it (008's export reads it by path).</summary>
+        /// <summary>The OEM's own database, at the path the suite gives it; its file is made (empty) when missing, as 008's export checks it.</summary>
         private Store Oem(string oemID)
         {
-            return AtPath(OemPath(oemID), true);
+            string path = OemPath(oemID);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (!File.Exists(path))
+                File.Create(path).Close();
+            return AtPath(path, true);
         }
 
         private static string OemPath(string oemID)
@@ -134,9 +139,10 @@ namespace Stubs.ProfileService
         /// <summary>
         /// Stores a tree: its user (matched by name and domain), its presets owned by that user, and its links,
         /// which replace the links saved before in the tree of its first preset. With keepOwners a preset
-        /// already stored keeps its owner (a profile that uses another user's public preset).
+        /// already stored keeps its owner (a profile that uses another user's public preset); the vendor's
+        /// presets get the user only with ownVendors (a database at a path keeps whom each was saved with).
         /// </summary>
-        private static string SaveTree(Store store, PresetTreeData tree, bool keepOwners = false)
+        private static string SaveTree(Store store, PresetTreeData tree, bool keepOwners = false, bool ownVendors = false)
         {
             if (tree == null || tree.Presets == null || tree.Presets.Count == 0)
                 return "No preset tree given";
@@ -148,7 +154,7 @@ namespace Stubs.ProfileService
                 Preset stored;
                 if (keepOwners && store.Presets.TryGetValue(preset.Id, out stored) && stored.Owner != Guid.Empty)
                     preset.Owner = stored.Owner;
-                else if (user != null && !preset.IsVendor)
+                else if (user != null && (ownVendors || !preset.IsVendor))
                     preset.Owner = user.Id;
                 store.Presets[preset.Id] = preset;
             }
@@ -619,7 +625,7 @@ namespace Stubs.ProfileService
         public string SavePresetTreeCustomPath(PresetTreeData presetTree, string path)
         {
             lock (stores)
-                return path == null ? "No path given" : SaveTree(AtPath(path, true), presetTree);
+                return path == null ? "No path given" : SaveTree(AtPath(path, true), presetTree, false, true);
         }
 
         /// <summary>Back to the factory state: only the vendor's presets and the links between them stay.</summary>
