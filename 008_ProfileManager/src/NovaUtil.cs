@@ -603,7 +603,7 @@ namespace ProfileManager
             return preset;
         }
 
-        /// <summary>Makes a loaded preset a new one of this user: new ids for it and for the temporary sub-presets only it holds.</summary>
+        /// <summary>Makes a loaded preset a new one of this user: new ids for it and for the temporary sub-presets only it holds, which take its privacy.</summary>
         private Preset MakeNew(Preset preset)
         {
             PresetCreator creator = VendorMode ? PresetCreator.Vendor : AdminMode ? PresetCreator.Administrator : PresetCreator.User;
@@ -624,6 +624,7 @@ namespace ProfileManager
                 {
                     child.Id = Guid.NewGuid();
                     child.Creator = creator;
+                    child.IsPrivate = preset.IsPrivate;
                     RenewTemporary(child, creator);
                 }
             }

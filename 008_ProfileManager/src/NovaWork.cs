@@ -676,6 +676,7 @@ namespace ProfileManager
                     }
                     newPreset.IsDefault = false;
                     newPreset.IsTemporary = true;
+                    newPreset.IsPrivate = NovaStateMachine.Instance.CurrentState.View.GuiHandler.RootComponent.CurrentPreset.IsPrivate;
                     newPreset.CopyReferences(oldCurrentPreset.References);
                     //Assign as current
                     RootComponent.Presets.Add(newPreset);
