@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml;
 using Microsoft.Win32;
 using Ops;
@@ -535,8 +537,9 @@ namespace ProfileManager
             {
                 return null;
             }
-            Preset preset = Instance.NewDefault(entry);
-            Instance.SavePreset(preset, true);
+            Preset preset = Instance.NewDefault(entry, entry.Semantic);
+            // a fixed save date too, so an import finds it unchanged in every OEM's database
+            Instance.SavePresetOldDateTime(preset, null, null, true, new DateTime(2000, 1, 1));
             return preset;
         }
 
@@ -576,7 +579,7 @@ namespace ProfileManager
         /// The vendor's default of a component, with a default below it for each child semantic; named by the
         /// string key of its kind (NovaProfile, SaveOptions...), which the screens translate as for every vendor preset.
         /// </summary>
-        private Preset NewDefault(Entry entry)
+        private Preset NewDefault(Entry entry, string semanticPath)
         {
             Preset preset = (Preset)Activator.CreateInstance(entry.PresetType);
             preset.Default();
@@ -585,6 +588,8 @@ namespace ProfileManager
             preset.Creator = PresetCreator.Vendor;
             preset.IsDefault = true;
             preset.IsRoot = entry.Guid == ProfileComponent;
+            // the same id in every OEM's database, as the installed vendor presets have
+            preset.Id = new Guid(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(semanticPath)));
             foreach (string semantic in ChildSemantics(entry.Semantic, false))
             {
                 Entry child = EntryOf(semantic);
@@ -592,7 +597,7 @@ namespace ProfileManager
                 {
                     continue;
                 }
-                Preset childPreset = child.TabIndex < 0 ? NewDefault(child) : GetDefaultPresetByComponent(child.Guid);
+                Preset childPreset = child.TabIndex < 0 ? NewDefault(child, semanticPath + "/" + semantic) : GetDefaultPresetByComponent(child.Guid);
                 if (child.TabIndex < 0)
                 {
                     childPreset.IsDefault = false;
