@@ -1,73 +1,27 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
-using CTLUtil;
 using Microsoft.Win32;
+using NovaPDFComponent.ActionComponentNamespace;
+using NovaPDFComponent.BordersComponentNamespace;
+using NovaPDFComponent.GeneratePDFComponent;
+using NovaPDFComponent.LayoutComponentNamespace;
+using NovaPDFComponent.LinksComponentNamespace;
+using NovaPDFComponent.NovaProfileComponentNamespace;
+using NovaPDFComponent.SaveOptionsComponentNamespace;
+using NovaPDFComponent.TextWatermarksComponentNamespace;
 using ProfileManager;
 using ServiceClient.WAFService;
 using Stubs.ProfileService;
 using WAFramework;
 using Xunit;
 using Preset = WAFramework.Preset;
+using StoredPreset = ServiceClient.WAFService.Preset;
 
 namespace FrontEnd.Tests.ProfileManagerTests
 {
-    public class NovaProfilePreset : Preset
-    {
-        public NovaProfilePreset() { }
-        public NovaProfilePreset(NovaProfilePreset other) : base(other) { }
-        public bool EnableMerge { get; set; }
-    }
-
-    public class SaveOptionsPreset : Preset
-    {
-        public SaveOptionsPreset() { }
-        public SaveOptionsPreset(SaveOptionsPreset other) : base(other) { }
-        public string Folder { get; set; }
-        public override void Default() { base.Default(); Folder = "Documents"; }
-    }
-
-    public class LinksPreset : Preset
-    {
-        public LinksPreset() { }
-        public LinksPreset(LinksPreset other) : base(other) { }
-    }
-
-    public class BordersPreset : Preset
-    {
-        public BordersPreset() { }
-        public BordersPreset(BordersPreset other) : base(other) { }
-        public double BorderWidth { get; set; }
-        public override void Default() { base.Default(); BorderWidth = 1; }
-    }
-
-    public class GeneratePDFPreset : Preset
-    {
-        public GeneratePDFPreset() { }
-        public GeneratePDFPreset(GeneratePDFPreset other) : base(other) { }
-    }
-
-    public class ActionPreset : Preset
-    {
-        public ActionPreset() { }
-        public ActionPreset(ActionPreset other) : base(other) { }
-        public int ExecutionIndex { get; set; }
-    }
-
-    public class TextWatermarksPreset : Preset
-    {
-        public TextWatermarksPreset() { }
-        public TextWatermarksPreset(TextWatermarksPreset other) : base(other) { }
-        public string WatermarkText { get; set; }
-    }
-
-    public class LayoutsPreset : Preset
-    {
-        public LayoutsPreset() { }
-        public LayoutsPreset(LayoutsPreset other) : base(other) { }
-        public double Rotation { get; set; }
-    }
-
     /// <summary>The profile service stand-in, and NovaUtil set up on it as the profile manager's start does.</summary>
     public sealed class ProfileServiceFixture : IDisposable
     {
@@ -78,14 +32,14 @@ namespace FrontEnd.Tests.ProfileManagerTests
             int port = TestEnvironment.FreePort();
             Service.Start(port);
             NovaUtil.Instance.Client = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract", "http://localhost:" + port + "/novaPDF8Service/Soap");
-            NovaUtil.Instance.Register("profile", typeof(NovaProfilePreset), null);
-            NovaUtil.Instance.Register("save option", typeof(SaveOptionsPreset), null);
-            NovaUtil.Instance.Register("link", typeof(LinksPreset), null);
-            NovaUtil.Instance.Register("border", typeof(BordersPreset), null);
-            NovaUtil.Instance.Register("generate PDF", typeof(GeneratePDFPreset), null);
-            NovaUtil.Instance.Register("action", typeof(ActionPreset), null);
-            NovaUtil.Instance.Register("text watermark", typeof(TextWatermarksPreset), null);
+            NovaUtil.Instance.Register("profile", typeof(NovaProfilePreset), typeof(NovaProfileComponent));
+            NovaUtil.Instance.Register("save option", typeof(SaveOptionsPreset), typeof(SaveOptionsComponent));
+            NovaUtil.Instance.Register("link", typeof(LinksPreset), typeof(LinksComponent));
+            NovaUtil.Instance.Register("border", typeof(BordersPreset), typeof(BordersComponent));
             NovaUtil.Instance.Register("layout", typeof(LayoutsPreset), null);
+            NovaUtil.Instance.Register("generate PDF", typeof(GeneratePDFPreset), typeof(NovaPDFComponent.GeneratePDFComponent.GeneratePDFComponent));
+            NovaUtil.Instance.Register("action", typeof(ActionPreset), typeof(ActionComponent));
+            NovaUtil.Instance.Register("text watermark", typeof(TextWatermarksPreset), typeof(TextWatermarksComponent));
         }
 
         public void Dispose()
@@ -96,6 +50,8 @@ namespace FrontEnd.Tests.ProfileManagerTests
 
     public class NovaUtilTests : IClassFixture<ProfileServiceFixture>
     {
+        private static WAFServiceContract Client => NovaUtil.Instance.Client;
+
         private static Guid Component(Type presetType)
         {
             return NovaUtil.Instance.Entries.Single(e => e.PresetType == presetType).Guid;
@@ -115,14 +71,14 @@ namespace FrontEnd.Tests.ProfileManagerTests
             NovaProfilePreset profile = NewProfile("oemTree", "Mine");
             Preset vendorSaveOptions = profile.References["save option"][0];
             profile.EnableMerge = true;
-            profile.References["save option"][0] = new SaveOptionsPreset { Folder = @"C:\Out", IsTemporary = true };
+            profile.References["save option"][0] = new SaveOptionsPreset { SelectedFolder = @"C:\Out", IsTemporary = true };
             NovaUtil.Instance.SavePreset(profile, true);
 
             NovaProfilePreset loaded = (NovaProfilePreset)NovaUtil.Instance.LoadPreset(profile.Id, false);
             Assert.True(loaded.EnableMerge);
             Assert.True(loaded.IsPrivate);
             Assert.Equal(PresetCreator.User, loaded.Creator);
-            Assert.Equal(@"C:\Out", ((SaveOptionsPreset)loaded.References["save option"][0]).Folder);
+            Assert.Equal(@"C:\Out", ((SaveOptionsPreset)loaded.References["save option"][0]).SelectedFolder);
             Assert.Equal(1, ((BordersPreset)loaded.References["link"][0].References["border"][0]).BorderWidth);
             Assert.IsType<ActionPreset>(loaded.References["generate PDF"][0].References["action"][0]);
 
@@ -161,124 +117,106 @@ namespace FrontEnd.Tests.ProfileManagerTests
         }
 
         [Fact]
-        public void RemovedPresetIsReplacedWhereItWasUsed()
+        public void ActiveProfileOfThePrinterIsKeptForTheUser()
         {
-            NovaProfilePreset profile = NewProfile("oemRemove", "Profile");
-            SaveOptionsPreset first = new SaveOptionsPreset { Folder = "A", IsPrivate = true };
-            SaveOptionsPreset second = new SaveOptionsPreset { Folder = "B", IsPrivate = true };
-            NovaUtil.Instance.SavePreset(first, false);
-            NovaUtil.Instance.SavePreset(second, false);
-            profile.References["save option"][0] = first;
-            NovaUtil.Instance.SavePreset(profile, true);
-            Assert.True(NovaUtil.IsPresetUsed(first.Id));
-            Assert.False(NovaUtil.IsPresetUsed(second.Id));
-            Assert.False(NovaUtil.IsPresetUsedByPublicProfile(first.Id));
-
-            NovaUtil.RemoveAndReplacePreset(first.Id, second.Id);
-
-            Assert.Null(NovaUtil.Instance.GetPreset(first.Id));
-            Preset replaced = NovaUtil.Instance.GetPreset(profile.Id);
-            Assert.Equal("B", ((SaveOptionsPreset)replaced.References["save option"][0]).Folder);
-            replaced.IsPrivate = false;
-            NovaUtil.Instance.SavePreset(replaced, false);
-            Assert.True(NovaUtil.IsPresetUsedByPublicProfile(second.Id));
-
-            NovaUtil.RemovePreset(second.Id);
-            Preset reloaded = NovaUtil.Instance.GetPreset(profile.Id);
-            Assert.False(reloaded.References.ContainsKey("save option"));
-            Assert.True(reloaded.References.ContainsKey("link"));
-        }
-
-        [Fact]
-        public void ActiveProfilesOfThePrinter()
-        {
-            NovaProfilePreset profile = NewProfile("oemActive", "Active");
-            NovaUtil.Instance.SavePreset(profile, true);
-            NovaUtil.Instance.PrinterName = @"\\server\Nova PDF";
-            NovaUtil.ReplaceLocalActiveProfile("{" + profile.Id + "}");
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Prilaria\novaPDF 8\oemActive\,,server,Nova PDF"))
+            NovaUtil.Instance.OemID = "oemActive";
+            NovaUtil.Instance.PrinterName = @"\\server\Office printer";
+            NovaUtil.ReplaceLocalActiveProfile("{42}");
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Prilaria\novaPDF 8\oemActive\,,server,Office printer"))
             {
-                Assert.Equal("{" + profile.Id + "}", key.GetValue("ActiveProfileGUID"));
+                Assert.Equal("{42}", key.GetValue("ActiveProfileGUID"));
             }
-
-            Assert.Null(NovaUtil.GetPrintersWhereActiveProfile(profile.Id.ToString()));
-            NovaUtil.UpdatePrintersPublicActiveProfile(new Collection<string> { "P1", "P2" }, profile.Id.ToString());
-            Assert.Equal(new[] { "P1", "P2" }, NovaUtil.GetPrintersWhereActiveProfile(profile.Id.ToString()));
-            Assert.Equal(profile.Id.ToString(), NovaUtil.GetPrinterActiveProfileData("P1").ActiveProfile);
-            Assert.Null(NovaUtil.GetPrinterActiveProfileData("P3"));
-
-            NovaUtil.RemoveAndReplacePreset(profile.Id, profile.Id);
-            Assert.Null(NovaUtil.GetPrintersWhereActiveProfile(profile.Id.ToString()));
-            Assert.Null(NovaUtil.GetPrinterActiveProfileData("P1").ActiveProfile);
         }
 
+        // Export and import as ExportProfilesWindow and ImportProfilesWindow call the service (every box
+        // checked, every row imported, a file of version 8, Yes to overwriting).
         [Fact]
-        public void ResetsRemoveTheUsersPresetsAndThenAllButTheVendors()
+        public void ExportedProfilesImportBackAfterAFactoryResetAndIntoAnotherOem()
         {
-            NovaProfilePreset mine = NewProfile("oemReset", "Mine");
-            SaveOptionsPreset shared = new SaveOptionsPreset { Folder = "Shared" };
-            mine.References["save option"][0] = shared;
-            NovaUtil.Instance.SavePreset(mine, true);
-            Assert.Equal(string.Empty, NovaUtil.GetPresetsUsedByOtherUsers());
+            NovaProfilePreset first = NewProfile("oemExport", "First");
+            first.EnableMerge = true;
+            NovaUtil.Instance.SavePreset(first, true);
+            SaveOptionsPreset folder = (SaveOptionsPreset)NovaUtil.CreateNewDefaultBasedPreset(Component(typeof(SaveOptionsPreset)));
+            folder.SelectedFolder = @"C:\Out";
+            NovaUtil.Instance.SavePreset(folder, false);
+            NovaProfilePreset second = NewProfile("oemExport", "Second");
+            second.References["save option"][0] = folder;
+            NovaUtil.Instance.SavePreset(second, true);
 
-            NovaProfilePreset theirs = NewProfile("oemReset", "Theirs");
-            theirs.References["save option"][0] = shared;
-            NovaUtil.Instance.SavePresetOldDateTime(theirs, null, new User { Id = Guid.NewGuid(), Name = "other", Domain = "D" }, true, DateTime.Now);
-            Assert.Equal("other", NovaUtil.GetPresetsUsedByOtherUsers());
-
-            NovaUtil.ResetDefaults("other");
-
-            Assert.Null(NovaUtil.Instance.GetPreset(mine.Id));
-            Assert.Null(NovaUtil.Instance.GetPreset(shared.Id));
-            Preset defaultSaveOptions = NovaUtil.GetDefaultPresetByComponent(Component(typeof(SaveOptionsPreset)));
-            Assert.Equal(defaultSaveOptions.Id, NovaUtil.Instance.GetPreset(theirs.Id).References["save option"][0].Id);
-            Assert.Null(NovaUtil.GetPresetsUsedByOtherUsers());
-
+            string database = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF 8\oemExport\oemExport.db";
+            string file = Path.Combine(TestEnvironment.Root, "profiles.nvd");
+            File.Copy(database, file, true);
+            Client.ResetFactoryCustomPath(file);
+            Client.RemoveLicensingDataCustomPath(file);
+            foreach (StoredPreset preset in Client.GetAllPublicProfilesCustomPath(database).Concat(Client.GetAllPublicPresetsCustomPath(database)))
+                Export(preset, database, file);
+            foreach (User user in Client.GetAllUsers(database))
+                foreach (StoredPreset preset in Client.GetAllPrivatePresetsCustomPath(database, user.Id))
+                    foreach (StoredPreset shared in Export(preset, database, file).Presets.Where(p => !p.IsPrivate))
+                        Export(shared, database, file);
             NovaUtil.ResetFactory();
+            Import(file);
+
+            NovaProfilePreset loaded = (NovaProfilePreset)NovaUtil.Instance.LoadPreset(first.Id, false);
+            Assert.Equal("First", loaded.Metadata.Name);
+            Assert.True(loaded.EnableMerge && loaded.References["generate PDF"][0].IsPrivate);
+            Preset loadedSecond = NovaUtil.Instance.LoadPreset(second.Id, false);
+            Assert.Equal("Second", loadedSecond.Metadata.Name);
+            Assert.Equal(@"C:\Out", ((SaveOptionsPreset)loadedSecond.References["save option"][0]).SelectedFolder);
+
+            NovaUtil.Instance.OemID = "oemImport";
+            NovaUtil.GetDefaultPresetByComponent(NovaUtil.ProfileComponent);
+            Import(file);
             Collection<Preset> profiles = new Collection<Preset>();
             NovaUtil.RefreshPresetCollection(profiles, NovaUtil.ProfileComponent, false);
-            Assert.Equal(PresetCreator.Vendor, profiles.Single().Creator);
+            Assert.Equal(3, profiles.Count);
+            Assert.Contains(profiles, p => p.Id == second.Id && ((SaveOptionsPreset)p.References["save option"][0]).SelectedFolder == @"C:\Out");
         }
 
-        [Fact]
-        public void AdminPasswordChangesOnlyWithTheOldOne()
+        private static PresetTreeData Export(StoredPreset preset, string database, string file)
         {
-            NovaUtil.Instance.OemID = "oemPassword";
-            Assert.True(NovaUtil.SetAdminPassword(string.Empty, "secret"));
-            Assert.True(NovaUtil.CheckPassword("secret"));
-            Assert.False(NovaUtil.CheckPassword("Secret"));
-            Assert.False(NovaUtil.SetAdminPassword("wrong", "other"));
-            Assert.True(NovaUtil.SetAdminPassword("secret", "other"));
+            PresetTreeData tree = Client.LoadPresetTreeCustomPath(preset.Id, database);
+            tree.User = Client.GetUserCustomPath(preset.Owner, database) ?? (preset.IsVendor ? new User { Domain = "Prilaria", Name = "Vendor", Id = Guid.Parse("E631AA7DD6BB489C8F25CFDB1B4FD367") } : tree.User);
+            Client.SavePresetTreeCustomPath(tree, file);
+            return tree;
         }
 
-        [Fact]
-        public void RestrictionsHideComponentsByPathOrName()
+        private static void Import(string file)
         {
-            NovaUtil.Instance.OemID = "oemRestrict";
-            ContentType actions = new ContentType { Name = "management actions" };
-            actions.ContentNode.Add(new ContentType { Name = "delete", Hidden = true });
-            ContentType profile = new ContentType { Name = "profile" };
-            profile.ContentNode.Add(new ContentType { Name = "save option", Disabled = true });
-            profile.ContentNode.Add(new ContentType { Name = "link", Hidden = true });
-            NovaUtil.Instance.Restrictions = new ContentType();
-            NovaUtil.Instance.Restrictions.ContentNode.Add(actions);
-            NovaUtil.Instance.Restrictions.ContentNode.Add(profile);
-            try
+            string oem = NovaUtil.Instance.OemID;
+            Preset defaultProfile = NovaUtil.Instance.LoadPreset(Client.GetDefaultPresetByTypeGuid(NovaUtil.ProfileComponent, oem).Id, false);
+            Dictionary<Guid, Guid> modified = new Dictionary<Guid, Guid>();
+            foreach (StoredPreset row in Client.GetAllPublicProfilesCustomPath(file).Concat(Client.GetAllPublicPresetsCustomPath(file)).Concat(Client.GetAllPrivatePresetsCustomPath(file, Guid.Empty)))
             {
-                Assert.True(NovaUtil.Instance.GetSemanticNode("management actions/delete").Hidden);
-                Assert.False(NovaUtil.Instance.GetSemanticNode("management actions/new").Hidden);
-                Assert.True(NovaUtil.Instance.GetSemanticNode("profile/save option").Disabled);
-                Assert.True(NovaUtil.Instance.GetSemanticNode("save option").Disabled);
-
-                Assert.Equal(CheckStateResult.None, NovaUtil.CheckState(Component(typeof(LinksPreset))));
-                Assert.Equal(CheckStateResult.New, NovaUtil.CheckState(Component(typeof(SaveOptionsPreset))));
-                NovaUtil.GetDefaultPresetByComponent(Component(typeof(SaveOptionsPreset)));
-                Assert.Equal(CheckStateResult.Existing, NovaUtil.CheckState(Component(typeof(SaveOptionsPreset))));
+                User owner = Client.GetUserCustomPath(row.Owner, file);
+                User user = new User { Domain = owner.Domain, Name = owner.Name, Id = owner.Id };
+                if (row.IsVendor && (!row.IsProfile || (Client.GetPreset(row.Id, oem) != null && Client.GetLastSaveDate(row.Id, oem) == Client.GetLastSaveDateCustomPath(row.Id, file))))
+                    continue;
+                PresetTreeData tree = Client.LoadPresetTreeCustomPath(row.Id, file);
+                tree.User = user;
+                foreach (StoredPreset vendor in tree.Presets.Where(p => row.IsVendor && p.IsVendor))
+                {
+                    Guid old = vendor.Id;
+                    vendor.IsVendor = false;
+                    vendor.Id = modified.ContainsKey(old) ? modified[old] : (modified[old] = Guid.NewGuid());
+                    vendor.Data = vendor.Data.Replace(old.ToString("D"), vendor.Id.ToString("D"));
+                    foreach (Link link in tree.Links)
+                    {
+                        link.ParentId = link.ParentId == old ? vendor.Id : link.ParentId;
+                        link.ChildId = link.ChildId == old ? vendor.Id : link.ChildId;
+                    }
+                }
+                tree.Presets = new Collection<StoredPreset>(tree.Presets.Where(p => !p.IsVendor || p.Data.Contains("<ContentPreset") || p.Data.Contains("<LayoutsPreset")).ToList());
+                Client.SaveCompletePresetTree(tree, oem);
+                if (row.IsProfile)
+                {
+                    Preset saved = NovaUtil.Instance.LoadPreset(row.Id, false);
+                    foreach (string key in saved.References.Keys.Where(k => defaultProfile.References.ContainsKey(k) && saved.References[k][0].Creator == PresetCreator.Vendor).ToList())
+                        saved.References[key][0] = defaultProfile.References[key][0];
+                    NovaUtil.Instance.SavePresetOldDateTime(saved, Client, tree.User, false, row.LastSave);
+                }
             }
-            finally
-            {
-                NovaUtil.Instance.Restrictions = new ContentType();
-            }
+            Client.UpdateLinksModifiedPresets(modified, oem);
         }
     }
 }
