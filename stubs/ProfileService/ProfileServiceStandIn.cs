@@ -68,13 +68,22 @@ namespace Stubs.ProfileService
 
         #region Stores
 
-        /// <summary>The OEM's own database, at the path the suite gives it; its file is made (empty) when missing, as 008's export checks it.</summary>
+        /// <summary>
+        /// The OEM's own database, at the path the suite gives it; its file is made (empty) when missing, as 008's
+        /// export checks it (where the folder cannot be written, as for a user under Mono, the store serves without it).
+        /// </summary>
         private Store Oem(string oemID)
         {
             string path = OemPath(oemID);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            if (!File.Exists(path))
-                File.Create(path).Close();
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                if (!File.Exists(path))
+                    File.Create(path).Close();
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
             return AtPath(path, true);
         }
 

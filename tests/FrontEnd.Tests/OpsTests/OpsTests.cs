@@ -88,7 +88,7 @@ namespace FrontEnd.Tests.OpsTests
                 File.WriteAllText(Path.Combine(folder, program), "#!/bin/sh\necho \"${0##*/} $*\" >> " + log + "\n");
             }
             Process.Start(new ProcessStartInfo("chmod", "+x " + string.Join(" ", programs)) { WorkingDirectory = folder, UseShellExecute = false }).WaitForExit();
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Prilaria\novaPDF " + new Version(UtilOps.GetProductVersion()).Major))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + Constants.COMPANY + @"\" + UtilOps.PRODUCT + " " + new Version(UtilOps.GetProductVersion()).Major))
             {
                 key.SetValue("DriverPath", folder);
                 key.SetValue("ServicePort", 8090);

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
+using Ops;
 using NovaPDFComponent.ActionComponentNamespace;
 using NovaPDFComponent.BordersComponentNamespace;
 using NovaPDFComponent.GeneratePDFComponent;
@@ -31,7 +32,7 @@ namespace FrontEnd.Tests.ProfileManagerTests
         {
             int port = TestEnvironment.FreePort();
             Service.Start(port);
-            NovaUtil.Instance.Client = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract", "http://localhost:" + port + "/novaPDF8Service/Soap");
+            NovaUtil.Instance.Client = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract", Service.Address);
             NovaUtil.Instance.Register("profile", typeof(NovaProfilePreset), typeof(NovaProfileComponent));
             NovaUtil.Instance.Register("save option", typeof(SaveOptionsPreset), typeof(SaveOptionsComponent));
             NovaUtil.Instance.Register("link", typeof(LinksPreset), typeof(LinksComponent));
@@ -122,7 +123,7 @@ namespace FrontEnd.Tests.ProfileManagerTests
             NovaUtil.Instance.OemID = "oemActive";
             NovaUtil.Instance.PrinterName = @"\\server\Office printer";
             NovaUtil.ReplaceLocalActiveProfile("{42}");
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Prilaria\novaPDF 8\oemActive\,,server,Office printer"))
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\" + Constants.COMPANY + @"\" + UtilOps.PRODUCT + @" 8\oemActive\,,server,Office printer"))
             {
                 Assert.Equal("{42}", key.GetValue("ActiveProfileGUID"));
             }
@@ -143,9 +144,10 @@ namespace FrontEnd.Tests.ProfileManagerTests
             second.References["save option"][0] = folder;
             NovaUtil.Instance.SavePreset(second, true);
 
-            string database = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF 8\oemExport\oemExport.db";
+            string database = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\" + Constants.COMPANY + @"\" + UtilOps.PRODUCT + @" 8\oemExport\oemExport.db";
+            // The window copies the database file; the stand-in's copy holds none of its data.
             string file = Path.Combine(TestEnvironment.Root, "profiles.nvd");
-            File.Copy(database, file, true);
+            File.WriteAllText(file, "");
             Client.ResetFactoryCustomPath(file);
             Client.RemoveLicensingDataCustomPath(file);
             foreach (StoredPreset preset in Client.GetAllPublicProfilesCustomPath(database).Concat(Client.GetAllPublicPresetsCustomPath(database)))
@@ -176,7 +178,7 @@ namespace FrontEnd.Tests.ProfileManagerTests
         private static PresetTreeData Export(StoredPreset preset, string database, string file)
         {
             PresetTreeData tree = Client.LoadPresetTreeCustomPath(preset.Id, database);
-            tree.User = Client.GetUserCustomPath(preset.Owner, database) ?? (preset.IsVendor ? new User { Domain = "Prilaria", Name = "Vendor", Id = Guid.Parse("E631AA7DD6BB489C8F25CFDB1B4FD367") } : tree.User);
+            tree.User = Client.GetUserCustomPath(preset.Owner, database) ?? (preset.IsVendor ? new User { Domain = Constants.COMPANY, Name = "Vendor", Id = Guid.Parse("E631AA7DD6BB489C8F25CFDB1B4FD367") } : tree.User);
             Client.SavePresetTreeCustomPath(tree, file);
             return tree;
         }

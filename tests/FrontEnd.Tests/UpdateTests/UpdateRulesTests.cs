@@ -31,7 +31,7 @@ namespace FrontEnd.Tests.UpdateTests
 
         private static RegistryKey OemKey(string oem)
         {
-            return Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Prilaria\novaPDF 8\" + oem);
+            return Registry.CurrentUser.CreateSubKey(@"SOFTWARE\" + Ops.Constants.COMPANY + @"\" + Ops.UtilOps.PRODUCT + @" 8\" + oem);
         }
 
         [Fact]
