@@ -56,7 +56,7 @@ namespace Ops
         ///lParam: LPARAM->LONG_PTR->_W64 long
 
         [DllImport("User32.dll", EntryPoint = "PostMessage")]
-        [return: MarshalAsAttribute(UnmanagedType.Bool)]
+        [return: MarshalAsAttribute(UnmanagedType.I4)]
         public static extern int PostMessage(System.Int32 hWnd, uint Msg, int wParam, int lParam);  // PostMessage moves the message to the application and does not wait around,
         // use this version instead of SendMessage in case the underlying application handles the message but
         // for some reason the underlying applicaion does not return something to SendMessage to indicate that 
