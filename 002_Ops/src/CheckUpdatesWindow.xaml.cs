@@ -95,8 +95,7 @@ namespace Ops
             // the path built in OkButton_Click.
             string updatePath = "SOFTWARE\\Prilaria\\" + productName + " " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + OemID;
 
-            RegistryKey installSubKey = Registry.CurrentUser.OpenSubKey(updatePath);
-
+            using (RegistryKey installSubKey = Registry.CurrentUser.OpenSubKey(updatePath))
             if (installSubKey != null)
             {
                 // Values are read as strings, matching how OkButton_Click stores them. Only "1"
@@ -143,10 +142,11 @@ namespace Ops
             RegistryKey settingsRegistry = Registry.CurrentUser.OpenSubKey(updateSetting, true);
             if (settingsRegistry == null)
             {
-                Registry.CurrentUser.CreateSubKey(updateSetting);
+                using (Registry.CurrentUser.CreateSubKey(updateSetting)) { }
                 settingsRegistry = Registry.CurrentUser.OpenSubKey(updateSetting, true);
             }
 
+            using (settingsRegistry)
             if (settingsRegistry != null)
             {
 
