@@ -64,7 +64,7 @@ namespace Ops
             }
             catch (Exception ex)
             {
-                return true;
+                return false;
             }
             return result;
         }
@@ -78,7 +78,7 @@ namespace Ops
         {
             string[] tokens = downloadLink.Split('/');
             string installerFile = Path.GetTempPath() + "\\" + tokens[tokens.Count() - 1];
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 try
                 {
@@ -95,7 +95,7 @@ namespace Ops
                 }
                 catch (Exception ex)
                 {
-
+                    System.Windows.MessageBox.Show(ex.Message);
                 }
             }
         }
