@@ -617,7 +617,10 @@ namespace Ops
             try
             {
                 string key = @"Control Panel\International";
-                return Convert.ToInt32((Registry.CurrentUser.OpenSubKey(key)).GetValue("iCountry").ToString());
+                using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey(key))
+                {
+                    return Convert.ToInt32(regKey.GetValue("iCountry").ToString());
+                }
             }
             catch
             {
