@@ -85,10 +85,9 @@ namespace Ops
         {          
             InitializeComponent();
 
-            // Bound on typeof(Window), so the Help command in any window of the process runs
-            // OpenHelp on this instance.
-            CommandManager.RegisterClassCommandBinding
-                  (typeof(Window), new CommandBinding(ApplicationCommands.Help, (x, y) => OpenHelp()));
+            // Bound on this window, so the Help command here runs OpenHelp on this instance.
+            CommandBindings.Add
+                  (new CommandBinding(ApplicationCommands.Help, (x, y) => OpenHelp()));
 
             DataContext = this;
             // Set first: GetSettings, the licence lookup and the message registration below all
@@ -171,9 +170,8 @@ namespace Ops
 
             try
             {
-                // OpenSubKey does not create the key; when it is absent the catch skips both the
-                // save and the broadcast.
-                RegistryKey regKey = Registry.CurrentUser.OpenSubKey(subKey, true);
+                // CreateSubKey opens the key for writing, creating it when it is absent.
+                RegistryKey regKey = Registry.CurrentUser.CreateSubKey(subKey);
                 regKey.SetValue("SendTelemetry", SendTelemetry ? "True" : "False");
                 // Written inverted, matching the read in GetSettings.
                 regKey.SetValue("HideNews", ShowNewsPage ? "False" : "True");
