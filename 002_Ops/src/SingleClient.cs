@@ -48,8 +48,8 @@ namespace Ops
                 Name = name;
                 // The creator takes ownership. Ownership belongs to this thread, so releaseMutex
                 // has to run on the same thread.
-                mutex.WaitOne();
-                existingClient = false;
+                if (createdNew) mutex.WaitOne();
+                existingClient = !createdNew;
             }
             else existingClient = true;
         }
@@ -60,7 +60,7 @@ namespace Ops
             {
                 if (mutex != null)
                 {
-                    mutex.ReleaseMutex();
+                    if (!existingClient) mutex.ReleaseMutex();
                     mutex.Dispose();
                     mutex.Close();
                     mutex = null;

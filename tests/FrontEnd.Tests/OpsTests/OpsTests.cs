@@ -72,9 +72,16 @@ namespace FrontEnd.Tests.OpsTests
             string name = "OpsTests" + Guid.NewGuid().ToString("N");
             SingleClient first = new SingleClient(name);
             Assert.False(first.existingClient);
-            Assert.True(new SingleClient(name).existingClient);
+            SingleClient second = new SingleClient(name);
+            Assert.True(second.existingClient);
             Assert.False(new SingleClient(name + "2").existingClient);
+
+            // A refused client lets go of the mutex it found, so the name is free once the first ends.
+            second.releaseMutex();
             first.releaseMutex();
+            SingleClient next = new SingleClient(name);
+            Assert.False(next.existingClient);
+            next.releaseMutex();
         }
 
         [Fact]
