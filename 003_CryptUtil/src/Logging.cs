@@ -62,6 +62,7 @@ namespace CryptUtil
                     }
                     catch { }
                 }
+                rk.Close();
             }
             else
             {
@@ -103,6 +104,10 @@ namespace CryptUtil
                 catch
                 {
                     return false;
+                }
+                finally
+                {
+                    rk.Close();
                 }
             }
             else

@@ -54,12 +54,13 @@ namespace ServiceClient
                         IsEnabled = false;
                         return;
                     }
-                    IsEnabled = Logging.IsLoggingEnabled();
                     object modules = rk.GetValue("LogModules");
                     LogModules = modules == null ? new string[0] : modules.ToString().Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 0; i < LogModules.Length; i++)
                         LogModules[i] = LogModules[i].Trim();
                 }
+                // Read once this key is closed: Logging opens and closes the same key itself.
+                IsEnabled = Logging.IsLoggingEnabled();
                 if (IsEnabled && Utils.LogClient == null)
                     Utils.LogClient = Logging.TryInitializeLogging();
             }
