@@ -419,9 +419,9 @@ namespace Startup
         
         private void GetOSInfo() {
             try {
-                ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-
-                foreach (ManagementObject mo in mos.Get()) {
+                using (ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                using (ManagementObjectCollection moc = mos.Get())
+                foreach (ManagementObject mo in moc) {
                     string SystemName = mo["Caption"].ToString().Trim();
                     SystemName = SystemName.Replace("Microsoft", "");
                     SystemName = SystemName.Replace("(R)", "");
@@ -446,8 +446,9 @@ namespace Startup
                     AboutOSName.Content = AboutOSName.Content + mo["Version"].ToString();                    
                     var build = Convert.ToInt32(mo["Version"].ToString().Substring(0, mo["Version"].ToString().IndexOf('.')));
                     if (build < 6) {
-                        ManagementObjectSearcher mos1 = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem");
-                        foreach (ManagementObject mo1 in mos1.Get()) {
+                        using (ManagementObjectSearcher mos1 = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem"))
+                        using (ManagementObjectCollection moc1 = mos1.Get())
+                        foreach (ManagementObject mo1 in moc1) {
                             AboutOSName.Content = AboutOSName.Content + (mo1["SystemType"].ToString().Contains("64") ? " (x64)" : " (x86)");
                         }
                     }
@@ -539,7 +540,7 @@ namespace Startup
                                             ExtraText = fileExtraText[0].Trim();
                                             Links.Children.Add(ExtraTextLabel);
                                             for (int linkTextIndex = 1; linkTextIndex < fileExtraText.Length; ++linkTextIndex) {
-                                                int splitPosition = fileExtraText[linkTextIndex].IndexOf("www");
+                                                int splitPosition = Math.Max(0, fileExtraText[linkTextIndex].IndexOf("www"));
                                                 StackPanel linkStackPanel = new StackPanel();
                                                 linkStackPanel.Orientation = Orientation.Horizontal;
 
@@ -571,6 +572,7 @@ namespace Startup
                                     System.IO.MemoryStream ms2 = new System.IO.MemoryStream(fileImage);
                                     ms2.Seek(0, System.IO.SeekOrigin.Begin);
                                     System.Drawing.Image imgTemp = System.Drawing.Image.FromStream(ms2);
+                                    imgTemp.Dispose(); ms2.Dispose();
                                     imageSource.StreamSource = ms; imageSource.EndInit();                                    
 
                                     Image imgLink = new Image(); imgLink.Source = imageSource;
