@@ -17,6 +17,8 @@ namespace SeldaNia
     {
         public static string PdfPath = string.Empty;
         public static bool settingsSession = false;
+        private static Notifier _notifier;
+        private static Window _notifierWindow;
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
@@ -80,20 +82,29 @@ namespace SeldaNia
             {
                 w = window;
             }
-            var notifier = new Notifier(cfg =>
+            if (_notifier == null || _notifierWindow != w)
             {
-                cfg.PositionProvider = new WindowPositionProvider(
-                    parentWindow: w,
-                    corner: Corner.TopRight,
-                    offsetX: 10,
-                    offsetY: 10);
+                if (_notifier != null)
+                {
+                    _notifier.Dispose();
+                }
+                _notifierWindow = w;
+                _notifier = new Notifier(cfg =>
+                {
+                    cfg.PositionProvider = new WindowPositionProvider(
+                        parentWindow: w,
+                        corner: Corner.TopRight,
+                        offsetX: 10,
+                        offsetY: 10);
 
-                cfg.LifetimeSupervisor = new TimeAndCountBasedLifetimeSupervisor(
-                    notificationLifetime: TimeSpan.FromSeconds(3),
-                    maximumNotificationCount: MaximumNotificationCount.FromCount(5));
+                    cfg.LifetimeSupervisor = new TimeAndCountBasedLifetimeSupervisor(
+                        notificationLifetime: TimeSpan.FromSeconds(3),
+                        maximumNotificationCount: MaximumNotificationCount.FromCount(5));
 
-                cfg.Dispatcher = Application.Current.Dispatcher;
-            });
+                    cfg.Dispatcher = Application.Current.Dispatcher;
+                });
+            }
+            var notifier = _notifier;
             if(error)
             {
                 notifier.ShowError(message);

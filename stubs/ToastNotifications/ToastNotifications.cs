@@ -20,7 +20,7 @@ namespace ToastNotifications
         public Dispatcher Dispatcher { get; set; }
     }
 
-    public class Notifier
+    public class Notifier : IDisposable
     {
         private const double ToastWidth = 250;
         private const double ToastHeight = 60;
@@ -70,6 +70,18 @@ namespace ToastNotifications
                         toast.Close();
                     };
                     timer.Start();
+                }
+            });
+        }
+
+        /// <summary>Closes the toasts that are still open.</summary>
+        public void Dispose()
+        {
+            (_configuration.Dispatcher ?? Dispatcher.CurrentDispatcher).Invoke(() =>
+            {
+                foreach (Window toast in _toasts.ToArray())
+                {
+                    toast.Close();
                 }
             });
         }
