@@ -19,21 +19,21 @@ namespace SeldaNia
 
         public static Task<IEnumerable<UserContactResponse>> GetAllUserContacts()
         {
-            var client = new HttpClient();
+            var client = Lib.SharedClient;
 
             return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/AllUserContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey).ContinueWith<IEnumerable<UserContactResponse>>(innerTask => JsonConvert.DeserializeObject<UserContactResponse[]>(innerTask.Result));
         }
 
         public static Task<IEnumerable<UserContactResponse>> GetRecentUserContacts()
         {
-            var client = new HttpClient();
+            var client = Lib.SharedClient;
 
             return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/RecentUserContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey).ContinueWith<IEnumerable<UserContactResponse>>(innerTask => JsonConvert.DeserializeObject<UserContactResponse[]>(innerTask.Result));
         }
 
         public static async Task NewUserContact(string name, string companyname, string faxnumber)
         {
-            var _client = new HttpClient();
+            var _client = Lib.SharedClient;
             var _r = new NewUserContactRequest();
 
             _r.UserID = Session.UserID;
@@ -44,8 +44,8 @@ namespace SeldaNia
 
             var _http = Lib.ObjToHttp(_r);
 
-            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewUserContact", _http);
-            App.ShowNotification("Contact added!");
+            var _response = await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewUserContact", _http);
+            App.ShowNotification(_response.IsSuccessStatusCode ? "Contact added!" : "Contact could not be added.");
 
         }
 
@@ -54,14 +54,14 @@ namespace SeldaNia
             var choice = MessageBox.Show(DeleteConfirmation, "Confirm Deletion", MessageBoxButton.YesNo);
             if (choice == MessageBoxResult.Yes)
             {
-                var _client = new HttpClient();
+                var _client = Lib.SharedClient;
                 await _client.DeleteAsync(Session.BASEAPIADDR + "Contacts/DeleteUserContact" + "?contactid=" + contactid + "&userid=" + Session.UserID + "&authkey=" + Session.AuthKey);
             }
         }
 
         public static async Task UpdateUserContact(UpdateUserContactRequest r)
         {
-            var _client = new HttpClient();
+            var _client = Lib.SharedClient;
             var _http = Lib.ObjToHttp(r);
 
             await _client.PostAsync(Session.BASEAPIADDR + "Contacts/UpdateUserContact", _http);
@@ -70,7 +70,7 @@ namespace SeldaNia
 
         public static Task<IEnumerable<CompanyContactResponse>> GetAllCompanyContacts()
         {
-            var client = new HttpClient();
+            var client = Lib.SharedClient;
 
             return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/AllCompanyContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey).ContinueWith<IEnumerable<CompanyContactResponse>>(innerTask => JsonConvert.DeserializeObject<CompanyContactResponse[]>(innerTask.Result));
 
@@ -80,7 +80,7 @@ namespace SeldaNia
 
         public static async Task NewCompanyContact(string name, string companyname, string faxnumber)
         {
-            var _client = new HttpClient();
+            var _client = Lib.SharedClient;
             var _r = new NewCompanyContactRequest();
 
             _r.UserID = Session.UserID;
@@ -91,8 +91,8 @@ namespace SeldaNia
 
             var _http = Lib.ObjToHttp(_r);
 
-            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewCompanyContact", _http);
-            App.ShowNotification("Contact added!");
+            var _response = await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewCompanyContact", _http);
+            App.ShowNotification(_response.IsSuccessStatusCode ? "Contact added!" : "Contact could not be added.");
 
         }
 
@@ -101,14 +101,14 @@ namespace SeldaNia
             var choice = MessageBox.Show(DeleteConfirmation, "Confirm Deletion", MessageBoxButton.YesNo);
             if (choice == MessageBoxResult.Yes)
             {
-                var _client = new HttpClient();
+                var _client = Lib.SharedClient;
                 await _client.DeleteAsync(Session.BASEAPIADDR + "Contacts/DeleteCompanyContact" + "?contactid=" + contactid + "&userid=" + Session.UserID + "&authkey=" + Session.AuthKey);
             }
         }
 
         public static async Task UpdateCompanyContact(UpdateCompanyContactRequest r)
         {
-            var _client = new HttpClient();
+            var _client = Lib.SharedClient;
             var _http = Lib.ObjToHttp(r);
 
             await _client.PostAsync(Session.BASEAPIADDR + "Contacts/UpdateCompanyContact", _http);
@@ -120,7 +120,7 @@ namespace SeldaNia
 
         public static Task<IEnumerable<DepartmentContactResponse>> GetAllDepartmentContacts(int? departmentid = null)
         {
-            var client = new HttpClient();
+            var client = Lib.SharedClient;
 
             return client.GetStringAsync(Session.BASEAPIADDR + "Contacts/AllDepartmentContacts" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey + "&departmentid=" + departmentid).ContinueWith<IEnumerable<DepartmentContactResponse>>(innerTask => JsonConvert.DeserializeObject<DepartmentContactResponse[]>(innerTask.Result));
 
@@ -128,7 +128,7 @@ namespace SeldaNia
 
         public static async Task NewDepartmentContact(string name, string companyname, string faxnumber)
         {
-            var _client = new HttpClient();
+            var _client = Lib.SharedClient;
             var _r = new NewDepartmentContactRequest();
 
             _r.UserID = Session.UserID;
@@ -140,8 +140,8 @@ namespace SeldaNia
 
             var _http = Lib.ObjToHttp(_r);
 
-            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewDepartmentContact", _http);
-            App.ShowNotification("Contact added!");
+            var _response = await _client.PostAsync(Session.BASEAPIADDR + "Contacts/NewDepartmentContact", _http);
+            App.ShowNotification(_response.IsSuccessStatusCode ? "Contact added!" : "Contact could not be added.");
 
         }
 
@@ -150,18 +150,18 @@ namespace SeldaNia
             var choice = MessageBox.Show(DeleteConfirmation, "Confirm Deletion", MessageBoxButton.YesNo);
             if (choice == MessageBoxResult.Yes)
             {
-                var _client = new HttpClient();
+                var _client = Lib.SharedClient;
                 await _client.DeleteAsync(Session.BASEAPIADDR + "Contacts/DeleteDepartmentContact" + "?contactid=" + contactid + "&userid=" + Session.UserID + "&authkey=" + Session.AuthKey);
             }
         }
 
         public static async Task UpdateDepartmentContact(UpdateDepartmentContactRequest r)
         {
-            var _client = new HttpClient();
+            var _client = Lib.SharedClient;
             var _http = Lib.ObjToHttp(r);
 
-            await _client.PostAsync(Session.BASEAPIADDR + "Contacts/UpdateDepartmentContact", _http);
-            App.ShowNotification("Contact updated!");
+            var _response = await _client.PostAsync(Session.BASEAPIADDR + "Contacts/UpdateDepartmentContact", _http);
+            App.ShowNotification(_response.IsSuccessStatusCode ? "Contact updated!" : "Contact could not be updated.");
 
         }
         #endregion

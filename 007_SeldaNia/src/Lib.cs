@@ -8,6 +8,11 @@ namespace SeldaNia
     public static class Lib
     {
         /// <summary>
+        /// The one HTTP client of the program's calls to the fax service.
+        /// </summary>
+        internal static readonly HttpClient SharedClient = new HttpClient();
+
+        /// <summary>
         /// Turns a request object into the JSON body of a POST.
         /// </summary>
         public static HttpContent ObjToHttp(object obj)
