@@ -59,35 +59,41 @@ namespace SeldaNia
         /// <returns></returns>
         public static UserResponse User()
         {
-            HttpClient httpClient = new HttpClient();
-            Console.WriteLine($"{BASEAPIADDR}User/GetUser?userid={UserID}");
+            using (HttpClient httpClient = new HttpClient())
+            {
+                Console.WriteLine($"{BASEAPIADDR}User/GetUser?userid={UserID}");
 
-            var task = httpClient.GetStringAsync($"{BASEAPIADDR}User/GetUser?userid={UserID}&authkey={AuthKey}");
-            var result = JsonConvert.DeserializeObject<UserResponse>(task.Result);
-            return result;
+                var task = httpClient.GetStringAsync($"{BASEAPIADDR}User/GetUser?userid={UserID}&authkey={AuthKey}");
+                var result = JsonConvert.DeserializeObject<UserResponse>(task.Result);
+                return result;
+            }
         }
 
         public static UserResponse UserByUserName()
         {
-            HttpClient httpClient = new HttpClient();
-            string userName = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
-            string request = $"{BASEAPIADDR}User/GetUserByUserName?username={userName}&authkey={AuthKey}";
-            Console.WriteLine($"{BASEAPIADDR}User/GetUserByUserName?username={userName}");
-            var task = httpClient.GetStringAsync(request);
-            var result = JsonConvert.DeserializeObject<UserResponse>(task.Result);
-            return result;
+            using (HttpClient httpClient = new HttpClient())
+            {
+                string userName = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
+                string request = $"{BASEAPIADDR}User/GetUserByUserName?username={userName}&authkey={AuthKey}";
+                Console.WriteLine($"{BASEAPIADDR}User/GetUserByUserName?username={userName}");
+                var task = httpClient.GetStringAsync(request);
+                var result = JsonConvert.DeserializeObject<UserResponse>(task.Result);
+                return result;
+            }
         }
 
         public static bool NewUser(NewUserRequest r)
         {
-            HttpClient client = new HttpClient();
-            var content = Lib.ObjToHttp(r);
-            var request = client.PostAsync(BASEAPIADDR + "User/NewUser", content);
-            if (request.Result.IsSuccessStatusCode)
+            using (HttpClient client = new HttpClient())
             {
-                return true;
+                var content = Lib.ObjToHttp(r);
+                var request = client.PostAsync(BASEAPIADDR + "User/NewUser", content);
+                if (request.Result.IsSuccessStatusCode)
+                {
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
     }
 }
