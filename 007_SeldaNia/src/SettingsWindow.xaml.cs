@@ -34,7 +34,8 @@ namespace SeldaNia
             }
             catch
             {
-
+                App.ShowNotification("Error", true, this);
+                return;
             }
             if (string.IsNullOrWhiteSpace(ss))
             {
@@ -58,6 +59,10 @@ namespace SeldaNia
                 if (_selectedUser.PhoneNumber != null)
                 {
                     phoneBox.Text = _selectedUser.PhoneNumber;
+                }
+                else
+                {
+                    phoneBox.Text = string.Empty;
                 }
                 createCompanyContactCheck.IsChecked = _selectedUser.CanCreateCompanyContact;
                 modifyCompanyContactCheck.IsChecked = _selectedUser.CanModifyCompanyContact;
