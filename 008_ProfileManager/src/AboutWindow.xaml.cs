@@ -560,8 +560,9 @@ namespace ProfileManager
         {
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-                foreach (ManagementObject os in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                using (ManagementObjectCollection operatingSystems = searcher.Get())
+                foreach (ManagementObject os in operatingSystems)
                 {
                     string caption = os["Caption"].ToString().Trim();
                     caption = caption.Replace("Microsoft", "");
@@ -596,8 +597,9 @@ namespace ProfileManager
                     }
                     else
                     {
-                        ManagementObjectSearcher systemTypeSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem");
-                        foreach (ManagementObject computerSystem in systemTypeSearcher.Get())
+                        using (ManagementObjectSearcher systemTypeSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem"))
+                        using (ManagementObjectCollection computerSystems = systemTypeSearcher.Get())
+                        foreach (ManagementObject computerSystem in computerSystems)
                         {
                             AboutOSName.Content += (computerSystem["SystemType"].ToString().Contains("64") ? " (x64)" : " (x86)");
                         }
@@ -890,7 +892,7 @@ namespace ProfileManager
                                         Links.Children.Add(ExtraTextLabel);
                                         for (int i = 1; i < splitted.Length; i++)
                                         {
-                                            int index = splitted[i].IndexOf("www");
+                                            int index = Math.Max(0, splitted[i].IndexOf("www"));
                                             StackPanel panel = new StackPanel();
                                             panel.Orientation = Orientation.Horizontal;
                                             Label label = new Label();
@@ -916,6 +918,8 @@ namespace ProfileManager
                                     MemoryStream stream = new MemoryStream(imageByteArray);
                                     stream.Seek(0, System.IO.SeekOrigin.Begin);
                                     System.Drawing.Image Image1 = System.Drawing.Image.FromStream(stream);
+                                    Image1.Dispose();
+                                    stream.Dispose();
                                     bi.StreamSource = ms;
                                     bi.EndInit();
                                     Image pierImage = new Image();
