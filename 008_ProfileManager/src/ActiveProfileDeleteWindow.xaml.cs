@@ -105,7 +105,10 @@ namespace ProfileManager
                             {
                                 subKey.SetValue("ActiveProfileGUID", "{" + ((Preset)publicProfilesComboBox.SelectedItem).Id.ToString() + "}");
                             }
+                            if (subKey != null)
+                                subKey.Close();
                         }
+                        myKey.Close();
                         NovaUtil.Instance.BroadcastChangedActiveMessage();
                     }
                     DialogResult = true;
