@@ -56,7 +56,21 @@ namespace ProfileManager
                 client = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract");
             }
             bool CheckPassword = false;
-            CheckPassword = client.CheckAdminPassword(NovaUtil.GetHash(this.AskForPasswordTextBox.Password),App.OEMID);
+            try
+            {
+                CheckPassword = client.CheckAdminPassword(NovaUtil.GetHash(this.AskForPasswordTextBox.Password),App.OEMID);
+            }
+            finally
+            {
+                System.ServiceModel.ICommunicationObject channel = client as System.ServiceModel.ICommunicationObject;
+                if (channel != null)
+                {
+                    if (channel.State == System.ServiceModel.CommunicationState.Faulted)
+                        channel.Abort();
+                    else
+                        channel.Close();
+                }
+            }
             if (CheckPassword == true)
             { 
                 AllowImport = true;  
