@@ -357,7 +357,7 @@ namespace ProfileManager
                     // Each tree is loaded from the source and gets a fresh User copy of its owner.
                     // A vendor preset whose owner is not in the source gets the fixed vendor user.
                     // Otherwise the loaded User stays as it is.
-                    foreach (Preset profile in publicProfiles)
+                    foreach (Preset profile in publicProfiles ?? new Collection<Preset>())
                     {
                         PresetTreeData presetData = client.LoadPresetTreeCustomPath(profile.Id, FileName);
 
@@ -377,7 +377,7 @@ namespace ProfileManager
                         client.SavePresetTreeCustomPath(presetData, this.ExportToFileName);
                     }
 
-                    foreach (Preset preset in publicPresets)
+                    foreach (Preset preset in publicPresets ?? new Collection<Preset>())
                     {
                         PresetTreeData presetData = client.LoadPresetTreeCustomPath(preset.Id, FileName);
 
@@ -487,6 +487,17 @@ namespace ProfileManager
         {
             // Runs for every way of closing, including the title bar button.
             IsOpened = false;
+
+            IDisposable disposableClient = this.client as IDisposable;
+            if (disposableClient != null)
+            {
+                try
+                {
+                    disposableClient.Dispose();
+                }
+                catch { }
+            }
+            this.client = null;
         }
 
         /// <summary>
