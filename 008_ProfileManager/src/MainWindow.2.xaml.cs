@@ -166,6 +166,11 @@ namespace ProfileManager
                             catch
                             {
                             }
+                            finally
+                            {
+                                if (registryKey != null)
+                                    registryKey.Close();
+                            }
 
                             if (preset.IsRoot == true && printers == null && !string.IsNullOrEmpty(localActiveProfileId) && localActiveProfileId.ToLower() == '{' + preset.Id.ToString().ToLower() + '}')
                             {
