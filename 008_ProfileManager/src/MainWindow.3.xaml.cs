@@ -39,11 +39,11 @@ namespace ProfileManager
             {
                 (NovaUtil.Instance.Views[NovaStateMachine.Instance.CurrentState.Component].GuiHandler.RootComponent as ImageWatermarksComponent).ImageFileView = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Ops.Constants.COMPANY + @"\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + (selectedPreset as ImageWatermarksPreset).ImageFile;
             }
-            else if (selectedPreset is SignaturesPreset)
+            else if (selectedPreset is SignaturesPreset && !(selectedPreset as SignaturesPreset).ImageFileName.Contains("\\"))
             {
                 (selectedPreset as SignaturesPreset).ImageFileName = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Ops.Constants.COMPANY + @"\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + (selectedPreset as SignaturesPreset).ImageFileName;
             }
-            else if (selectedPreset is OverlaysPreset)
+            else if (selectedPreset is OverlaysPreset && !(selectedPreset as OverlaysPreset).OverlayFile.Contains("\\"))
             {
                 (selectedPreset as OverlaysPreset).OverlayFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Ops.Constants.COMPANY + @"\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + App.OEMID + @"\DefaultFiles\" + ((selectedPreset as OverlaysPreset).OverlayFile);
             }
