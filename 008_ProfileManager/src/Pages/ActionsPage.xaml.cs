@@ -857,6 +857,7 @@ namespace ProfileManager.Pages
 						component.Presets.Add(preset);
 				}
 			}
+			component.ChangedValueEvent -= ChangedValueHandler;
 			component.ChangedValueEvent += ChangedValueHandler;
 		}
 
@@ -966,6 +967,11 @@ namespace ProfileManager.Pages
 
 		public void RefreshActionPresets()
 		{
+			foreach (ActionItemTemplate oldItem in this.ActionComponentsList)
+			{
+				if (oldItem.ActualComponent != null)
+					WafGlobalInformation.Instance.ValuesUpdated -= new WafGlobalEventHandler(oldItem.ActualComponent.GlobalInformationUpdated);
+			}
 			try
 			{
 				this.ActionComponentsList.Clear();
@@ -1034,7 +1040,7 @@ namespace ProfileManager.Pages
 								{
 									foreach (ActionPreset actionPreset in openViewerPreset.References["action"])
 									{
-										itemCount += openViewerPresets.Count;
+										itemCount++;
 										int insertIndex = GetInsertIndex(actionPreset as ActionComponentNamespace.ActionPreset);
 
 										ActionComponent actionComponnentView = new ActionComponent();
@@ -1082,7 +1088,7 @@ namespace ProfileManager.Pages
 								{
 									foreach (ActionPreset actionPreset in runPreset.References["action"])
 									{
-										itemCount += runPresets.Count;
+										itemCount++;
 										int insertIndex = GetInsertIndex(actionPreset as ActionComponentNamespace.ActionPreset);
 
 										ActionComponent actionComponnentView = new ActionComponent();
@@ -1133,7 +1139,7 @@ namespace ProfileManager.Pages
 								{
 									foreach (ActionPreset actionPreset in copyPreset.References["action"])
 									{
-										itemCount += copyPresets.Count;
+										itemCount++;
 										int insertIndex = GetInsertIndex(actionPreset as ActionComponentNamespace.ActionPreset);
 
 										ActionComponent actionComponnentView = new ActionComponent();
@@ -1180,7 +1186,7 @@ namespace ProfileManager.Pages
 								{
 									foreach (ActionPreset actionPreset in mapiPreset.References["action"])
 									{
-										itemCount += mapiPresets.Count;
+										itemCount++;
 										int insertIndex = GetInsertIndex(actionPreset as ActionComponentNamespace.ActionPreset);
 
 										ActionComponent actionComponnentView = new ActionComponent();
@@ -1227,7 +1233,7 @@ namespace ProfileManager.Pages
 								{
 									foreach (ActionPreset actionPreset in smtpPreset.References["action"])
 									{
-										itemCount += smtpPresets.Count;
+										itemCount++;
 										int insertIndex = GetInsertIndex(actionPreset as ActionComponentNamespace.ActionPreset);
 
 										ActionComponent actionComponnentView = new ActionComponent();
@@ -1274,7 +1280,7 @@ namespace ProfileManager.Pages
 								{
 									foreach (ActionPreset actionPreset in ftpPreset.References["action"])
 									{
-										itemCount += ftpPresets.Count;
+										itemCount++;
 										int insertIndex = GetInsertIndex(actionPreset as ActionComponentNamespace.ActionPreset);
 
 										ActionComponent actionComponnentView = new ActionComponent();
@@ -1321,7 +1327,7 @@ namespace ProfileManager.Pages
 								{
 									foreach (ActionPreset actionPreset in ftpPreset.References["action"])
 									{
-										itemCount += ftpPresets.Count;
+										itemCount++;
 										int insertIndex = GetInsertIndex(actionPreset as ActionComponentNamespace.ActionPreset);
 
 										ActionComponent actionComponnentView = new ActionComponent();
