@@ -84,7 +84,7 @@ namespace ProfileManager.Pages
                         }
                         else
                         {
-                            return (c as EmailSmtpComponent).FromAddressView + "@" + (c as EmailSmtpComponent).ServerView;
+                            return (c as EmailSmtpComponent).FromAddressView;
                         }
                     }
                     else if (c is FTPComponent)
