@@ -552,7 +552,7 @@ namespace ProfileManager.Pages
         /// </summary>
         public override void ShowAdminDefault()
         {
-            GeneralPage.AdminDefaultAtom.Visibility = Visibility.Collapsed;
+            GeneralPage.AdminDefaultAtom.Visibility = Visibility.Visible;
         }
 
         /// <summary>
@@ -609,7 +609,7 @@ namespace ProfileManager.Pages
             {
                 case GraphicsUnit.Inch: value *= 96f; break;
                 case GraphicsUnit.Millimeter: value *= 3.7795277f; break;
-                case GraphicsUnit.Point: value *= 1f; break;
+                case GraphicsUnit.Point: value *= 96f / 72f; break;
                 case GraphicsUnit.Pixel: break;
                 default: throw new Exception("Unknown input unit " + from_unit.ToString() + " in FontInfo.ConvertUnits");
             }
@@ -619,7 +619,7 @@ namespace ProfileManager.Pages
             {
                 case GraphicsUnit.Inch: value /= 96f; break;
                 case GraphicsUnit.Millimeter: value /= 3.7795277f; break;
-                case GraphicsUnit.Point: value /= 1f; break;
+                case GraphicsUnit.Point: value /= 96f / 72f; break;
                 case GraphicsUnit.Pixel: break;
                 default: throw new Exception("Unknown output unit " + to_unit.ToString() + " in FontInfo.ConvertUnits");
             }
