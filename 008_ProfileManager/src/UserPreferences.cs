@@ -89,6 +89,7 @@ namespace ProfileManager
                    }
                    catch
                    {
+                       throw e;
                    }
                 }
 
@@ -114,14 +115,14 @@ namespace ProfileManager
         }
         public void MoveIntoView()
         {
-            if ((_windowTop + _windowHeight / 2) > SystemParameters.VirtualScreenHeight)
-                _windowTop = SystemParameters.VirtualScreenHeight - _windowHeight;
-            if ((_windowLeft + _windowWidth / 2) > SystemParameters.VirtualScreenWidth)
-                _windowLeft = SystemParameters.VirtualScreenWidth - _windowWidth;
-            if (_windowTop < 0)
-                _windowTop = 0;
-            if (_windowLeft < 0)
-                _windowLeft = 0;
+            if ((_windowTop + _windowHeight / 2) > SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight)
+                _windowTop = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight - _windowHeight;
+            if ((_windowLeft + _windowWidth / 2) > SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth)
+                _windowLeft = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth - _windowWidth;
+            if (_windowTop < SystemParameters.VirtualScreenTop)
+                _windowTop = SystemParameters.VirtualScreenTop;
+            if (_windowLeft < SystemParameters.VirtualScreenLeft)
+                _windowLeft = SystemParameters.VirtualScreenLeft;
 
         }
 
