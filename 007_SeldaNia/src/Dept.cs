@@ -13,7 +13,7 @@ namespace SeldaNia
         /// </summary>
         public static Task<IEnumerable<DepartmentResponse>> GetAllDepartments()
         {
-            var client = new HttpClient();
+            var client = Lib.SharedClient;
 
             return client.GetStringAsync(Session.BASEAPIADDR + "Department/GetDepartments" + "?userid=" + Session.UserID + "&authkey=" + Session.AuthKey).ContinueWith<IEnumerable<DepartmentResponse>>(innerTask => JsonConvert.DeserializeObject<DepartmentResponse[]>(innerTask.Result));
         }

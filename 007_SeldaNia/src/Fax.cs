@@ -33,7 +33,7 @@ namespace SeldaNia
                 r.FileName = Path.GetFileName(pdfPath);
                 r.Document = File.ReadAllBytes(pdfPath);
             }
-            var client = new HttpClient();
+            var client = Lib.SharedClient;
             var request = client.PostAsync(Session.BASEAPIADDR + "Fax/SendFax", Lib.ObjToHttp(r));
             return request.Result.IsSuccessStatusCode;
         }

@@ -16,7 +16,7 @@ namespace SeldaNia
         {
             string authkey = Session.CompanyConfig["Company"]["AuthKey"];
 
-            var httpClient = new HttpClient();
+            var httpClient = Lib.SharedClient;
             var get = httpClient.GetStringAsync($"{Session.BASEAPIADDR}Auth/ProductRegister?authkey={authkey}");
             var result = JsonConvert.DeserializeObject<RegistrationResponse[]>(get.Result);
 

@@ -13,7 +13,7 @@ namespace SeldaNia
         public static Task<IEnumerable<UserResponse>> GetAllUsers()
         {
 
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = Lib.SharedClient;
             var task = httpClient.GetStringAsync($"{Session.BASEAPIADDR}User/GetUsers?userid={Session.UserID}&authkey={Session.AuthKey}")
                 .ContinueWith<IEnumerable<UserResponse>>((innerTask) =>
                 {
@@ -26,7 +26,7 @@ namespace SeldaNia
 
         public async static Task UpdateUser(UpdateUserRequest r)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = Lib.SharedClient;
             var content = Lib.ObjToHttp(r);
             (await httpClient.PostAsync(Session.BASEAPIADDR + "User/UpdateUser", content)).EnsureSuccessStatusCode();
         }
