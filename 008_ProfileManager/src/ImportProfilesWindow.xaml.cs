@@ -1579,6 +1579,17 @@ namespace ProfileManager
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             IsOpened = false;
+
+            IDisposable disposableClient = this.client as IDisposable;
+            if (disposableClient != null)
+            {
+                try
+                {
+                    disposableClient.Dispose();
+                }
+                catch { }
+            }
+            this.client = null;
         }
 
         private void LoadFileButton_Click(object sender, RoutedEventArgs e)
