@@ -1,4 +1,4 @@
-// Example host of the profile service's plug-ins (006_NovaPlugin): it does the service's part only,
+// Example host of the profile service's plug-ins (NovaPlugin): it does the service's part only,
 // loading NovaPlugin.dll, choosing a plug-in by GetName() and calling Run with the argument string.
 using System;
 using System.IO;

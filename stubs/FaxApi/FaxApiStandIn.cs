@@ -1,4 +1,4 @@
-// Stand-in for the fax web API (REST, JSON) that the fax client (007_SeldaNia) calls under its ApiAddr
+// Stand-in for the fax web API (REST, JSON) that the fax client (SeldaNia) calls under its ApiAddr
 // setting. It keeps companies, departments, users, contacts and sent faxes in memory and sends no fax.
 // Every call must carry a known company key (authkey); the caller's rights are the user's flags.
 // Start: FaxApiStandIn.exe [port] [companyKey]; it serves http://127.0.0.1:<port>/api/v1/.

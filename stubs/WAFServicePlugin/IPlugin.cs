@@ -1,5 +1,5 @@
 // Stand-in for the profile service's plug-in contract: the service (the host) hands this
-// interface to the plug-ins it loads (006_NovaPlugin) and picks one by GetName().
+// interface to the plug-ins it loads (NovaPlugin) and picks one by GetName().
 namespace WAFServicePlugin
 {
     public interface IPlugin

@@ -71,7 +71,7 @@ namespace FrontEnd.Tests.ComponentTests
         }
 
         /// <summary>
-        /// The reads and writes of 006_NovaPlugin/src/NovaPlugin.cs on presets the profile manager made:
+        /// The reads and writes of NovaPlugin/src/NovaPlugin.cs on presets the profile manager made:
         /// ComputeLayoutValues on a layout, GetPreview and ScaleLayout on the object presets.
         /// </summary>
         [Fact]

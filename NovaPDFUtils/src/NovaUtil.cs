@@ -59,7 +59,7 @@ namespace NovaPDFUtils
 
         /// <summary>
         /// Macros a file name or a text may hold; the same strings as the profile service plug-in's
-        /// own MacroTemplates (006_NovaPlugin, which may not reference this assembly).
+        /// own MacroTemplates (NovaPlugin, which may not reference this assembly).
         /// </summary>
         public static class MacroTemplates
         {
