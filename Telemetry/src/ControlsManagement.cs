@@ -220,8 +220,7 @@ namespace Telemetry
         {
             try
             {
-                var localMachineCollection = client.GetLocalMachineTelemetrySettings(oemID, SEND_TELEMETRY_FLAG, LAST_INSTALL_SEND_TELEMETRY, productName);
-                return localMachineCollection;
+                return client.GetLocalMachineTelemetrySettings(oemID, SEND_TELEMETRY_FLAG, LAST_INSTALL_SEND_TELEMETRY, productName);
             }
             catch (Exception)
             {
@@ -874,8 +873,7 @@ namespace Telemetry
                         };
                     string path = GeneratePath(changedControl);
                     Collection<KeyValuePair<string, DateTime>> windowData = new Collection<KeyValuePair<string, DateTime>>();
-                    KeyValuePair<string, DateTime> keyValuePair = new KeyValuePair<string, DateTime>(path, changedControl.ChangeTime);
-                    windowData.Add(keyValuePair);
+                    windowData.Add(new KeyValuePair<string, DateTime>(path, changedControl.ChangeTime));
                     if (windowData != null && windowData.Count > 0)
                     {
                         client.AddTelemetryData(oemID, windowData);
