@@ -85,7 +85,7 @@ namespace Telemetry
             ChangedControls = new List<ControlData>();
             OpenedContextMenus = new List<ContextMenuInfo>();
             SaveHandler = new SaveEventDef();
-            SaveHandler.SaveEvent += new SaveEventDef.SaveDelegate(SaveEvent_SaveEvent);
+            SaveHandler.SaveEvent += new SaveEventDef.SaveDelegate(SaveHandler_SaveEvent);
             CancelHandler = new CancelEventDef();
             CancelHandler.CancelEvent += new CancelEventDef.CancelDelegate(CancelHandler_CancelEvent);
             CloseHandler = new CloseEventDef();
@@ -252,7 +252,7 @@ namespace Telemetry
             }
         }
 
-        private void SaveEvent_SaveEvent(object sender, EventArgs e, object info)
+        private void SaveHandler_SaveEvent(object sender, EventArgs e, object info)
         {
             if (licSendFlag && regSendFlag)
             {
@@ -453,13 +453,13 @@ namespace Telemetry
             }
         }
 
-        private bool HasEventHandler(string key, string value)
+        private bool HasEventHandler(string id, string parentName)
         {
-            foreach (ContextMenuInfo t in OpenedContextMenus)
+            foreach (ContextMenuInfo menuInfo in OpenedContextMenus)
             {
-                if (t.Id == null || t.Id == key)
+                if (menuInfo.Id == null || menuInfo.Id == id)
                 {
-                    if (t.Parent == value)
+                    if (menuInfo.Parent == parentName)
                     {
                         return true;
                     }
