@@ -714,7 +714,7 @@ namespace Telemetry
                 }
                 else if (sender is MenuItem)
                 {
-                    AddControlChange(sender as MenuItem, "Click");
+                    AddControlChange(sender as MenuItem, CLICK);
                 }
             }
         }
