@@ -257,7 +257,7 @@ namespace ActivationClientLibrary
             {
                 if (MainWindow.SilentRun == false)
                     //brings the existing window to foreground
-                    MessageHelper.SendNotifyMessage((uint)0xffff, WM_ACTIVATE_WINDOW, 0, 0);
+                    MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_ACTIVATE_WINDOW, 0, 0);
                 SingleInstance = false;
                 ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "MainWindow: There is already an existing instance of this application");
             }
