@@ -84,7 +84,7 @@ namespace Ops
             string chmPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
                 + "\\" + Constants.COMPANY + "\\" + productName+" " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + oemID + "\\" + oemID + ".chm";
 
-            int iHelpTopicId = 1610;
+            int iHelpTopicId = (int)HelpConstants.Password;
             System.Windows.Forms.Help.ShowHelp(null, chmPath, System.Windows.Forms.HelpNavigator.TopicId, iHelpTopicId.ToString());
         }
     }

@@ -202,7 +202,7 @@ namespace Ops
             string helpLocation = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + 
                 Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + OemID + "\\" + OemID + ".chm";
 
-            int helpTopic = 1527;
+            int helpTopic = (int)HelpConstants.CheckUpdates;
 
             // HelpNavigator.TopicId takes the topic id as a string, so the number is converted.
             System.Windows.Forms.Help.ShowHelp(null, helpLocation, System.Windows.Forms.HelpNavigator.TopicId, helpTopic.ToString());

@@ -177,10 +177,9 @@ namespace Ops
                 regKey.SetValue("HideNews", ShowNewsPage ? "False" : "True");
                 regKey.Close();
 
-                // 0xFFFF is the Win32 HWND_BROADCAST handle. Every top-level window gets the
-                // message without this call waiting, and wParam carries 1 or 0 for the telemetry
-                // choice.
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_SEND_TELEMETRY, SendTelemetry ? 1 : 0, 0);
+                // HWND_BROADCAST: every top-level window gets the message without this call
+                // waiting, and wParam carries 1 or 0 for the telemetry choice.
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_SEND_TELEMETRY, SendTelemetry ? 1 : 0, 0);
             }
             catch { }
 

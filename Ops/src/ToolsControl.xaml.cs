@@ -286,7 +286,7 @@ namespace Ops
             // launching a second process. Tab 1 is the same number the launch below uses.
             if (Assembly.GetEntryAssembly().GetName().Name == "Startup")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_STARTUP_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_STARTUP_CHANGE_TAB, 1, 0);
                 return;
             }
 
@@ -302,7 +302,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Startup")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_STARTUP_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_STARTUP_CHANGE_TAB, 2, 0);
                 return;
             }
 
@@ -320,7 +320,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 1, 0);
                 return;
             }
             UtilOps.StartApplication(_oemID, "PrinterManager", 1);
@@ -330,7 +330,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 3, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 3, 0);
                 return;
             }
             UtilOps.StartApplication(_oemID, "PrinterManager", 3);
@@ -340,7 +340,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 2, 0);
                 return;
             }
             UtilOps.StartApplication(_oemID, "PrinterManager", 2);
@@ -353,7 +353,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Monitor")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_MONITOR_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_MONITOR_CHANGE_TAB, 1, 0);
                 return;
             }
 
@@ -363,7 +363,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Monitor")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_MONITOR_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_MONITOR_CHANGE_TAB, 2, 0);
                 return;
             }
 
