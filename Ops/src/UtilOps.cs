@@ -576,12 +576,12 @@ namespace Ops
             if (bufferLen > 0)
                 sum32 = GetCheckSum(sum32, fileBytes, lastIndex, bufferLen);
 
-            return (UInt32)sum32;
+            return sum32;
         }
 
         private static UInt32 GetCheckSum(UInt32 startCRC, Byte[] array, int startIndex, int count)
         {
-            UInt32 sum1 = (UInt32)startCRC;
+            UInt32 sum1 = startCRC;
             UInt32 saveSum = 0;
             UInt32 sumHigh = 0;
 
@@ -604,7 +604,7 @@ namespace Ops
             {
                 unchecked
                 {
-                    sum1 += (UInt32)array[startIndex];
+                    sum1 += array[startIndex];
                     startIndex++;
                     count--;
                 }
@@ -617,7 +617,7 @@ namespace Ops
 
             sum1 += sumHigh;
 
-            return (UInt32)(~sum1);
+            return ~sum1;
         }
 
         #endregion
