@@ -121,10 +121,10 @@ namespace Ops {
 			if (UtilOps.LogMonitor == null) {
 				UtilOps.LogMonitor = new LogRegistryMonitor();
 				if (!UtilOps.LogMonitor.Installed) {
-					Thread t = new Thread(UtilOps.CheckLog);
-					t.SetApartmentState(ApartmentState.STA);
-					t.IsBackground = true;
-					t.Start();
+					Thread logCheckThread = new Thread(UtilOps.CheckLog);
+					logCheckThread.SetApartmentState(ApartmentState.STA);
+					logCheckThread.IsBackground = true;
+					logCheckThread.Start();
 				}
 			}
 		}
@@ -136,11 +136,11 @@ namespace Ops {
 		/// <returns></returns>
 		public bool CheckForUpdates(string oemID) {
 			try {
-				string productName = "SOFTWARE\\" + "Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString();
-				RegistryKey productNameKey = Registry.CurrentUser.OpenSubKey(productName);
-				if (productNameKey != null) {
-					object value = productNameKey.GetValue("HideUpgradeInfo");
-					productNameKey.Close();
+				string productKeyPath = "SOFTWARE\\" + "Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString();
+				RegistryKey productKey = Registry.CurrentUser.OpenSubKey(productKeyPath);
+				if (productKey != null) {
+					object value = productKey.GetValue("HideUpgradeInfo");
+					productKey.Close();
 
 					try {
 						if (Convert.ToInt32(value) == 1) {
@@ -178,8 +178,8 @@ namespace Ops {
 								foreach (XmlNode child in childNode) {
 									if (child.Name.ToLower().Trim().Equals("majorver")) {
 										if (child.InnerText != null && child.InnerText != string.Empty) {
-											FileVersionInfo myFileVersionInfo1 = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-											if (Convert.ToInt32(child.InnerText) > myFileVersionInfo1.ProductMajorPart) {
+											FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+											if (Convert.ToInt32(child.InnerText) > fileVersionInfo.ProductMajorPart) {
 												HasMajorVersionInfo = true;
 												major = Convert.ToInt32(child.InnerText);
 											}
@@ -226,12 +226,12 @@ namespace Ops {
 														if (icon.Name.ToLower().Equals("icon")) {
 															byte[] imgBytes = Convert.FromBase64String(icon.InnerText);
 
-															FeatureIcon f = new FeatureIcon();
-															f.index = Convert.ToInt32(icon.Attributes["index"].Value);
-															f.size = Convert.ToInt32(icon.Attributes["size"].Value);
-															f.img = imgBytes;
+															FeatureIcon featureIcon = new FeatureIcon();
+															featureIcon.index = Convert.ToInt32(icon.Attributes["index"].Value);
+															featureIcon.size = Convert.ToInt32(icon.Attributes["size"].Value);
+															featureIcon.img = imgBytes;
 
-															icons.Add(f);
+															icons.Add(featureIcon);
 														}
 													}
 												}
@@ -433,18 +433,18 @@ namespace Ops {
 					textBlock.TextAlignment = TextAlignment.Center;
 					textBlock.Margin = group.features[i].isLarge ? new Thickness(0) : new Thickness(3, 0, 0, 0);
 
-					var v = MeasureString(textBlock);
+					var textSize = MeasureString(textBlock);
 
 					if (group.features[i].isLarge) {
-						if (v.Width > 100 && v.Width <= 200) {
+						if (textSize.Width > 100 && textSize.Width <= 200) {
 							textBlock.Width = 100;
 						}
-						else if (v.Width > 200) {
-							textBlock.Width = v.Width / 2;
+						else if (textSize.Width > 200) {
+							textBlock.Width = textSize.Width / 2;
 						}
 					}
 					else {
-						button.Width = v.Width + image.Width + 10;
+						button.Width = textSize.Width + image.Width + 10;
 						button.Padding = new Thickness(0);
 					}
 
@@ -511,12 +511,12 @@ namespace Ops {
 			try {
 				Utils.WriteLog(UtilOps.LogMonitor.LogModules, UtilOps.LogMonitor.ModuleID, UtilOps.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "hideButton_Click: try to set hide value in current user registry key");
 
-				string productName = "SOFTWARE\\" + "Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString();
-				RegistryKey productNameKey = Registry.CurrentUser.OpenSubKey(productName, true);
-				if (productNameKey != null) {
-					productNameKey.SetValue("HideUpgradeInfo", 1);
+				string productKeyPath = "SOFTWARE\\" + "Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString();
+				RegistryKey productKey = Registry.CurrentUser.OpenSubKey(productKeyPath, true);
+				if (productKey != null) {
+					productKey.SetValue("HideUpgradeInfo", 1);
 				}
-				productNameKey.Close();
+				productKey.Close();
 			}
 
 			catch (Exception) {
@@ -528,8 +528,8 @@ namespace Ops {
 
 		private void featureButton_Click(object sender, RoutedEventArgs e, InstallType installType, string link, string key) {
 			if (installType == InstallType.Upgrade) {
-				Download d = new Download(UpgradeLink);
-				d.DownloadAndInstall(productName, major, minor, build, icon, null);
+				Download download = new Download(UpgradeLink);
+				download.DownloadAndInstall(productName, major, minor, build, icon, null);
 			}
 			else if (installType == InstallType.UpgradeKey) {
 				UpgradePrices = string.Format(UpgradePrices, key);
