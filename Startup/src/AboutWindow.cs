@@ -444,12 +444,12 @@ namespace Startup
                         AboutOSName.Content = AboutOSName.Content + " - Version: ";
                     }
                     AboutOSName.Content = AboutOSName.Content + mo["Version"].ToString();                    
-                    var build = Convert.ToInt32(mo["Version"].ToString().Substring(0, mo["Version"].ToString().IndexOf('.')));
-                    if (build < 6) {
-                        using (ManagementObjectSearcher mos1 = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem"))
-                        using (ManagementObjectCollection moc1 = mos1.Get())
-                        foreach (ManagementObject mo1 in moc1) {
-                            AboutOSName.Content = AboutOSName.Content + (mo1["SystemType"].ToString().Contains("64") ? " (x64)" : " (x86)");
+                    var majorVersion = Convert.ToInt32(mo["Version"].ToString().Substring(0, mo["Version"].ToString().IndexOf('.')));
+                    if (majorVersion < 6) {
+                        using (ManagementObjectSearcher computerSystemSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem"))
+                        using (ManagementObjectCollection computerSystems = computerSystemSearcher.Get())
+                        foreach (ManagementObject computerSystem in computerSystems) {
+                            AboutOSName.Content = AboutOSName.Content + (computerSystem["SystemType"].ToString().Contains("64") ? " (x64)" : " (x86)");
                         }
                     }
                     else {
@@ -544,17 +544,17 @@ namespace Startup
                                                 StackPanel linkStackPanel = new StackPanel();
                                                 linkStackPanel.Orientation = Orientation.Horizontal;
 
-                                                Label firstLabel = new Label();
-                                                firstLabel.Content = fileExtraText[linkTextIndex].Substring(0, splitPosition);
-                                                firstLabel.Padding = new Thickness(0);
-                                                linkStackPanel.Children.Add(firstLabel);
+                                                Label textLabel = new Label();
+                                                textLabel.Content = fileExtraText[linkTextIndex].Substring(0, splitPosition);
+                                                textLabel.Padding = new Thickness(0);
+                                                linkStackPanel.Children.Add(textLabel);
 
-                                                Button secondLabel = new Button();
-                                                secondLabel.Content = fileExtraText[linkTextIndex].Substring(splitPosition);
-                                                secondLabel.Style = this.FindResource("LinkButtonStyle") as System.Windows.Style;
-                                                secondLabel.Click += new System.Windows.RoutedEventHandler(ProjectLinkButton_Click);
-                                                secondLabel.Padding = new Thickness(0);
-                                                linkStackPanel.Children.Add(secondLabel);
+                                                Button linkButton = new Button();
+                                                linkButton.Content = fileExtraText[linkTextIndex].Substring(splitPosition);
+                                                linkButton.Style = this.FindResource("LinkButtonStyle") as System.Windows.Style;
+                                                linkButton.Click += new System.Windows.RoutedEventHandler(ProjectLinkButton_Click);
+                                                linkButton.Padding = new Thickness(0);
+                                                linkStackPanel.Children.Add(linkButton);
 
                                                 Links.Children.Add(linkStackPanel);
                                             }
