@@ -261,7 +261,7 @@ namespace UpdateApplication
         {
             var helpName = (Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF 8\\" + this.oemID + "\\" + this.oemID + ".chm");
 
-            int topic = 1527;
+            int topic = (int)HelpConstants.CheckUpdates;
 
             // General Help method
             Help.ShowHelp(null, helpName, HelpNavigator.TopicId, topic.ToString());
