@@ -277,10 +277,10 @@ namespace UpdateApplication
         /// <summary>
         /// A value of the OEM's customisation file (DataFolder\<oem>\<oem>.ctm), or null.
         /// </summary>
-        public static string GetCTMInfo(string eomID, string info)
+        public static string GetCTMInfo(string oemID, string info)
         {
             string result = null;
-            string filePath = DataFolder + eomID + @"\" + eomID + @".ctm";
+            string filePath = DataFolder + oemID + @"\" + oemID + @".ctm";
 
             if (File.Exists(filePath))
             {
@@ -289,19 +289,19 @@ namespace UpdateApplication
                 if (text.StartsWith("NCTM#") && text.StartsWith("NCTM#01"))
                 {
                     text = CryptUtil.NovaCryptUtil.DecryptString(text.Substring(7), CryptUtil.NovaCryptUtil.FILE_ENCRYPTION_PASSWORD);
-                    string[] splitedTemp = text.Split('\n');
+                    string[] lines = text.Split('\n');
 
-                    foreach (string temp in splitedTemp)
+                    foreach (string line in lines)
                     {
-                        if (temp.Contains('='))
+                        if (line.Contains('='))
                         {
-                            int index = temp.IndexOf("=");
-                            string var = temp.Substring(0, index).Trim().Replace("\r", "").Replace("\n", "");
-                            string val = temp.Substring(index + 1, temp.Length - index - 1).Trim().Replace("\r", "").Replace("\n", "");
+                            int index = line.IndexOf("=");
+                            string name = line.Substring(0, index).Trim().Replace("\r", "").Replace("\n", "");
+                            string value = line.Substring(index + 1, line.Length - index - 1).Trim().Replace("\r", "").Replace("\n", "");
 
-                            if (var.Equals(info.Trim()))
+                            if (name.Equals(info.Trim()))
                             {
-                                return val;
+                                return value;
                             }
                         }
                     }
