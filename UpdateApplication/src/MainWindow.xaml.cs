@@ -217,8 +217,8 @@ namespace UpdateApplication
 
             if (this.oemID == "doPdf8_Prilaria")
             {
-                IconBitmapDecoder ibd = new IconBitmapDecoder(new Uri(@"pack://application:,,,/UpdateApplication;component/Images/dopdf.ico", UriKind.RelativeOrAbsolute), BitmapCreateOptions.None, BitmapCacheOption.Default);
-                this.Icon = ibd.Frames[0];
+                IconBitmapDecoder iconDecoder = new IconBitmapDecoder(new Uri(@"pack://application:,,,/UpdateApplication;component/Images/dopdf.ico", UriKind.RelativeOrAbsolute), BitmapCreateOptions.None, BitmapCacheOption.Default);
+                this.Icon = iconDecoder.Frames[0];
                 GetFeaturesLinks();
             }
             else
@@ -477,31 +477,31 @@ namespace UpdateApplication
                             #region Download
                             if (sibling.Name.ToLower().Trim().Equals("download"))
                             {
-                                foreach (XmlNode node1 in sibling)
+                                foreach (XmlNode downloadNode in sibling)
                                 {
-                                    if (node1.Name.ToLower().Trim().Equals("desc_yes"))
+                                    if (downloadNode.Name.ToLower().Trim().Equals("desc_yes"))
                                     {
-                                        versionNeeded = node1.InnerText;
+                                        versionNeeded = downloadNode.InnerText;
                                     }
 
-                                    if (node1.Name.ToLower().Trim().Equals("link"))
+                                    if (downloadNode.Name.ToLower().Trim().Equals("link"))
                                     {
-                                        if (node1.InnerText != null)
+                                        if (downloadNode.InnerText != null)
                                         {
-                                            if (node1.InnerText != string.Empty)
+                                            if (downloadNode.InnerText != string.Empty)
                                             {
-                                                link = node1.InnerText;
+                                                link = downloadNode.InnerText;
                                             }
                                         }
                                     }
 
-                                    if (node1.Name.ToLower().Trim().Equals("desc_no"))
+                                    if (downloadNode.Name.ToLower().Trim().Equals("desc_no"))
                                     {
-                                        if (node1.InnerText != null)
+                                        if (downloadNode.InnerText != null)
                                         {
-                                            if (node1.InnerText != string.Empty)
+                                            if (downloadNode.InnerText != string.Empty)
                                             {
-                                                noVersionNeeded = node1.InnerText;
+                                                noVersionNeeded = downloadNode.InnerText;
                                             }
                                         }
                                     }
@@ -714,19 +714,19 @@ namespace UpdateApplication
                                         }
                                     }
 
-                                    LinkTreeItem nitems = new LinkTreeItem() { LinkDescription = desc, LinkURI = new Uri(uri), Summaries = new System.Collections.ObjectModel.ObservableCollection<SummaryItem>() };
+                                    LinkTreeItem newsLink = new LinkTreeItem() { LinkDescription = desc, LinkURI = new Uri(uri), Summaries = new System.Collections.ObjectModel.ObservableCollection<SummaryItem>() };
                                     
                                     if (!string.IsNullOrEmpty(excerpt))
                                     {
-                                        nitems.Summaries.Add(new SummaryItem() { Summary = excerpt });
+                                        newsLink.Summaries.Add(new SummaryItem() { Summary = excerpt });
                                     }
 
-                                    BitmapImage bi1 = new BitmapImage();
-                                    bi1.BeginInit();
-                                    bi1.UriSource = new Uri("Images\\news.png", UriKind.RelativeOrAbsolute);
-                                    bi1.EndInit();
-                                    nitems.LinkImageUri = bi1;
-                                    news.NewsLinks.Add(nitems);
+                                    BitmapImage newsIcon = new BitmapImage();
+                                    newsIcon.BeginInit();
+                                    newsIcon.UriSource = new Uri("Images\\news.png", UriKind.RelativeOrAbsolute);
+                                    newsIcon.EndInit();
+                                    newsLink.LinkImageUri = newsIcon;
+                                    news.NewsLinks.Add(newsLink);
                                 }
                                 newsTreeView.Items.Add(news);
 
@@ -749,17 +749,17 @@ namespace UpdateApplication
                             {
                                 this.HasMajorVersionInfo = true;
 
-                                foreach (XmlNode node2 in sibling)
+                                foreach (XmlNode majorVersionNode in sibling)
                                 {
-                                    if (node2.Name.ToLower().Trim().Equals("majorver"))
+                                    if (majorVersionNode.Name.ToLower().Trim().Equals("majorver"))
                                     {
-                                        if (node2.InnerText != null)
+                                        if (majorVersionNode.InnerText != null)
                                         {
-                                            if (node2.InnerText != string.Empty)
+                                            if (majorVersionNode.InnerText != string.Empty)
                                             {
                                                 FileVersionInfo appVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 
-                                                majorVersion_major = Convert.ToInt32(node2.InnerText);
+                                                majorVersion_major = Convert.ToInt32(majorVersionNode.InnerText);
 
                                                 if (majorVersion_major > appVersion.ProductMajorPart)
                                                 {
@@ -774,37 +774,37 @@ namespace UpdateApplication
                                         }
                                     }
 
-                                    if (node2.Name.ToLower().Trim().Equals("minorver"))
+                                    if (majorVersionNode.Name.ToLower().Trim().Equals("minorver"))
                                     {
-                                        if (node2.InnerText != null)
+                                        if (majorVersionNode.InnerText != null)
                                         {
-                                            if (node2.InnerText != string.Empty)
+                                            if (majorVersionNode.InnerText != string.Empty)
                                             {
-                                                majorVersion_minor = Convert.ToInt32(node2.InnerText);
+                                                majorVersion_minor = Convert.ToInt32(majorVersionNode.InnerText);
                                             }
                                         }
                                     }
 
-                                    if (node2.Name.ToLower().Trim().Equals("build"))
+                                    if (majorVersionNode.Name.ToLower().Trim().Equals("build"))
                                     {
-                                        if (node2.InnerText != null)
+                                        if (majorVersionNode.InnerText != null)
                                         {
-                                            if (node2.InnerText != string.Empty)
+                                            if (majorVersionNode.InnerText != string.Empty)
                                             {
-                                                majorVersion_build = Convert.ToInt32(node2.InnerText);
+                                                majorVersion_build = Convert.ToInt32(majorVersionNode.InnerText);
                                             }
                                         }
                                     }                                    
 
-                                    if (node2.Name.ToLower().Trim().Equals("uilink"))
+                                    if (majorVersionNode.Name.ToLower().Trim().Equals("uilink"))
                                     {
-                                        if (node2.InnerText != null)
+                                        if (majorVersionNode.InnerText != null)
                                         {
-                                            if (node2.InnerText != string.Empty)
+                                            if (majorVersionNode.InnerText != string.Empty)
                                             {
-                                                UpgradeHTML = node2.InnerText;
+                                                UpgradeHTML = majorVersionNode.InnerText;
 
-                                                UpgradeHTMLHeight = Convert.ToInt32(node2.Attributes["height"].Value);
+                                                UpgradeHTMLHeight = Convert.ToInt32(majorVersionNode.Attributes["height"].Value);
 
                                                 webBrowser = new WebBrowser2();
 
@@ -818,33 +818,33 @@ namespace UpdateApplication
 
                                                 webBrowser.ScrollBarsEnabled = false;
 
-                                                System.Windows.Forms.Integration.WindowsFormsHost WFHost = new System.Windows.Forms.Integration.WindowsFormsHost();
+                                                System.Windows.Forms.Integration.WindowsFormsHost host = new System.Windows.Forms.Integration.WindowsFormsHost();
 
-                                                WFHost.Child = webBrowser;
+                                                host.Child = webBrowser;
                                                 
-                                                this.webBrowserGrid.Children.Add(WFHost);
+                                                this.webBrowserGrid.Children.Add(host);
                                             }
                                         }                                        
                                     }
 
-                                    if (node2.Name.ToLower().Trim().Equals("setuplink"))
+                                    if (majorVersionNode.Name.ToLower().Trim().Equals("setuplink"))
                                     {
-                                        if (node2.InnerText != null)
+                                        if (majorVersionNode.InnerText != null)
                                         {
-                                            if (node2.InnerText != string.Empty)
+                                            if (majorVersionNode.InnerText != string.Empty)
                                             {
-                                                this.UpgradeLink = node2.InnerText;
+                                                this.UpgradeLink = majorVersionNode.InnerText;
                                             }
                                         }
                                     }
 
-                                    if (node2.Name.ToLower().Trim().Equals("upgradelink"))
+                                    if (majorVersionNode.Name.ToLower().Trim().Equals("upgradelink"))
                                     {
-                                        if (node2.InnerText != null)
+                                        if (majorVersionNode.InnerText != null)
                                         {
-                                            if (node2.InnerText != string.Empty)
+                                            if (majorVersionNode.InnerText != string.Empty)
                                             {
-                                                this.UpgradePrices = node2.InnerText;
+                                                this.UpgradePrices = majorVersionNode.InnerText;
                                             }
                                         }
                                     }
@@ -884,13 +884,13 @@ namespace UpdateApplication
 
         private void webBrowser_DocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs e)
         {
-            HtmlElementCollection c = (sender as WebBrowser2).Document.All;
+            HtmlElementCollection elements = (sender as WebBrowser2).Document.All;
 
-            c["installbtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
-            c["installbtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
+            elements["installbtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
+            elements["installbtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
 
-            c["upgradebtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
-            c["upgradebtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
+            elements["upgradebtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
+            elements["upgradebtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
         }
 
         private void upgradePricesBtnClick(object sender, System.Windows.Forms.HtmlElementEventArgs e)
@@ -901,9 +901,9 @@ namespace UpdateApplication
 
         private void installBtnClick(object sender, System.Windows.Forms.HtmlElementEventArgs e)
         {
-            Ops.Download d = new Ops.Download(UpgradeLink);
+            Ops.Download download = new Ops.Download(UpgradeLink);
 
-            d.DownloadAndInstall(GetProductName(), majorVersion_major, majorVersion_minor, majorVersion_build, this.Icon, null);            
+            download.DownloadAndInstall(GetProductName(), majorVersion_major, majorVersion_minor, majorVersion_build, this.Icon, null);            
         }
 
         private string GetProductName()
@@ -926,13 +926,13 @@ namespace UpdateApplication
                         if (line.Contains('='))
                         {
                             int currentPos = line.IndexOf("=");
-                            string comp1 = line.Substring(0, currentPos).Trim().Replace("\r", "").Replace("\n", "");
-                            string comp2 = line.Substring(currentPos + 1, line.Length - currentPos - 1).Trim().Replace("\r", "").Replace("\n", "");
-                            switch (comp1)
+                            string name = line.Substring(0, currentPos).Trim().Replace("\r", "").Replace("\n", "");
+                            string value = line.Substring(currentPos + 1, line.Length - currentPos - 1).Trim().Replace("\r", "").Replace("\n", "");
+                            switch (name)
                             {
                                 case "CPN":
                                     {
-                                        retval = comp2;
+                                        retval = value;
                                         return retval;
                                     }
                                 default:
@@ -966,13 +966,13 @@ namespace UpdateApplication
                         if (line.Contains('='))
                         {
                             int currentPos = line.IndexOf("=");
-                            string comp1 = line.Substring(0, currentPos).Trim().Replace("\r", "").Replace("\n", "");
-                            string comp2 = line.Substring(currentPos + 1, line.Length - currentPos - 1).Trim().Replace("\r", "").Replace("\n", "");
-                            switch (comp1)
+                            string name = line.Substring(0, currentPos).Trim().Replace("\r", "").Replace("\n", "");
+                            string value = line.Substring(currentPos + 1, line.Length - currentPos - 1).Trim().Replace("\r", "").Replace("\n", "");
+                            switch (name)
                             {
                                 case "CCL":
                                     {
-                                        retval = comp2;
+                                        retval = value;
                                         return retval;
                                     }
                                 default:
@@ -1027,23 +1027,23 @@ namespace UpdateApplication
                         if (line.Contains('='))
                         {
                             int currentPos = line.IndexOf("=");
-                            string comp1 = line.Substring(0, currentPos).Trim().Replace("\r", "").Replace("\n", "");
-                            string comp2 = line.Substring(currentPos + 1, line.Length - currentPos - 1).Trim().Replace("\r", "").Replace("\n", "");
-                            switch (comp1)
+                            string name = line.Substring(0, currentPos).Trim().Replace("\r", "").Replace("\n", "");
+                            string value = line.Substring(currentPos + 1, line.Length - currentPos - 1).Trim().Replace("\r", "").Replace("\n", "");
+                            switch (name)
                             {
                                 case "DBC":
                                     {
-                                        this.buyNowLink = comp2;
+                                        this.buyNowLink = value;
                                         break;
                                     }
                                 case "DTC":
                                     {
-                                        this.tryFreeLink = comp2;                                
+                                        this.tryFreeLink = value;                                
                                         break;
                                     }
                                 case "DLC":
                                     {
-                                        this.learnMoreLink = comp2;
+                                        this.learnMoreLink = value;
                                         break;
                                     }
                                 default:
