@@ -449,7 +449,7 @@ namespace ProfileManager
                     }
                     catch(Exception ex)
                     {
-                        Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "SetActiveProfile: cannot read ActiveProfileGUID key - " + ex.Message.ToString());
+                        Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "SetActiveProfile: cannot read ActiveProfileGUID key - " + ex.Message);
                     }
 
                     if (printerActiveProfileData == null
@@ -519,7 +519,7 @@ namespace ProfileManager
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "ShowSelectProfilesCheck_Click: cannot set ShowSelectProfileDialog key - " + ex.Message.ToString());
+                Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "ShowSelectProfilesCheck_Click: cannot set ShowSelectProfileDialog key - " + ex.Message);
             }
         }
 
@@ -536,13 +536,13 @@ namespace ProfileManager
 
                 if (!String.IsNullOrEmpty(showSelecteDialog))
                 {
-                    (this.DataContext as MainWindowViewModel).ShowSelectProfiles = (((string)showSelecteDialog) == "1");
+                    (this.DataContext as MainWindowViewModel).ShowSelectProfiles = (showSelecteDialog == "1");
                 }
                 k.Close();
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "ShowSelectProfilesCheck_Click: cannot set ShowSelectProfileDialog key - " + ex.Message.ToString());
+                Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "ShowSelectProfilesCheck_Click: cannot set ShowSelectProfileDialog key - " + ex.Message);
                 (this.DataContext as MainWindowViewModel).ShowSelectProfiles = false;
             }
         }

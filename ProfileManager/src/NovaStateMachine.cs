@@ -235,7 +235,7 @@ namespace ProfileManager
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "Jump: Error - " + ex.Message.ToString());
+                ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "Jump: Error - " + ex.Message);
             }
         }
 
@@ -399,7 +399,7 @@ namespace ProfileManager
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "SwitchView: Error - " + ex.Message.ToString());
+                ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "SwitchView: Error - " + ex.Message);
             }
         }
 
@@ -469,7 +469,7 @@ namespace ProfileManager
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "DisplayPresetList: Error - " + ex.Message.ToString());
+                ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "DisplayPresetList: Error - " + ex.Message);
             }
         }
         #endregion

@@ -149,27 +149,27 @@ namespace ProfileManager.Pages
                         if (p != null && p.References != null && p.References.ContainsKey("save option"))
                         {
                             SaveOptionsPreset sop = p.References["save option"][0] as SaveOptionsPreset;
-                            if (!(sop as Preset).IsTemporary)
+                            if (!sop.IsTemporary)
                             {
                                 if (!App.VendorMode)
                                 {
-                                    if (App._resources.Contains((sop as Preset).Metadata.Name))
+                                    if (App._resources.Contains(sop.Metadata.Name))
                                     {
-                                        return App._resources[(sop as Preset).Metadata.Name].ToString();
+                                        return App._resources[sop.Metadata.Name].ToString();
                                     }
                                     else
                                     {
-                                        return (sop as Preset).Metadata.Name;
+                                        return sop.Metadata.Name;
                                     }
                                 }
                                 else
                                 {
-                                    return (sop as Preset).Metadata.Name;
+                                    return sop.Metadata.Name;
                                 }
                             }
                             else
                             {
-                                return (sop as SaveOptionsPreset).SelectedFolder;
+                                return sop.SelectedFolder;
                             }
                         }
                         else
