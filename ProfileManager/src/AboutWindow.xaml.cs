@@ -917,17 +917,17 @@ namespace ProfileManager
                                     bi.BeginInit();
                                     MemoryStream stream = new MemoryStream(imageByteArray);
                                     stream.Seek(0, System.IO.SeekOrigin.Begin);
-                                    System.Drawing.Image Image1 = System.Drawing.Image.FromStream(stream);
-                                    Image1.Dispose();
+                                    System.Drawing.Image drawingImage = System.Drawing.Image.FromStream(stream);
+                                    drawingImage.Dispose();
                                     stream.Dispose();
                                     bi.StreamSource = ms;
                                     bi.EndInit();
-                                    Image pierImage = new Image();
-                                    pierImage.Source = bi;
-                                    pierImage.Width = pierImage.Source.Width;
-                                    pierImage.Height = pierImage.Source.Height;
+                                    Image logoImage = new Image();
+                                    logoImage.Source = bi;
+                                    logoImage.Width = logoImage.Source.Width;
+                                    logoImage.Height = logoImage.Source.Height;
                                     Viewbox box = new Viewbox();
-                                    box.Child = pierImage;
+                                    box.Child = logoImage;
                                     box.Measure(new Size(bi.Width, bi.Height));
                                     box.Arrange(new Rect(0, 0, bi.Width, bi.Height));
                                     box.UpdateLayout();
@@ -945,8 +945,8 @@ namespace ProfileManager
                                     imageSource.Source = bmp;
                                     imageSource.RenderTransform = transformDPI;
 
-                                    imageSource.Width = pierImage.Width;
-                                    imageSource.Height = pierImage.Height;
+                                    imageSource.Width = logoImage.Width;
+                                    imageSource.Height = logoImage.Height;
                                     ImageBorder.Height = 95;
                                     ImageBorder.Child = imageSource;
                                     imageSource.VerticalAlignment = VerticalAlignment.Bottom;

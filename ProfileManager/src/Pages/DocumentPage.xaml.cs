@@ -19,21 +19,21 @@ namespace ProfileManager.Pages
             StackPanel  panel = FindName(( null == groupName ) ? _localPanelName : groupName ) as StackPanel;
             if( null != panel )
             {
-                GroupHeader Hdr = FindName( "SecondGroupHeader" ) as GroupHeader ;
+                GroupHeader header = FindName( "SecondGroupHeader" ) as GroupHeader ;
 
-                if( null != Hdr )
-                   Hdr.Visibility = Visibility.Collapsed ;
+                if( null != header )
+                   header.Visibility = Visibility.Collapsed ;
 
                 
-                foreach( UIElement ele in panel.Children )
+                foreach( UIElement element in panel.Children )
                 {
-                    if( ele is StackPanel )
+                    if( element is StackPanel )
                     {
-                        StackPanel MyPanel = ele as StackPanel;
-                        foreach( UIElement ele2 in MyPanel.Children )
+                        StackPanel childPanel = element as StackPanel;
+                        foreach( UIElement child in childPanel.Children )
                         {
-                            if( ele2 is NovaWork )
-                                ( ele2 as NovaWork ).ApplyRestrictions( null ); 
+                            if( child is NovaWork )
+                                ( child as NovaWork ).ApplyRestrictions( null ); 
                         }
                     }
                 }
