@@ -138,7 +138,7 @@ namespace ProfileManager
                     generalBordersPreset.Default();
 
                     int npos;
-                    int tmpFdef, tmpCdef;
+                    int tmpFdef, subLevelCount;
                     bool openViewerCheck;
                     NovaPDFUtils.NovaUtil.LocationType location = NovaPDFUtils.NovaUtil.LocationType.Local;
 
@@ -785,8 +785,8 @@ namespace ProfileManager
                     for (int headingcounter = 0; headingcounter < tmpFdef; headingcounter++)
                     {
                         //C: Numar nivele
-                        tmpCdef = Convert.ToInt32(parser.GetSetting(profile, "Heading" + (headingcounter + 1) + "_Bookmarks Number of Sub-Levels"));
-                        for (int counter = 1; counter <= tmpCdef; counter++)
+                        subLevelCount = Convert.ToInt32(parser.GetSetting(profile, "Heading" + (headingcounter + 1) + "_Bookmarks Number of Sub-Levels"));
+                        for (int counter = 1; counter <= subLevelCount; counter++)
                         {
                             NovaPDFComponent.BookmarksComponentNamespace.HeadingDefinitionData newDefinition = new NovaPDFComponent.BookmarksComponentNamespace.HeadingDefinitionData();
 
