@@ -20,66 +20,66 @@ namespace NovaPlugin
 
                 string[] param = paramsReceived.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries); //separated by ;
                 Guid layoutId = Guid.Parse(param[0]);
-                Guid presetId = Guid.Parse(param[1]);
-                string presetFile = param[2];
+                Guid objectId = Guid.Parse(param[1]);
+                string oemId = param[2];
 
-                WAFServiceContractClient sharePointServiceContract = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract");
-                Preset layoutPreset = sharePointServiceContract.GetPreset(layoutId, presetFile);
-                Preset objectPreset = sharePointServiceContract.GetPreset(presetId, presetFile);
+                WAFServiceContractClient client = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract");
+                Preset layoutPreset = client.GetPreset(layoutId, oemId);
+                Preset objectPreset = client.GetPreset(objectId, oemId);
 
                 LayoutObjectType objectType = LayoutObjectType.ImageWatermark;
-                bool isDocm = false;
+                bool typeFound = false;
                 XmlDocument xd = new XmlDocument();
                 xd.LoadXml(objectPreset.Data);
                 XmlNode node = xd.SelectSingleNode("TextWatermarksPreset");
                 if (node != null)
                 {
-                    isDocm = true;
+                    typeFound = true;
                     objectType = LayoutObjectType.TextWatermark;
                 }
 
-                if (!isDocm)
+                if (!typeFound)
                 {
                     node = xd.SelectSingleNode("ImageWatermarksPreset");
                     if (node != null)
                     {
-                        isDocm = true;
+                        typeFound = true;
                         objectType = LayoutObjectType.ImageWatermark;
                     }
                 }
 
-                if (!isDocm)
+                if (!typeFound)
                 {
                     node = xd.SelectSingleNode("OverlaysPreset");
                     if (node != null)
                     {
-                        isDocm = true;
+                        typeFound = true;
                         objectType = LayoutObjectType.Overlay;
                     }
                 }
 
-                if (!isDocm)
+                if (!typeFound)
                 {
                     node = xd.SelectSingleNode("SignaturesPreset");
                     if (node != null)
                     {
-                        isDocm = true;
+                        typeFound = true;
                         objectType = LayoutObjectType.Signature;
                     }
                 }
 
-                if (!isDocm)
+                if (!typeFound)
                 {
                     node = xd.SelectSingleNode("ContentPreset");
                     if (node != null)
                     {
-                        isDocm = true;
+                        typeFound = true;
                         objectType = LayoutObjectType.Content;
                     }
                 }
 
                 layoutPreset = ComputeLayoutValues(layoutPreset, objectType, objectPreset);
-                sharePointServiceContract.UpdatePreset(layoutPreset, presetFile);
+                client.UpdatePreset(layoutPreset, oemId);
             }
             catch (Exception)
             {
@@ -597,9 +597,8 @@ namespace NovaPlugin
                 TextDecoration myDecoration = new TextDecoration();
                 myDecoration.Pen = new System.Windows.Media.Pen { Brush = brush, Thickness = 1 };
                 myDecoration.PenThicknessUnit = TextDecorationUnit.FontRecommended;
-                TextDecoration myDecoration2 = myDecoration;
                 TextDecorationCollection myCollection = new TextDecorationCollection();
-                myCollection.Add(myDecoration2);
+                myCollection.Add(myDecoration);
                 text.SetTextDecorations(myCollection);
             }
             text.BuildGeometry(new System.Windows.Point(0, 0));

@@ -48,12 +48,12 @@ namespace NovaPlugin
             try
             {
                 string input = list[0] as string;
-                string[] sa = input.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                Guid _printer;
-                _printer = Guid.Parse(sa[0]);
-                string profileName = sa[1];
+                string[] param = input.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                Guid watermarkId;
+                watermarkId = Guid.Parse(param[0]);
+                string oemId = param[1];
                 WAFServiceContractClient client = new WAFServiceContractClient("BasicHttpBinding_WAFServiceContract");
-                Preset newWatermark = client.GetPreset(_printer, profileName);
+                Preset newWatermark = client.GetPreset(watermarkId, oemId);
 
                 double width = 0;
                 double height = 0;
@@ -110,7 +110,7 @@ namespace NovaPlugin
                 height *= 1000;
 
 
-                Collection<Preset> presets  = client.GetAllChildren(_printer, profileName);
+                Collection<Preset> presets  = client.GetAllChildren(watermarkId, oemId);
 
                 foreach (Preset p in presets)
                 {
@@ -132,7 +132,7 @@ namespace NovaPlugin
 
                         p.Data = stw.ToString();
 
-                        client.UpdatePreset(p, profileName);
+                        client.UpdatePreset(p, oemId);
                     }
                 }
             }
