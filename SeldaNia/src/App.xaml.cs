@@ -28,7 +28,7 @@ namespace SeldaNia
             }
             if (e.Args != null && e.Args.Count() >= 1)
             {
-                PdfPath = e.Args[0].ToString();
+                PdfPath = e.Args[0];
             }
             Begin();
         }
@@ -50,8 +50,8 @@ namespace SeldaNia
                 }
                 catch
                 {
-                    NewUser nw = new NewUser();
-                    nw.Show();
+                    NewUser newUserWindow = new NewUser();
+                    newUserWindow.Show();
                     return;
                 }
             }
@@ -61,8 +61,8 @@ namespace SeldaNia
             }
             if (settingsSession)
             {
-                SettingsWindow s = new SettingsWindow();
-                s.Show();
+                SettingsWindow settingsWindow = new SettingsWindow();
+                settingsWindow.Show();
             }
             else
             {
@@ -73,26 +73,26 @@ namespace SeldaNia
         }
         public static void ShowNotification(string message, bool error = false, Window window = null)
         {
-            Window w;
+            Window parentWindow;
             if (window == null)
             {
-                w = Application.Current.MainWindow;
+                parentWindow = Application.Current.MainWindow;
             }
             else
             {
-                w = window;
+                parentWindow = window;
             }
-            if (_notifier == null || _notifierWindow != w)
+            if (_notifier == null || _notifierWindow != parentWindow)
             {
                 if (_notifier != null)
                 {
                     _notifier.Dispose();
                 }
-                _notifierWindow = w;
+                _notifierWindow = parentWindow;
                 _notifier = new Notifier(cfg =>
                 {
                     cfg.PositionProvider = new WindowPositionProvider(
-                        parentWindow: w,
+                        parentWindow: parentWindow,
                         corner: Corner.TopRight,
                         offsetX: 10,
                         offsetY: 10);

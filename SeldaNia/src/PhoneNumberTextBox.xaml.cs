@@ -63,12 +63,12 @@ namespace SeldaNia
         public void NumberPreviewTextInput(object obj, TextCompositionEventArgs e)
         {
             Regex reg = new Regex("[^0-9]+");
-            bool first = reg.IsMatch(e.Text);
+            bool reject = reg.IsMatch(e.Text);
             if (PhoneNumberText.Text.Length >= 10)
             {
-                first = true;
+                reject = true;
             }
-            e.Handled = first;
+            e.Handled = reject;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace SeldaNia
             InitializeComponent();
             UpdateList();
         }
-        private async void UpdateList(string ss = null)
+        private async void UpdateList(string filter = null)
         {
             List<UserResponse> users = new List<UserResponse>();
             try
@@ -37,13 +37,13 @@ namespace SeldaNia
                 App.ShowNotification("Error", true, this);
                 return;
             }
-            if (string.IsNullOrWhiteSpace(ss))
+            if (string.IsNullOrWhiteSpace(filter))
             {
                 _users = users;
             }
             else
             {
-                _users = users.Where(a => a.FullName.Contains(ss)).ToList();
+                _users = users.Where(a => a.FullName.Contains(filter)).ToList();
             }
 
             usersList.ItemsSource = _users;
