@@ -104,14 +104,13 @@ namespace SeldaNia
                     cfg.Dispatcher = Application.Current.Dispatcher;
                 });
             }
-            var notifier = _notifier;
             if(error)
             {
-                notifier.ShowError(message);
+                _notifier.ShowError(message);
             }
             else
             {
-                notifier.ShowSuccess(message);
+                _notifier.ShowSuccess(message);
             }
         }
     }
