@@ -83,6 +83,7 @@ namespace NovaPlugin
             }
             catch (Exception)
             {
+                return false;
             }
             return true;
         }
@@ -456,9 +457,10 @@ namespace NovaPlugin
                 ch.InnerText = Math.Round(g.Value.OffsetY, 4).ToString();
                 presetNode.SelectSingleNode("ScaleValues").AppendChild(ch);
 
-                xd.Save("data.xml");
-                layoutPreset.Data = File.ReadAllText("data.xml");
-                File.Delete("data.xml");
+                string dataFile = Path.GetTempFileName();
+                xd.Save(dataFile);
+                layoutPreset.Data = File.ReadAllText(dataFile);
+                File.Delete(dataFile);
             }
             catch (Exception) { }
 
@@ -556,7 +558,7 @@ namespace NovaPlugin
             foreach (Anchor anchor in anchorsList)
                 if (anchor.type == type)
                     return anchor;
-            return null;
+            return new Anchor { type = type };
         }
 
         private double GetAnchorValue(bool percentageCheck, double offset, double dimension, MeasurementUnit selectedUnit)

@@ -109,6 +109,8 @@ namespace NovaPlugin
                 height *= 25.4;
                 height *= 1000;
 
+                if (width == 0 || height == 0)
+                    return false;
 
                 Collection<Preset> presets  = client.GetAllChildren(watermarkId, oemId);
 
@@ -139,6 +141,7 @@ namespace NovaPlugin
             catch (Exception ex)
             {
                 string falsa = ex.Message;
+                return false;
             }
             return true;
         }
