@@ -448,14 +448,14 @@ namespace ProfileManager
             var list = tbCollection.Where(p => p.Name == App._resources["Content"].ToString());
             if (list.Count() > 0)
             {
-                _deletedNovaCrumb = list.ToList()[0];
-                tbCollection.Remove(_deletedNovaCrumb);
+                _deletedNovaCrumbs.Add(list.ToList()[0]);
+                tbCollection.Remove(_deletedNovaCrumbs.Last());
             }
             list = tbCollection.Where(p => p.Name == App._resources["GeneratePDF"].ToString());
             if (list.Count() > 0)
             {
-                _deletedNovaCrumb = list.ToList()[0];
-                tbCollection.Remove(_deletedNovaCrumb);
+                _deletedNovaCrumbs.Add(list.ToList()[0]);
+                tbCollection.Remove(_deletedNovaCrumbs.Last());
             }
         }
         
@@ -464,10 +464,14 @@ namespace ProfileManager
             //added removed ption crumb (Content and GeneratePDF)
             NovaCrumb tbCollection = (sender as BreadcrumbBar).Root as NovaCrumb;
 
-            if (!tbCollection.Crumbs.Contains(_deletedNovaCrumb))
+            foreach (NovaCrumb deletedNovaCrumb in _deletedNovaCrumbs)
             {
-                tbCollection.Crumbs.Add(_deletedNovaCrumb);
+                if (!tbCollection.Crumbs.Contains(deletedNovaCrumb))
+                {
+                    tbCollection.Crumbs.Add(deletedNovaCrumb);
+                }
             }
+            _deletedNovaCrumbs.Clear();
         }
         
         void Window_Closing(object sender, CancelEventArgs e)
@@ -490,7 +494,7 @@ namespace ProfileManager
 
         private void TrySaveBeforeClosing(bool allowCancel, CancelEventArgs e)
         {
-            if (SaveButton.IsEnabled)
+            if (SaveButton.IsEnabled && PresetListBox.SelectedItem != null)
             {
                 //save profile
                 bool nameNotSet = false;

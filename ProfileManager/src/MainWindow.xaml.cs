@@ -48,7 +48,7 @@ namespace ProfileManager
         private bool _shouldJump = false;
 
 
-        private NovaCrumb _deletedNovaCrumb = null;
+        private List<NovaCrumb> _deletedNovaCrumbs = new List<NovaCrumb>();
         private Window aboutWindow = null;
 
         public static bool IsAppLoading;
