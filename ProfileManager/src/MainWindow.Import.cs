@@ -271,6 +271,7 @@ namespace ProfileManager
 
                     ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO",
                         "ReadProfiles: Save type for profile " + profile.Key + " is " + saveOptionsPreset.PromptSaveType);
+                    mergePreset = null;
 
                     if ((saveOptionsPreset.PromptSaveType == NovaPDFComponent.SaveOptionsComponentNamespace.PromptSaveDialogTypes.NoDialog) || (saveOptionsPreset.PromptSaveType == NovaPDFComponent.SaveOptionsComponentNamespace.PromptSaveDialogTypes.Normal))
                     {
