@@ -601,7 +601,7 @@ namespace ProfileManager
                                                 {
                                                     imported.IsVendor = false;
                                                     Guid oldId = imported.Id;
-                                                    imported.Id = Guid.NewGuid();
+                                                    imported.Id = modifiedPresets.ContainsKey(oldId) ? modifiedPresets[oldId] : Guid.NewGuid();
                                                     foreach (Link importedLink in loadTree.Links)
                                                     {
                                                         if (importedLink.ParentId == oldId)
@@ -613,7 +613,7 @@ namespace ProfileManager
                                                             importedLink.ChildId = imported.Id;
                                                         }
                                                     }
-                                                    modifiedPresets.Add(oldId, imported.Id);
+                                                    modifiedPresets[oldId] = imported.Id;
                                                 }
                                             }
                                         }
