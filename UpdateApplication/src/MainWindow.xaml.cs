@@ -886,11 +886,17 @@ namespace UpdateApplication
         {
             HtmlElementCollection elements = (sender as WebBrowser2).Document.All;
 
-            elements["installbtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
-            elements["installbtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
+            if (elements["installbtn"] != null)
+            {
+                elements["installbtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
+                elements["installbtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(installBtnClick);
+            }
 
-            elements["upgradebtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
-            elements["upgradebtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
+            if (elements["upgradebtn"] != null)
+            {
+                elements["upgradebtn"].Click -= new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
+                elements["upgradebtn"].Click += new System.Windows.Forms.HtmlElementEventHandler(upgradePricesBtnClick);
+            }
         }
 
         private void upgradePricesBtnClick(object sender, System.Windows.Forms.HtmlElementEventArgs e)
